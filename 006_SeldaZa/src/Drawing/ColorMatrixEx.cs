@@ -1,0 +1,7 @@
+using SeldaZa.Utils;
+using System.Drawing.Imaging;
+
+
+namespace SeldaZa.Drawing
+{
+}

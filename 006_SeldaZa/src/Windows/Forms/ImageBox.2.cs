@@ -1,0 +1,38 @@
+using System.Windows.Forms;
+
+namespace SeldaZa.Windows.Forms
+{
+    /// <summary>
+    /// How the image is stretched into the box.
+    /// </summary>
+    public enum ImageBoxStretchMode
+    {
+        Fill,
+        None,
+        Uniform,
+        UniformToFill,
+        Tile
+    }
+
+    /// <summary>
+    /// Limits which way stretching may change the image size.
+    /// </summary>
+    public enum ImageBoxStretchDirection
+    {
+        Both,
+        DownOnly, // fit only smaller pictures to containter
+        UpOnly    // fit only larger image to container
+    }
+
+    /// <summary>
+    /// Rendering quality. Custom leaves the settings to the caller.
+    /// </summary>
+    public enum ImageBoxRenderOptionsQuality
+    {
+        Default,
+        Low,
+        Medium,
+        High,
+        Custom
+    }
+}
