@@ -260,6 +260,7 @@ namespace Sims4.GameData.Resources
 				entries[count].key = key;
 				entries[count].type = 12;
 				entries[count].index = items_unknown.Count - 1;
+				++count;
 			}
 
 			/// <summary>

@@ -385,7 +385,7 @@ namespace Sims4.GameData
             {
                 input.Seek((long)indexEntry.mnPosition, SeekOrigin.Begin);
                 var data = new byte[indexEntry.mnSize];
-                input.Read(data, 0, Math.Min(maxReadLength, data.Length));
+                input.Read(data, 0, maxReadLength > 0 ? Math.Min(maxReadLength, data.Length) : data.Length);
                 if (closeInput) input.Dispose();
 
                 if (indexEntry.mnCompressionType != CompressionType.Uncompressed)

@@ -100,7 +100,15 @@ namespace Sims4.GameData.PackageHelper
 		/// </summary>
 		Purchased = 5,
 		UserData = 8,
-		UserMods = 0x10
+		UserMods = 0x10,
+		/// <summary>
+		/// The game's own folders: Common, Deltas and GamePacks.
+		/// </summary>
+		Main = Common | Deltas | GamePacks,
+		/// <summary>
+		/// Every folder, the user's saves and mods included.
+		/// </summary>
+		All = Main | UserData | UserMods
 	}
 	public enum SearchForOverride
 	{

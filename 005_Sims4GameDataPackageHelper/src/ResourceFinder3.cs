@@ -45,7 +45,7 @@ namespace Sims4.GameData.PackageHelper
 
         private static string GetGameUserDir()
         {
-            return GameInfoBasic.Default.GetUserFolder(GameUserFolderName.Saves, LocaleName.English);
+            return GameInfoBasic.Default.GetUserFolder(GameUserFolderName.saves, LocaleName.English);
         }
 
         private static string GetGameModsDir()
@@ -69,7 +69,7 @@ namespace Sims4.GameData.PackageHelper
 
             if (gameDirectories == GameDirectories.Default)
             {
-                yield return Path.Combine(installDir, "Data\\Client");
+                yield return Path.Combine(installDir, "Data", "Client");
 
                 // EnumerateDirectories throws if the Delta folder does not exist; the exception
                 // surfaces while the sequence is being enumerated, not when the method is called.
@@ -89,7 +89,7 @@ namespace Sims4.GameData.PackageHelper
             {
                 if ((gameDirectories & GameDirectories.Common) == GameDirectories.Common)
                 {
-                    yield return Path.Combine(installDir, "Data\\Client");
+                    yield return Path.Combine(installDir, "Data", "Client");
                 }
 
                 if ((gameDirectories & GameDirectories.Deltas) == GameDirectories.Deltas)
@@ -219,7 +219,7 @@ namespace Sims4.GameData.PackageHelper
                             // type 0xFFE0, so lookups through it never see those; a file that
                             // failed to open maps to null here and is skipped on later calls
                             // without being reopened.
-                            cacheByType[filename] = cachedTypes = entries?.Where(k => !k.IsEmpty && k.mnCompressionType != 0xFFE0).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
+                            cacheByType[filename] = cachedTypes = entries?.Where(k => !k.IsEmpty && k.mnCompressionType != Package.CompressionType.DeletedRecord).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
                         }
 
                         if (cachedTypes == null)
@@ -254,7 +254,7 @@ namespace Sims4.GameData.PackageHelper
                         {
                             // With all three criteria given at most one entry per package is
                             // returned, the first match in index order.
-                            Package.IndexEntry entry = entries.FirstOrDefault(e => e.mnCompressionType != 0xFFE0 && e.mType == typeValue && e.mGroup == groupValue && e.FullInstance == instanceValue);
+                            Package.IndexEntry entry = entries.FirstOrDefault(e => e.mnCompressionType != Package.CompressionType.DeletedRecord && e.mType == typeValue && e.mGroup == groupValue && e.FullInstance == instanceValue);
                             // FirstOrDefault yields a default IndexEntry when nothing matches,
                             // which IsEmpty detects.
                             if (!entry.IsEmpty)
@@ -267,7 +267,7 @@ namespace Sims4.GameData.PackageHelper
                             // A criterion set to null is skipped: byType == (byType && match) is
                             // true when byType is false, and equals the match result when byType
                             // is true.
-                            IEnumerable<Package.IndexEntry> findEntries = entries.Where(e => e.mnCompressionType != 0xFFE0 && (byType == (byType && e.mType == typeValue)) && (byGroup == (byGroup && e.mGroup == groupValue)) && (byInstance == (byInstance && e.FullInstance == instanceValue)));
+                            IEnumerable<Package.IndexEntry> findEntries = entries.Where(e => e.mnCompressionType != Package.CompressionType.DeletedRecord && (byType == (byType && e.mType == typeValue)) && (byGroup == (byGroup && e.mGroup == groupValue)) && (byInstance == (byInstance && e.FullInstance == instanceValue)));
                             foreach (Package.IndexEntry entry in findEntries)
                             {
                                 if (!entry.IsEmpty)
@@ -352,7 +352,7 @@ namespace Sims4.GameData.PackageHelper
                         }
                     }
 
-                    cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != 0xFFE0).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
+                    cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != Package.CompressionType.DeletedRecord).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
                 }
                 else
                 {
@@ -379,7 +379,7 @@ namespace Sims4.GameData.PackageHelper
 
                         if (cachedEntries != null)
                         {
-                            Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != 0xFFE0 && (e.mType == resourceKey.mType && e.mGroup == resourceKey.mGroup && e.FullInstance == resourceKey.mInstance));
+                            Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != Package.CompressionType.DeletedRecord && (e.mType == resourceKey.mType && e.mGroup == resourceKey.mGroup && e.FullInstance == resourceKey.mInstance));
                             if (!entry.IsEmpty)
                             {
                                 // A found key is removed so no later package returns it again; i--
@@ -459,7 +459,7 @@ namespace Sims4.GameData.PackageHelper
                             }
                         }
 
-                        cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != 0xFFE0).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
+                        cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != Package.CompressionType.DeletedRecord).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
                     }
                     else
                     {
@@ -477,7 +477,7 @@ namespace Sims4.GameData.PackageHelper
                                 {
                                     // Each instance is reported once, from the first package in
                                     // enumeration order that contains it with a matching group.
-                                    Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != 0xFFE0 && e.mType == type && (!hasGroup || Array.IndexOf(groups, e.mGroup) != -1) && e.FullInstance == instancesList[i]);
+                                    Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != Package.CompressionType.DeletedRecord && e.mType == type && (!hasGroup || Array.IndexOf(groups, e.mGroup) != -1) && e.FullInstance == instancesList[i]);
                                     if (!entry.IsEmpty)
                                     {
                                         instancesList.RemoveAt(i--);
@@ -554,7 +554,7 @@ namespace Sims4.GameData.PackageHelper
                         }
                     }
 
-                    cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != 0xFFE0).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
+                    cacheByType[filename] = cachedTypes = cachedEntries?.Where(k => !k.IsEmpty && k.mnCompressionType != Package.CompressionType.DeletedRecord).GroupBy(k => k.mType, k => k).ToDictionary(k => k.Key, v => v.ToArray());
                 }
                 else
                 {
@@ -580,7 +580,7 @@ namespace Sims4.GameData.PackageHelper
 
                     if (cachedEntries != null)
                     {
-                        Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != 0xFFE0 && e.mType == resourceKey.mType && e.mGroup == resourceKey.mGroup && e.FullInstance == resourceKey.mInstance);
+                        Package.IndexEntry entry = cachedEntries.FirstOrDefault(e => e.mnCompressionType != Package.CompressionType.DeletedRecord && e.mType == resourceKey.mType && e.mGroup == resourceKey.mGroup && e.FullInstance == resourceKey.mInstance);
                         if (!entry.IsEmpty)
                         {
                             yield return new ResourceReference(entry, null, filename);
@@ -629,11 +629,11 @@ namespace Sims4.GameData.PackageHelper
                         List<ResourceKey> foundList = new List<ResourceKey>(resourceKeys.Length);
                         foreach (Package.IndexEntry entry in package.Entries)
                         {
-                            if (entry.mnCompressionType != 0xFFE0)
+                            if (entry.mnCompressionType != Package.CompressionType.DeletedRecord)
                             {
                                 foreach (ResourceKey resourceKey in resourceKeys)
                                 {
-                                    if (!foundList.Contains(resourceKey) && entry.mnCompressionType != 0xFFE0 && byType == (entry.mType == resourceKey.mType) & byGroup == (entry.mGroup == resourceKey.mGroup) & byInstance == (entry.FullInstance == resourceKey.mInstance))
+                                    if (!foundList.Contains(resourceKey) && entry.mnCompressionType != Package.CompressionType.DeletedRecord && byType == (entry.mType == resourceKey.mType) & byGroup == (entry.mGroup == resourceKey.mGroup) & byInstance == (entry.FullInstance == resourceKey.mInstance))
                                     {
                                         yield return new ResourceReference(entry, package);
                                     }

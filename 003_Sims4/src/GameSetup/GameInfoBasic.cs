@@ -158,7 +158,15 @@ namespace Sims4.GameSetup
 			GDFBinary,
 			InstallDir,
 			Locale,
-			ProductGUID
+			ProductGUID,
+			/// <summary>
+			/// Other names of InstallDir and Locale; the values are the same, so the range check
+			/// and CommonPropertyNames.GetName treat them alike.
+			/// </summary>
+			GameInstallLocation = InstallDir,
+			rootDir = InstallDir,
+			LocaleCode = Locale,
+			localPath = Locale
 		}
 
 		public const string ProductBaseName = "The Sims 4";

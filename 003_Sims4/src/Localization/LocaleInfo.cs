@@ -573,7 +573,7 @@ namespace Sims4.Localization
             {
                 // Computed once and cached; it keeps only enum values passing the same range and
                 // exclusion check as the constructor.
-                localeCodes = Enum.GetValues(typeof(LocaleCode)).OfType<LocaleCode>().Where(k => IsEnumValid(0, CODES_max, (int)k, CODES_excludes)).ToArray();
+                localeCodes = Enum.GetValues(typeof(LocaleCode)).OfType<LocaleCode>().Where(k => IsEnumValid(0, CODES_max, (int)k, CODES_excludes)).Distinct().ToArray();
                 _localeCodes = localeCodes;
             }
             return localeCodes;

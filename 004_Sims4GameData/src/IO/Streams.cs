@@ -386,7 +386,7 @@ namespace Sims4.GameData.IO {
         public Stream[] OpenResources(Stream packageStream, Package.IndexEntry[] indexEntries, bool rawData) {
             if (indexEntries != null && indexEntries.Length > 0) {
                 Stream[] streams = new Stream[indexEntries.Length];
-                for (int i = 0; i < 0; i++) {
+                for (int i = 0; i < indexEntries.Length; i++) {
                     var t = indexEntries[i].mnCompressionType;
                     if (t == Package.CompressionType.DeletedRecord || indexEntries[i].IsEmpty) {
                         streams[i] = null;

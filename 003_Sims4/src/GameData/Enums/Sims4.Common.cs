@@ -88,7 +88,11 @@ namespace Sims4.GameSetup
 		/// <summary>
 		/// The lowercase name is what ToString returns for this member.
 		/// </summary>
-		saves
+		saves,
+		/// <summary>
+		/// The user folder itself; the same value as None, which GetUserFolder tests by value.
+		/// </summary>
+		Sims4UserDir = None
 	}
 }
 
@@ -119,6 +123,11 @@ namespace Sims4.Localization
 		Portuguese_Portugal_NotUsed = 16,
 		Spanish_Mexico_NotUsed = 20,
 		Thai_NotUsed = 22,
+		/// <summary>
+		/// Other names of Chinese and Portuguese. Enum.GetValues lists these values twice.
+		/// </summary>
+		Chinese_Traditional = Chinese,
+		Portuguese_Brazil = Portuguese,
 		Unknown = -1
 	}
 
