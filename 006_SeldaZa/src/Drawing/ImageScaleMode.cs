@@ -12,5 +12,9 @@ namespace SeldaZa.Drawing
         Taller,
         Zoom,
         Fill,
+        /// <summary>Same as <see cref="Larger"/> (the default mode): only a larger image is scaled down.</summary>
+        Normal = Larger,
+        /// <summary>Same as <see cref="Larger"/>: only a larger image is shrunk to fit.</summary>
+        Shrink = Larger,
     }
 }

@@ -177,7 +177,9 @@ namespace SeldaZa.IOShell
         {
             Normal,
             DisplayMessage,
-            Hide
+            Hide,
+            /// <summary>Same as <see cref="Hide"/>: errors give no message.</summary>
+            ShowNoMessage = Hide
         }
     }
 }

@@ -58,5 +58,82 @@ namespace SeldaZa.Properties {
                 return ((byte[])(ResourceManager.GetObject("CursorOpenHand", resourceCulture)));
             }
         }
+        
+        internal static global::System.Drawing.Bitmap ArrowDisabled {
+            get {
+                object obj = ResourceManager.GetObject("ArrowDisabled", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ArrowHovered {
+            get {
+                object obj = ResourceManager.GetObject("ArrowHovered", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ArrowNormal {
+            get {
+                object obj = ResourceManager.GetObject("ArrowNormal", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonDown {
+            get {
+                object obj = ResourceManager.GetObject("ButtonDown", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonDown_Hot {
+            get {
+                object obj = ResourceManager.GetObject("ButtonDown_Hot", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonDown_Pressed {
+            get {
+                object obj = ResourceManager.GetObject("ButtonDown_Pressed", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonUp {
+            get {
+                object obj = ResourceManager.GetObject("ButtonUp", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonUp_Hot {
+            get {
+                object obj = ResourceManager.GetObject("ButtonUp_Hot", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap ButtonUp_Pressed {
+            get {
+                object obj = ResourceManager.GetObject("ButtonUp_Pressed", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap Copy_16x16 {
+            get {
+                object obj = ResourceManager.GetObject("Copy_16x16", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap Folder_32x32 {
+            get {
+                object obj = ResourceManager.GetObject("Folder_32x32", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

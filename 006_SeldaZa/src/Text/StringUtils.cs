@@ -22,7 +22,7 @@ namespace SeldaZa.Text {
 		/// <summary>
 		/// Converts to title case
 		/// </summary>
-		public static string ToTitleCase(string s) {
+		public static string ToTitleCase(this string s) {
 			TextInfo myTI = CultureInfo.CurrentCulture.TextInfo;
 			// Lowering first makes all-caps words title-cased too, "HELLO WORLD" becomes "Hello
 			// World"; a null string throws.

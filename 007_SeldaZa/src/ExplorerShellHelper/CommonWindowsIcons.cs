@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using FileIconSize = SeldaZa.Drawing.IconTools.IconSize;
 
 namespace SeldaZa.ExplorerShellHelper
 {
@@ -619,7 +620,7 @@ namespace SeldaZa.ExplorerShellHelper
             => IconExtensions.GetFileIcon(
                 filename,
                 FileIconSize.Large, 
-                follow: false);
+                false);
 
         /// <summary>
         /// open chooses the open-state variant of the icon.
@@ -662,9 +663,9 @@ namespace SeldaZa.ExplorerShellHelper
             => IconExtensions.GetFileDefaultIcon(
                 extension,
                 FileIconSize.Large,
-                overlay: false,
-                select: false,
-                open: false);
+                false,
+                false,
+                false);
 
         /// <summary>
         /// Large size, no overlay or selection state, with the open-state choice.
@@ -722,7 +723,7 @@ namespace SeldaZa.ExplorerShellHelper
         /// follow false is passed explicitly; open chooses the open-state location.
         /// </summary>
         public static string GetDefaultIconLocation(string extension, bool open)
-            => IconExtensions.GetFileDefaultIconLocation(extension, follow:false, open);
+            => IconExtensions.GetFileDefaultIconLocation(extension, false, open);
 
         /// <summary>
         /// Returns the display name of the program associated with the extension.

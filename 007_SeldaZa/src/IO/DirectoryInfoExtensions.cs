@@ -1,6 +1,7 @@
 using System.Drawing;
 using SeldaZa.ExplorerShellHelper;
 using SeldaZa.IO;
+using FileIconSize = SeldaZa.Drawing.IconTools.IconSize;
 
 namespace SeldaZa.IO
 {

@@ -3,10 +3,11 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Drawing;
+using FileIconSize = SeldaZa.Drawing.IconTools.IconSize;
 
 namespace SeldaZa.IO
 {
-    public class IconExtensions
+    public static class IconExtensions
     {
         [DllImport("shell32.dll", EntryPoint = "ExtractIconEx", CharSet = CharSet.Auto)]
         static extern uint ExtractIconEx(
@@ -26,7 +27,7 @@ namespace SeldaZa.IO
             return GetFileIcon(fileName, iconSize, linkoverlay, false, false);
         }
 
-        public static Icon GetFileIcon(string fileName, FileIconSize iconSize, bool linkoverlay, bool isFolder, bool isOpen)
+        public static Icon GetFileIcon(this string fileName, FileIconSize iconSize, bool linkoverlay, bool isFolder, bool isOpen)
         {
             return GetFileIconInternal(fileName, iconSize, linkoverlay, isFolder, isOpen, false);
         }

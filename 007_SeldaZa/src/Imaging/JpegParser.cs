@@ -610,11 +610,11 @@ namespace SeldaZa.Imaging
                         ChunkData chunkData = currentChunk as ChunkData;
 
                         // SOF payload: byte 0 is precision, bytes 1-2 are height and bytes 3-4 are
-                        // width, both big-endian. Bytes 1-2 are read into width here.
+                        // width, both big-endian.
                         if (chunkData.Length > 4)
                         {
-                            int width = chunkData.Data[1] << 8 | chunkData.Data[2];
-                            int height = chunkData.Data[3] << 8 | chunkData.Data[4];
+                            int height = chunkData.Data[1] << 8 | chunkData.Data[2];
+                            int width = chunkData.Data[3] << 8 | chunkData.Data[4];
 
                             return new Size(width, height);
                         }

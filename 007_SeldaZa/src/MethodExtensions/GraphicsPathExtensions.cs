@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using SeldaZa.Drawing.GraphicsPathUtils;
+using static SeldaZa.Drawing.GraphicsPathUtils;
 
 namespace SeldaZa.MethodExtensions
 {

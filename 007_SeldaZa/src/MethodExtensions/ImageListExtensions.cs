@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using SeldaZa.ExplorerShellHelper;
 using SeldaZa.IO;
+using FileIconSize = SeldaZa.Drawing.IconTools.IconSize;
 
 namespace SeldaZa.MethodExtensions
 {

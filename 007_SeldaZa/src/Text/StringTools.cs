@@ -518,7 +518,7 @@ namespace SeldaZa.Text
         /// </summary>
         /// <param name="s">The string to remove diacritics from</param>
         /// <returns>A string without diacritics.</returns>
-        public static string NormalizeDiacritics(string s)
+        public static string NormalizeDiacritics(this string s)
         {
             // Normalized string with diacritics will be decomposed
             var normalizedString = s.Normalize(NormalizationForm.FormD);

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using SeldaZa.Extensions;
 
 namespace SeldaZa.Windows.Forms
 {

@@ -11,7 +11,11 @@ namespace SeldaZa.Windows.Forms
         None,
         Uniform,
         UniformToFill,
-        Tile
+        Tile,
+        /// <summary>Same as <see cref="None"/>: pixel size, centred.</summary>
+        Center = None,
+        /// <summary>Same as <see cref="Uniform"/>: fitted inside, keeping the aspect ratio.</summary>
+        Zoom = Uniform
     }
 
     /// <summary>

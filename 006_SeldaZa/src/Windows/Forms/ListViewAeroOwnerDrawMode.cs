@@ -13,6 +13,7 @@ namespace SeldaZa.Windows.Forms
         Disabled,
         Text,
         Image,
-        TextImage
+        TextImage,
+        Items
     }
 }

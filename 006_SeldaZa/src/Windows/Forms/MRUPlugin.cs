@@ -860,7 +860,7 @@ namespace SeldaZa.Windows.Forms
                 var oldEnableEvents = enableEvents;
                 enableEvents = false;
 
-                foreach (var rmp in items)
+                foreach (MRUPluginItem rmp in items)
                 {
                     ToolStripItem tsi = CreateRecentItem(rmp, true);
                     int index = dropDown.Items.IndexOf(tsi);

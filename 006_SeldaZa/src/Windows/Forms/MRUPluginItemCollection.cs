@@ -707,6 +707,18 @@ namespace SeldaZa.Windows.Forms
       Delete();
     }
 
+    /// <summary>
+    /// Starts editing the name of the selected entry in place.
+    /// </summary>
+    private void btnRename_Click(object sender, EventArgs e)
+    {
+      if (listView1.SelectedItems.Count > 0)
+      {
+        listView1.LabelEdit = true;
+        listView1.SelectedItems[0].BeginEdit();
+      }
+    }
+
     private void listView1_KeyUp(object sender, KeyEventArgs e)
     {
       if (e.KeyData == Keys.Delete)

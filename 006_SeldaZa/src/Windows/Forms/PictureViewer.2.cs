@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using SeldaZa.Collections.Generic;
 using SeldaZa.Drawing;
 using SeldaZa.IO;
 using SeldaZa.Text;
@@ -14,7 +13,13 @@ namespace SeldaZa.Windows.Forms
     {
         AutoSize,
         ImageSize,
-        Zoom
+        Zoom,
+        /// <summary>Same as <see cref="AutoSize"/>: the picture is fitted, at the scale shown as 1.</summary>
+        NoZoom = AutoSize,
+        /// <summary>Same as <see cref="AutoSize"/>: the picture is fitted to the viewer.</summary>
+        Fit = AutoSize,
+        /// <summary>Same as <see cref="ImageSize"/>: the picture is centred at its own size.</summary>
+        Center = ImageSize
     }
 
     public enum PictureViewerSizeModeOption
@@ -28,6 +33,10 @@ namespace SeldaZa.Windows.Forms
         /// <summary>
         /// Leaves the size mode as it is.
         /// </summary>
-        None // ne change pas a getsizemode
+        None, // ne change pas a getsizemode
+        /// <summary>Same as <see cref="Default"/>: the centred picture zooms in and out freely.</summary>
+        CenterImage = Default,
+        /// <summary>Same as <see cref="ZoomInAutoSize"/>: zooming out stops at the fitted size.</summary>
+        IsFit = ZoomInAutoSize
     }
 }

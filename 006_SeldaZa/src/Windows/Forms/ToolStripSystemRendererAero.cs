@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms.VisualStyles;
-using SeldaZa.Windows.Forms.VisualStyles;
 
 namespace SeldaZa.Windows.Forms
 {

@@ -261,7 +261,7 @@ namespace SeldaZa.Windows.Forms
                                 // An item only counts as a hit when its Type is not None or it has
                                 // a ToolTip. Plain None containers let the point through to
                                 // nothing.
-                                if (layoutItem.Type != ControlLayoutItemType.None || layoutItem.ToolTip)
+                                if (layoutItem.Type != ContentLayoutItemType.Static || layoutItem.ToolTip)
                                 {
                                     item = layoutItem;
                                 }
@@ -323,7 +323,7 @@ namespace SeldaZa.Windows.Forms
                             rect.Offset(x, y);
                         }
 
-                        if (item.Type == ControlLayoutItemType.None)
+                        if (item.Type == ContentLayoutItemType.Static)
                         {
                             userPen = true;
                             // Top-level outlines use lighter colours than nested ones. None-type
@@ -750,7 +750,7 @@ namespace SeldaZa.Windows.Forms
                 }
                 else
                 {
-                    ThrowHelper.ThrowInvalidOperationException(ExceptionResource.Argument_AddingDuplicate);
+                    throw new InvalidOperationException("An item with the same key has already been added.");
                 }
             }
 
@@ -792,7 +792,7 @@ namespace SeldaZa.Windows.Forms
                 }
                 else if (this.Items[index] == item)
                 {
-                    ThrowHelper.ThrowInvalidOperationException(ExceptionResource.Argument_AddingDuplicate);
+                    throw new InvalidOperationException("An item with the same key has already been added.");
                 }
             }
 

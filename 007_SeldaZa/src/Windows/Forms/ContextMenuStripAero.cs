@@ -71,7 +71,7 @@ namespace SeldaZa.Windows.Forms
         {
             if (!skipLocation)
             {
-                if (SystemInformation.PopupMenuAlignment == PopupMenuAlignment.Left)
+                if (SystemInformation.PopupMenuAlignment == LeftRightAlignment.Left)
                 {
                     // Setting Location at the end of this block raises OnLocationChanged again.
                     // The flag sends that nested call straight to the base.

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using SeldaZa.Drawing.GraphicsPathUtils;
+using static SeldaZa.Drawing.GraphicsPathUtils;
 
 namespace SeldaZa.Windows.Forms
 {

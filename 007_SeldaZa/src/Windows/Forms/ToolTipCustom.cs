@@ -2121,7 +2121,7 @@ namespace SeldaZa.Windows.Forms
                     itemHot.State = ContentLayoutItemState.HotLight;
                     r = item.GetBounds();
                     this.Invalidate(r);
-                    string toolTip = item.ToolTip;
+                    string toolTip = item.ToolTipText;
                     return;
                 }
                 if (item == null)

@@ -8,12 +8,16 @@ using System.Windows.Forms.VisualStyles;
 
 namespace SeldaZa.Windows.Forms
 {
-    [Obsolete]
+    /// <summary>
+    /// A list view with the Explorer look. With <see cref="OwnerDrawMode"/> on, the DrawItem handlers paint
+    /// over items whose background, selection and text are drawn by the control.
+    /// </summary>
     [ToolboxBitmap(typeof(ListView))]
-    public class ListViewAero : ListView
+    public class ListViewAeroNew : ListView
     {
         private bool _alternateRows;
         private bool _autoUpgradeEnabled = true;
+        private ListViewAeroOwnerDrawMode _ownerDrawMode = ListViewAeroOwnerDrawMode.Items;
 
         #region NativeMethods
 
@@ -305,7 +309,7 @@ namespace SeldaZa.Windows.Forms
 
         #endregion NativeMethods
 
-        public ListViewAero()
+        public ListViewAeroNew()
         {
             // OwnerDraw is turned on only to get OnDrawItem; each drawing method sets DrawDefault
             // so the native list view still paints the content.
@@ -341,6 +345,47 @@ namespace SeldaZa.Windows.Forms
                         Invalidate();
                         ApplyListViewThemeStyles();
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Which parts are owner-drawn: with <see cref="ListViewAeroOwnerDrawMode.Disabled"/> the DrawItem event is not raised.
+        /// </summary>
+        [DefaultValue(ListViewAeroOwnerDrawMode.Items)]
+        [Category("Behavior")]
+        public ListViewAeroOwnerDrawMode OwnerDrawMode
+        {
+            get
+            {
+                return _ownerDrawMode;
+            }
+            set
+            {
+                _ownerDrawMode = value;
+                OwnerDraw = value != ListViewAeroOwnerDrawMode.Disabled;
+            }
+        }
+
+        /// <summary>
+        /// The index of the first selected item, or -1; setting it selects and focuses only that item (-1 clears the selection).
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public int SelectedIndex
+        {
+            get
+            {
+                return SelectedIndices.Count > 0 ? SelectedIndices[0] : -1;
+            }
+            set
+            {
+                SelectedIndices.Clear();
+                if(value >= 0)
+                {
+                    ListViewItem item = Items[value];
+                    item.Selected = true;
+                    item.Focused = true;
                 }
             }
         }
@@ -449,8 +494,61 @@ namespace SeldaZa.Windows.Forms
             base.OnPaint(e);
         }
 
+        /// <summary>
+        /// True where the native control draws the items through Win32 custom draw (Windows); elsewhere
+        /// (Mono) this control draws the default parts itself before DrawItem.
+        /// </summary>
+        private static bool IsNativeCustomDraw
+        {
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+        }
+
+        /// <summary>
+        /// Draws what the native control draws for an item: background, selection and the texts.
+        /// </summary>
+        private void DrawDefaultItem(DrawListViewItemEventArgs e)
+        {
+            bool selected = e.Item.Selected && (Focused || !HideSelection);
+            Color backColor = selected ? (Focused ? SystemColors.Highlight : SystemColors.Control) : e.Item.BackColor;
+            Color foreColor = selected && Focused ? SystemColors.HighlightText : e.Item.ForeColor;
+            using(SolidBrush brush = new SolidBrush(backColor))
+            {
+                e.Graphics.FillRectangle(brush, e.Bounds);
+            }
+
+            if(View != View.Details)
+            {
+                TextRenderer.DrawText(e.Graphics, e.Item.Text, e.Item.Font, e.Item.GetBounds(ItemBoundsPortion.Label), foreColor,
+                    TextFormatFlags.HorizontalCenter | TextFormatFlags.Top | TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis);
+                return;
+            }
+
+            // Details: one text a column; the first one starts after the item's image, as natively.
+            for(int i = 0; i < Columns.Count && i < e.Item.SubItems.Count; i++)
+            {
+                Rectangle bounds = e.Item.SubItems[i].Bounds;
+                if(i == 0)
+                {
+                    Rectangle label = e.Item.GetBounds(ItemBoundsPortion.Label);
+                    bounds = Rectangle.FromLTRB(label.Left, bounds.Top, Math.Max(label.Left, bounds.Left + Columns[0].Width), bounds.Bottom);
+                }
+                TextRenderer.DrawText(e.Graphics, e.Item.SubItems[i].Text, e.Item.Font, bounds, foreColor,
+                    TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
+            }
+        }
+
         protected override void OnDrawItem(DrawListViewItemEventArgs e)
         {
+            if(!IsNativeCustomDraw)
+            {
+                // No native drawing follows: draw the defaults first, then let DrawItem paint over them.
+                DrawDefaultItem(e);
+                e.DrawDefault = false;
+                base.OnDrawItem(e);
+                e.DrawDefault = false;
+                return;
+            }
+
             // DrawDefault is set before the base call, so a handler of the DrawItem event can turn
             // it off and take over all drawing of the item.
             e.DrawDefault = true;
@@ -508,7 +606,8 @@ namespace SeldaZa.Windows.Forms
 
         protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e)
         {
-            e.DrawDefault = true;
+            // Without native drawing, OnDrawItem has already drawn the texts of all columns.
+            e.DrawDefault = IsNativeCustomDraw;
             base.OnDrawSubItem(e);
         }
 
