@@ -419,7 +419,7 @@ namespace Sims4.GameData.Resources
 					switch (entry.type)
 					{
 						case 1: return items_bool?.Count > entry.index ? items_bool[entry.index] : false;
-						case 2: return items_byte?.Count > entry.index ? items_byte[entry.index] : 0;
+						case 2: return items_byte?.Count > entry.index ? items_byte[entry.index] : (byte)0;
 						case 3: return items_uint16?.Count > entry.index ? items_uint16[entry.index] : 0;
 						case 4: return items_uint16s?.Count > entry.index ? items_uint16s[entry.index] : new UInt16[0];
 						case 5: return items_uint32?.Count > entry.index ? items_uint32[entry.index] : 0;
