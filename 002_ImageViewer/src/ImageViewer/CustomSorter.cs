@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sims4.GameData.Package;
+using static Sims4.GameData.Package;
 
 namespace ImageViewer
 {

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using Sims4.GameData.Package;
+using static Sims4.GameData.Package;
 using Sims4.GameData.Resources;
 
 namespace ImageViewer

@@ -27,7 +27,7 @@ using SeldaZa.Imaging;
 using SeldaZa.IOShell;
 using IndexEntry = Sims4.GameData.Package.IndexEntry;
 using ListViewItem = System.Windows.Forms.ListViewItem;
-using Strings = ImageViewer.Properties.Strings;
+using Strings = ImageViewer.Strings;
 
 namespace ImageViewer
 {
@@ -574,7 +574,10 @@ namespace ImageViewer
           color = Theme.CurrentTheme.MainColor;
           using (SolidBrush solidBrush = new SolidBrush(color))
             e.Graphics.FillRectangle((Brush) solidBrush, rectangle);
-          Standards.ExcludeClipRect(e.Graphics.GetHdc(), rectangle.X, rectangle.Y, rectangle.Right, rectangle.Bottom);
+          // Handed back at once: unlike .NET's, Mono's Graphics keeps the DC busy when disposed.
+          IntPtr hdc = e.Graphics.GetHdc();
+          Standards.ExcludeClipRect(hdc, rectangle.X, rectangle.Y, rectangle.Right, rectangle.Bottom);
+          e.Graphics.ReleaseHdc(hdc);
         }
         catch
         {
@@ -833,7 +836,10 @@ namespace ImageViewer
               e.Graphics.SmoothingMode = SmoothingMode.Default;
               e.Graphics.PixelOffsetMode = PixelOffsetMode.Default;
             }
-            Standards.ExcludeClipRect(e.Graphics.GetHdc(), bounds3.X, bounds3.Y, bounds3.Right, bounds3.Bottom);
+            // Handed back at once: unlike .NET's, Mono's Graphics keeps the DC busy when disposed.
+            IntPtr hdc = e.Graphics.GetHdc();
+            Standards.ExcludeClipRect(hdc, bounds3.X, bounds3.Y, bounds3.Right, bounds3.Bottom);
+            e.Graphics.ReleaseHdc(hdc);
           }
           if (menuItem.Checked)
           {
@@ -2690,7 +2696,9 @@ namespace ImageViewer
 
       private void miExitApp_Click(object sender, EventArgs e)
       {
-        Application.Exit();
+        // Closing the main window ends Application.Run; unlike Application.Exit under Mono, it
+        // raises FormClosed, which saves the settings.
+        this.Close();
       }
 
       private void listView_KeyUp(object sender, KeyEventArgs e)
@@ -3036,6 +3044,9 @@ namespace ImageViewer
             ImageViewer.Properties.Settings.Default.AppLang = "fr";
           else
             ImageViewer.Properties.Settings.Default.AppLang = "en";
+          // Saved now: Mono's Application.Restart starts the new process first and raises no
+          // FormClosed.
+          ImageViewer.Properties.Settings.Default.Save();
         }
         catch
         {

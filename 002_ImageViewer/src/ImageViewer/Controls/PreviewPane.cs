@@ -16,7 +16,6 @@ using ImageViewer;
 using ImageViewer.Themes;
 using ImageViewer.Dialogs;
 using System.Linq;
-using SeldaZa.Common;
 
 namespace ImageViewer.Controls
 {
@@ -823,7 +822,10 @@ namespace ImageViewer.Controls
                             , bounds, MenuGlyph.Arrow, (e.State & DrawItemState.Disabled) != DrawItemState.Disabled ? theme.ForeColor : Color.Gray, clr);
                         // The arrow area is excluded from the clip region, so the system does not
                         // draw its own submenu arrow over the themed one.
-                        Standards.ExcludeClipRect(e.Graphics.GetHdc(), bounds.X, bounds.Y, bounds.Right, bounds.Bottom);
+                        // Handed back at once: unlike .NET's, Mono's Graphics keeps the DC busy when disposed.
+                        IntPtr hdc = e.Graphics.GetHdc();
+                        Standards.ExcludeClipRect(hdc, bounds.X, bounds.Y, bounds.Right, bounds.Bottom);
+                        e.Graphics.ReleaseHdc(hdc);
                     }
 
                     if (theMenu.ShowShortcut && theMenu.Shortcut != Shortcut.None)

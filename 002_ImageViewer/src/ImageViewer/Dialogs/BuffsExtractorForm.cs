@@ -12,7 +12,7 @@ using Sims4.Common.Enums;
 using Sims4.GameData.Component;
 using Sims4.GameData.Enums;
 using Sims4.GameData.PackageHelper;
-using Sims4.GameData.Package;
+using static Sims4.GameData.Package;
 using Sims4.GameData.Resources;
 using Sims4.UserData;
 using SeldaZa.Windows.Forms;
@@ -695,7 +695,7 @@ namespace ImageViewer.Dialogs
                 // The compression type 65504 marks an entry that is never decoded; it and any
                 // non-image type leave no cache entry, so later calls for this index try the
                 // lookup again.
-                if (indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
+                if ((int)indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
                 {
                     Image img0, img1;
                     Size size;
@@ -812,7 +812,7 @@ namespace ImageViewer.Dialogs
                 indexEntry = resource.Entry;
             }
 
-            if (indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
+            if ((int)indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
             {
                 Image img0, img1;
                 Size size;

@@ -22,7 +22,6 @@ using SeldaZa.Windows.Forms;
 using ImageViewer.Controls;
 using ImageViewer.Delayers;
 using ImageViewer.Helpers;
-using ImageViewer.Resources;
 using ImageViewer.Themes;
 
 namespace ImageViewer.Dialogs

@@ -1,0 +1,5 @@
+namespace ImageViewer.Components
+{
+    // MRU item clicked event handler
+    internal delegate void MRUItemClickedEventHandler(object sender, MRUItemClickedEventArgs e);
+}
