@@ -628,7 +628,48 @@ namespace SeldaZa.Text
         }
         public HexViewBuilder AppendData(string name, object value, string title, string comment)
         {
-            return AppendData(name, value, null, comment, _DefaultSetting);
+            return AppendData(name, value, title, comment, _DefaultSetting);
+        }
+        /// <summary>
+        /// Writes one field as the setting asks. A byte array is written as a hex dump
+        /// (AppendBinary); other arrays, sequences and flags enums as a list (AppendList) under the
+        /// title; null as the name and the title alone. Any other value takes one line as Append
+        /// writes it, numbers in hex and decimal, or as the plain number when ExpandNumericValue is
+        /// off. The comment follows the last line after "  // ".
+        /// </summary>
+        public HexViewBuilder AppendData(string name, object value, string title, string comment, HexViewSetting setting)
+        {
+            if (setting == null)
+            {
+                setting = _DefaultSetting;
+            }
+            int fieldlength = setting.fieldLength == -1 ? DefaultFieldLength : setting.fieldLength;
+            if (value == null)
+            {
+                AppendDataEmpty(name, title, setting);
+            }
+            else if (value is byte[])
+            {
+                AppendBinary(name, value as byte[], setting);
+            }
+            else if ((value is IEnumerable && !(value is string)) || (value is Enum && value.GetType().IsDefined(typeof(FlagsAttribute), false)))
+            {
+                AppendList(name, value, title, setting);
+            }
+            else if (!setting.ExpandNumericValue && (value.GetType().IsPrimitive || value is decimal))
+            {
+                AppendDataEmpty(name, Convert.ToString(value, culture), setting);
+            }
+            else
+            {
+                return Append(name, value, comment, fieldlength, setting.Indent, setting.ItemsPerRow);
+            }
+            if (!string.IsNullOrEmpty(comment))
+            {
+                // Every branch above ends its text with a line break; the comment goes before it.
+                _InnerStringBuilder.Insert(_InnerStringBuilder.Length - Environment.NewLine.Length, "  // " + comment);
+            }
+            return this;
         }
 
         public HexViewBuilder AppendDataEmpty(string name, string title, HexViewSetting setting)

@@ -490,7 +490,7 @@ namespace SeldaZa.Windows.Forms
 			}
 		}
 
-		private int InstructionFontHeight
+		protected int InstructionFontHeight
 		{
 			get
 			{
