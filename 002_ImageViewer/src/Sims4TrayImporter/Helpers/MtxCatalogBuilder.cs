@@ -6,7 +6,6 @@ using System.IO;
 using Sims4.Common.Enums;
 using Sims4.GameData;
 using Sims4.GameData.Component;
-using Sims4.GameData.Helpers;
 using Sims4.GameData.Resources;
 
 namespace Sims4TrayImporter.Helpers
@@ -145,7 +144,7 @@ namespace Sims4TrayImporter.Helpers
                     foreach (var pi in p.Entries)
                     {
                         // Ignore deleted items
-                        if (pi.mnCompressionType == 0xFFE0)
+                        if ((int)pi.mnCompressionType == 0xFFE0)
                             continue;
 
                         // MTX only needs a limited resource set

@@ -14,7 +14,12 @@ namespace Sims4TrayImporter.Helpers
         Binary,
         Text,
         Json,
-        JsonMinimal
+        JsonMinimal,
+
+        /// <summary>
+        /// Another name for Text, which is written in ASCII.
+        /// </summary>
+        ASCII = Text
     }
 
     /// <summary>

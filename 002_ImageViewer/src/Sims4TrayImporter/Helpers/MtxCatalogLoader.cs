@@ -9,7 +9,6 @@ using Sims4.Common;
 using Sims4.Common.Enums;
 using Sims4.GameData;
 using Sims4.GameData.Component;
-using Sims4.Resources;
 
 namespace Sims4TrayImporter.Helpers
 {

@@ -60,4 +60,16 @@ namespace Sims4TrayImporter.Helpers
         public MtxItemCollection Parent { get; internal set; } = null;
         public MtxGroup Group { get; internal set; } = null;
     }
+
+    /// <summary>
+    /// Orders items by pack id, then by catalog group id.
+    /// </summary>
+    public class MtxItemComparer : IComparer<MtxItem>
+    {
+        public int Compare(MtxItem x, MtxItem y)
+        {
+            int result = ((int)x.PackId).CompareTo((int)y.PackId);
+            return result != 0 ? result : x.CatalogGroupId.CompareTo(y.CatalogGroupId);
+        }
+    }
 }

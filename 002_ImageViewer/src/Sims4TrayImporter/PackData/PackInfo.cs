@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using Sims4.Common;
 using Sims4.Common.Enums;
-using Sims4.Core.Math;
 using Sims4.GameData;
 using Sims4.GameData.Component;
 using Sims4.GameData.Resources;
@@ -195,7 +194,7 @@ namespace Sims4TrayImporter.PackData
 			LocaleCode code = default(LocaleCode);
 			if ((int)locale == (-1))
 			{
-				if (!LocaleInfo.TryGetCode(System.Globalization.CultureInfo.CurrentUICulture.Name, ref code))
+				if (!LocaleInfo.TryGetCode(System.Globalization.CultureInfo.CurrentUICulture.Name, out code))
 					code = LocaleInfo.GetCode(GameInfoBasic.Default.Locale);
 				locale = code;
 			}

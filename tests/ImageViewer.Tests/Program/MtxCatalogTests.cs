@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Sims4.Common.Enums;
+using Sims4.GameData.Component;
+using Sims4TrayImporter.Helpers;
+using Xunit;
+
+namespace ImageViewer.Tests
+{
+	public class MtxCatalogTests
+	{
+		/// <summary>
+		/// A catalog saved in the binary form and loaded back has the same items in each section.
+		/// </summary>
+		[Fact]
+		public void BinaryCatalogLoadsBackItsItems()
+		{
+			var item = new MtxItem((GamePackID)1, 2, 0x123456789AUL) { RemapId = 65076, NameKey = new LocalizationKey(7), DescriptionKey = new LocalizationKey(8),
+				ObjectKeys = new List<ResourceKeyInstanceFirst> { new ResourceKeyInstanceFirst(0xABCDEF0123UL, 0x319E4F1D, 5) } };
+			var catalog = new MtxCatalog(3, 0, 0) { CreateASim = new MtxItemCollection(3, 0, "1.0.0.0"),
+				BuyMode = new MtxItemCollection(3, new List<MtxItem> { item, new MtxItem((GamePackID)0, 0, 9) }, "1.0.0.0"), BuildMode = new MtxItemCollection(3, 0, "1.0.0.0") };
+			string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mtxBinCatalog");
+			try
+			{
+				catalog.Save(path, false);
+				var loaded = new MtxCatalogLoader().Load(path);
+				Assert.Empty(loaded.CreateASim.Items);
+				Assert.Empty(loaded.BuildMode.Items);
+				Assert.Equal(catalog.BuyMode.Items.Select(Describe), loaded.BuyMode.Items.Select(Describe));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		private static string Describe(MtxItem k) => $"{(int)k.PackId} {k.Reserved} {k.CatalogGroupId:X} {k.RemapId} {k.NameKey.Key} {k.DescriptionKey.Key} "
+			+ string.Join(";", k.ObjectKeys?.Select(o => $"{o.Instance:X}-{o.Type:X}-{o.Group}") ?? new string[0]);
+	}
+}
