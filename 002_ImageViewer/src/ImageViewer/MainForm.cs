@@ -196,7 +196,7 @@ namespace ImageViewer
         this.title = "Visionneuse d'image";
         this.format_title = "{0} - ({1})";
         this.format_title2 = "{0} - ({1} - [{2}])";
-        this.format_filecount = "{0} élément(s) trouvé(s)";
+        this.format_filecount = "{0} élément trouvé|{0} éléments trouvés";
         this.menuitem_margin = 24;
         this.menuitem_right = 24;
         // -1 means no entry is previewed; SelectionChanged and LoadPreview use the same value.
@@ -1160,6 +1160,17 @@ namespace ImageViewer
         base.OnFormClosed(e);
       }
 
+      /// <summary>
+      /// Windows raises a menu's Popup before the Click of one of its items' shortcuts, and the
+      /// Popup handlers enable those items; Mono does not, so they are brought up to date here.
+      /// </summary>
+      protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+      {
+        this.miEdit_Popup(this.miEdit, EventArgs.Empty);
+        this.miAction_Popup(this.miAction, EventArgs.Empty);
+        return base.ProcessCmdKey(ref msg, keyData);
+      }
+
       private void miOpenFile_Click(object sender, EventArgs e)
       {
         this.OpenFile();
@@ -1794,8 +1805,8 @@ namespace ImageViewer
             string str2 = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.rootDir, false);
             // With no known game root, a default install folder under Program Files is tried.
             if (string.IsNullOrWhiteSpace(str2))
-              str2 = Path.Combine(Environment.GetFolderPath(Environment.Is64BitProcess ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles), "Origin Games\\The Sims 4");
-            string path = Path.Combine(str2, "Data\\Client");
+              str2 = Path.Combine(Environment.GetFolderPath(Environment.Is64BitProcess ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles), "Origin Games", "The Sims 4");
+            string path = Path.Combine(str2, "Data", "Client");
             str1 = filename == null ? path : Path.Combine(path, filename);
             if (!Directory.Exists(path) || filename != null && !System.IO.File.Exists(str1))
             {
@@ -1972,7 +1983,7 @@ namespace ImageViewer
           str2 = filename;
         string str3 = str2.Substring(0, str2.Length - fileName.Length).TrimEnd('\\', '/');
         this.Text = string.Format(fileName.Length > 0 ? this.format_title2 : this.format_title, (object) this.title, (object) fileName, (object) str3);
-        this.statusFileCount.Text = string.Format(this.format_filecount, (object) this.lvGallery.VirtualListSize);
+        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], (object) this.lvGallery.VirtualListSize);
         if (flag)
         {
           if (num1 == 1)
@@ -2383,7 +2394,7 @@ namespace ImageViewer
           this.selectedIndex = -1;
           this.libStore.SelectedEntryInternal = new IndexEntry?();
         }
-        this.statusFileCount.Text = string.Format(this.format_filecount, (object) this.lvGallery.VirtualListSize);
+        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], (object) this.lvGallery.VirtualListSize);
       }
 
       /// <summary>
