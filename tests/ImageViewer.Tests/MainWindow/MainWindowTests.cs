@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -398,7 +398,7 @@ namespace ImageViewer.Tests
 		}
 
 		[Fact]
-		public void AnimationCutsTheImageIntoFramesAndPlays()
+		public void AnimationCutsTheImageIntoFramesPlaysAndSavesAGif()
 		{
 			Open(Path.Combine(Client, "ClientFullBuild0.package"));
 			Select(Dds(false));
@@ -409,11 +409,18 @@ namespace ImageViewer.Tests
 				frames = Field<Image[]>(f, "_frames");
 				Field<NumericUpDown>(f, "numInterval").Value = 250;
 				interval = Field<global::SeldaZa.Windows.Forms.ImageBox>(f, "imageBox").AnimationInterval;
+				Answer(() => CallOn(f, "SaveAnimationNEW", "anim"),
+					Press("Save", d => All<ComboBox>(d).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(output, "anim.gif")));
 				f.Close();
 			});
 			Assert.Equal(5, frames.Length);
 			Assert.Equal(Preview.Image.Width / 5, frames[0].Width);
 			Assert.Equal(250, interval);
+			using (Image gif = Image.FromFile(Path.Combine(output, "anim.gif")))
+			{
+				Assert.Equal(5, gif.GetFrameCount(System.Drawing.Imaging.FrameDimension.Time));
+				Assert.Equal(frames[0].Size, gif.Size);
+			}
 		}
 
 		[Fact]

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -188,6 +188,9 @@ namespace ImageViewer.Dialogs {
 				propLoop.Value = BitConverter.GetBytes((ushort) 0); // 0 = infinite
 
 
+				// Mono's libgdiplus saves single-frame GIFs only (no SaveAdd, no SetPropertyItem on
+				// a bitmap), so there each frame is saved alone and joined by WriteGifFrame.
+				bool monoGdiPlus = Type.GetType("Mono.Runtime") != null;
 				using(var stream = new FileStream(dialog.FileName, FileMode.Create)) {
 					var size = _frames[0].Size;
 					bool first = true;
@@ -208,6 +211,11 @@ namespace ImageViewer.Dialogs {
 							Quantizer q = new OctreeQuantizer(255, 8);
 							quant = q.Quantize(quant0);
 						}
+						if(monoGdiPlus) {
+							WriteGifFrame(stream, quant, delay, first);
+							first = false;
+							continue;
+						}
 						if(first) {
 							master = quant;
 							master.SetPropertyItem(propDelay);
@@ -219,7 +227,10 @@ namespace ImageViewer.Dialogs {
 						}
 					}
 					// encoder flush
-					master.SaveAdd(paramsLast);
+					if(monoGdiPlus)
+						stream.WriteByte(0x3B); // GIF trailer
+					else
+						master.SaveAdd(paramsLast);
 				}
 			}
 
@@ -228,6 +239,48 @@ namespace ImageViewer.Dialogs {
 
 
 
+
+		/// <summary>
+		/// Appends <paramref name="frame"/>, saved as a single-frame GIF, to the animated GIF being
+		/// written: the first frame also writes the header and the endless-loop extension; each
+		/// frame gets its delay and its own colour table.
+		/// </summary>
+		private static void WriteGifFrame(Stream output, Image frame, int delay, bool first) {
+			byte[] gif;
+			using(var ms = new MemoryStream()) {
+				frame.Save(ms, ImageFormat.Gif);
+				gif = ms.ToArray();
+			}
+			int flags = gif[10];
+			int tableLength = (flags & 0x80) != 0 ? 3 << ((flags & 7) + 1) : 0;
+			if(first) {
+				output.Write(new byte[] { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61 }, 0, 6); // GIF89a
+				output.Write(gif, 6, 4); // width, height
+				output.Write(new byte[] { 0, 0, 0 }, 0, 3); // no global colour table
+				byte[] loop = { 0x21, 0xFF, 11, (byte) 'N', (byte) 'E', (byte) 'T', (byte) 'S', (byte) 'C', (byte) 'A', (byte) 'P', (byte) 'E', (byte) '2', (byte) '.', (byte) '0', 3, 1, 0, 0, 0 };
+				output.Write(loop, 0, loop.Length);
+			}
+			// Skips the frame's own extensions up to its image descriptor.
+			int pos = 13 + tableLength;
+			while(gif[pos] == 0x21) {
+				pos += 2;
+				while(gif[pos] != 0)
+					pos += gif[pos] + 1;
+				pos++;
+			}
+			byte[] control = { 0x21, 0xF9, 4, 0, (byte) delay, (byte) (delay >> 8), 0, 0 };
+			output.Write(control, 0, control.Length);
+			output.Write(gif, pos, 9);
+			if((gif[pos + 9] & 0x80) != 0) {
+				output.WriteByte(gif[pos + 9]);
+			} else {
+				// The global colour table becomes the frame's local one.
+				output.WriteByte((byte) ((gif[pos + 9] & 0x40) | 0x80 | (flags & 7)));
+				output.Write(gif, 13, tableLength);
+			}
+			// The image data, without the file's trailer.
+			output.Write(gif, pos + 10, gif.Length - pos - 11);
+		}
 
 		private ImageCodecInfo GetEncoder(ImageFormat format) {
 			ImageCodecInfo[] codecs = ImageCodecInfo.GetImageDecoders();
