@@ -12,9 +12,11 @@ namespace ImageViewer.Dialogs {
 
         public ConfigPathsDialog() {
 
-            // Defaults come from detection; saved settings override them only when present.
-            DefaultPath = Sims4.GameSetup.GameInfoBasic.Default.InstallDir;
-            DefaultLocale = Sims4.GameSetup.GameInfoBasic.Default.Locale;
+            // Defaults come from detection (a fresh instance, since Default carries the saved
+            // path as an override); saved settings override them only when present.
+            var detected = new Sims4.GameSetup.GameInfoBasic();
+            DefaultPath = detected.InstallDir;
+            DefaultLocale = detected.Locale;
             // Any failure reading saved settings leaves both selections null, which counts as
             // auto-detected.
             try {

@@ -64,7 +64,7 @@ namespace ImageViewer.Dialogs {
             // Only the language part before '-' or '_' is compared
             localeName = (localeName ?? "").Split(new[] { '-', '_' })[0];
             // "fr-FR" and "fr_FR" both reduce to "fr" and match the French entry.
-            var i = cbLocale.Items.IndexOf(langs.FirstOrDefault(l => l.Culture.TwoLetterISOLanguageName == localeName));
+            var i = Array.IndexOf(langs, langs.FirstOrDefault(l => l.Culture.TwoLetterISOLanguageName == localeName));
             if (i != -1) return i;
             return defaultIndex;
         }
@@ -153,7 +153,7 @@ namespace ImageViewer.Dialogs {
             if (!STATE_ready) return;
 
             // A folder is valid only if it exists and contains Game\Bin\TS4.exe.
-            if (Directory.Exists(txInstallDir.Text) && File.Exists(Path.Combine(txInstallDir.Text, "Game\\Bin\\TS4.exe"))) {
+            if (Directory.Exists(txInstallDir.Text) && File.Exists(Path.Combine(txInstallDir.Text, "Game", "Bin", "TS4.exe"))) {
                 this.isPathValid = true;
                 // Removing before adding keeps at most one Paint handler, so the frame is drawn
                 // once.
@@ -172,7 +172,9 @@ namespace ImageViewer.Dialogs {
             // for some reason.
             if (!STATE_ready) return;
 
-            selectFolderDialog.SelectedPath = txInstallDir.Text;
+            // The classic folder browser (off Windows) refuses SelectedPath once an initial
+            // directory is set; btnSelectFolder_Click sets both again before showing.
+            selectFolderDialog.InitialDirectory = txInstallDir.Text;
 
             if (isPathValid.HasValue) {
                 if (isPathValid.Value) {
@@ -202,6 +204,7 @@ namespace ImageViewer.Dialogs {
             // Clearing the path means unchecking auto later falls back to the default again.
             dialog.SelectedPath = null;
             txInstallDir.Text = dialog.DefaultPath;
+            this.ValidateChildren(ValidationConstraints.Selectable);
         }
 
         void cbLocale_SelectedIndexChanged(object sender, EventArgs e) {

@@ -134,7 +134,7 @@ namespace ImageViewer.Dialogs
                 if (instance != 0x0000000000000000)
                 {
                     DataParser resource = null;
-                    using (var package = Package.Open(Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), @"Data\Client\ClientDeltaBuild0.package")))
+                    using (var package = Package.Open(Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), "Data", "Client", "ClientDeltaBuild0.package")))
                     {
                         var entry = package.Find(null, null, instance);
                         if (entry.HasValue)
@@ -269,7 +269,7 @@ namespace ImageViewer.Dialogs
                                     {
                                         if (pack.RegionList?.Count == 0)
                                         {
-                                            using (var package = Package.Open(Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), @"Data\Client\ClientDeltaBuild0.package")))
+                                            using (var package = Package.Open(Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), "Data", "Client", "ClientDeltaBuild0.package")))
                                             {
                                                 var dataKeys = new Tuple<uint, uint, ulong>[]
                                                 {
@@ -493,7 +493,7 @@ namespace ImageViewer.Dialogs
         private void LoadStringTable()
         {
             var installPath = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation);
-            var stringTableFiles1 = Directory.EnumerateFiles(Path.Combine(installPath, @"Data\Client"), @"Strings_???_??.package");
+            var stringTableFiles1 = Directory.EnumerateFiles(Path.Combine(installPath, "Data", "Client"), @"Strings_???_??.package");
             var stringTableFiles2 = Directory.EnumerateFiles(Path.Combine(installPath, @"Delta"), @"Strings_???_??.package");
             // Pack folders are matched by a four-character name with P as the second letter.
             var stringTableFiles3 = Directory.EnumerateDirectories(installPath, @"?P??").SelectMany(dir => Directory.EnumerateFiles(dir, @"Strings_???_??.package"));
@@ -578,7 +578,7 @@ namespace ImageViewer.Dialogs
         /// </summary>
         private Image ExtractImage(ResourceKeyInstanceFirst resourceKey)
         {
-            var dataFolder = Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), @"Data\Client");
+            var dataFolder = Path.Combine(GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.GameInstallLocation), "Data", "Client");
             foreach (var file in Directory.EnumerateFiles(dataFolder, @"ClientDeltaBuild?.package"))
             {
                 using (var pkg = Package.Open(file))
@@ -1130,7 +1130,7 @@ namespace ImageViewer.Dialogs
                 worldLayout.Controls.CopyTo(children, 0);
                 for (int c = children.Length - 1; c >= 0; --c)
                 {
-                    if (children[c] is WorldControl world)
+                    if (children[c] is WorldControl world && world.Visible)
                     {
                         str.AppendLine(world.WorldName);
                         str.AppendLine(world.WorldDesc);

@@ -537,13 +537,12 @@ namespace ImageViewer.Helpers
 
                     if (info != null)
                     {
-                        // M and F drop the range when the gender does not match or when it is
-                        // excluded. S and P drop it only when excluded; Set with the opposite
-                        // number still emits.
-                        if ((selector.Male > SelectorFlags.NotSet && ((info.Gender == SimGender.Male && selector.Male == SelectorFlags.Exclude) || info.Gender != SimGender.Male))
-                            || (selector.Female > SelectorFlags.NotSet && ((info.Gender == SimGender.Female && selector.Female == SelectorFlags.Exclude) || info.Gender != SimGender.Female))
-                            || (selector.Singular > SelectorFlags.NotSet && info.IsSingular && selector.Singular == SelectorFlags.Exclude)
-                            || (selector.Plural > SelectorFlags.NotSet && info.IsPlural && selector.Plural == SelectorFlags.Exclude))
+                        // M, F, S and P keep the range only when the argument matches them, and
+                        // after '!' only when it does not.
+                        if ((selector.Male > SelectorFlags.NotSet && (info.Gender == SimGender.Male) == (selector.Male == SelectorFlags.Exclude))
+                            || (selector.Female > SelectorFlags.NotSet && (info.Gender == SimGender.Female) == (selector.Female == SelectorFlags.Exclude))
+                            || (selector.Singular > SelectorFlags.NotSet && info.IsSingular == (selector.Singular == SelectorFlags.Exclude))
+                            || (selector.Plural > SelectorFlags.NotSet && info.IsPlural == (selector.Plural == SelectorFlags.Exclude)))
                         {
                             continue;
                         }

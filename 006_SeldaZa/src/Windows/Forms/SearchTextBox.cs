@@ -814,7 +814,7 @@ namespace SeldaZa.Windows.Forms {
             Matrix translateMatrix = new Matrix(1, 0, 0, 1, 0, 0);
             PointF center = new PointF(lineX + 7, lineY);
             Brush brush;
-            bool isWin8OrHigher = SeldaZaEnvironment.OSVersion.CompareVersion(SeldaZaEnvironment.OSVersion.Windows8Version) >= 0;
+            bool isWin8OrHigher = SeldaZaEnvironment.OSVersion.IsRunningOnWindows && SeldaZaEnvironment.OSVersion.CompareVersion(SeldaZaEnvironment.OSVersion.Windows8Version) >= 0;
             if (!isWin8OrHigher) {
                 brush = new LinearGradientBrush(new RectangleF(lineX, lineY - 14.5f / 2f, 14.5f, 14.5f), Color.DeepSkyBlue, Color.Black, LinearGradientMode.Vertical);
             } else {
