@@ -215,6 +215,10 @@ namespace ImageViewer
           string gamePath = ImageViewer.Properties.Settings.Default.GamePath;
           if (!string.IsNullOrWhiteSpace(gamePath) && Directory.Exists(gamePath))
             GameInfoBasic.Default.SetValueOverride(GameInfoBasic.CommonPropertyName.rootDir, gamePath);
+          // The game language saved with it in File > Settings.
+          string gameLang = ImageViewer.Properties.Settings.Default.GameLang;
+          if (!string.IsNullOrWhiteSpace(gameLang))
+            GameInfoBasic.Default.SetValueOverride(GameInfoBasic.CommonPropertyName.localPath, gameLang);
         }
         catch
         {

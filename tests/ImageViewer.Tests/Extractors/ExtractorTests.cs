@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -55,7 +55,7 @@ namespace ImageViewer.Tests.Extractors
 		}
 
 		[Fact]
-		public void SettingsValidateTheFolderAndOkAppliesPathAndLanguage()
+		public void SettingsValidateTheFolderAndOkAppliesPathAndLanguageNowAndAtTheNextStart()
 		{
 			bool? okOnInvalid = null, okOnValid = null;
 			var shown = RunHandler("miConfigPaths_Click", form =>
@@ -79,6 +79,11 @@ namespace ImageViewer.Tests.Extractors
 				Assert.True(okOnValid);
 				Assert.Equal(game.Install, Get<string>(Settings, "GamePath"));
 				Assert.Equal("fr-FR", Get<string>(Settings, "GameLang"));
+				Assert.Equal(game.Install, GameInfoBasic.Default.InstallDir);
+				Assert.Equal("fr-FR", GameInfoBasic.Default.Locale);
+				// The next start applies both again.
+				UseInstallation(null);
+				new MainForm().Dispose();
 				Assert.Equal(game.Install, GameInfoBasic.Default.InstallDir);
 				Assert.Equal("fr-FR", GameInfoBasic.Default.Locale);
 			}
