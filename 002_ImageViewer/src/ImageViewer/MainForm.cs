@@ -1537,7 +1537,8 @@ namespace ImageViewer
               break;
           }
         }
-        return new ListViewItem("")
+        // A blank label, not an empty one: Mono lays an item with no text out across the whole row.
+        return new ListViewItem(" ")
         {
           Name = indexEntry.ToString(),
           ToolTipText = indexEntry.ToString()
