@@ -205,7 +205,7 @@ namespace ImageViewer.Tests
 		}
 
 		[Fact]
-		public void FiltersKeepTheChosenSizeFormatTypeAndIdThenClear()
+		public void FiltersKeepTheChosenSizeFormatTextureCountThenClear()
 		{
 			Open(Path.Combine(Client, "ClientFullBuild0.package"));
 			int all = Shown.Length;
@@ -245,6 +245,12 @@ namespace ImageViewer.Tests
 			Call("btnApply_Click", (object)null, EventArgs.Empty);
 			Assert.NotEmpty(Shown);
 			Assert.All(Shown, k => Assert.Equal(Enums.ImageFormat.PNG, ImageUtility.GetImageFormat(k.mType)));
+
+			formats.SelectedItem = formats.Items.Cast<FilterItem>().First(k => k.Name == "DDS");
+			Field<NumericUpDown>("txImageCountMin").Value = 4;
+			Call("btnApply_Click", (object)null, EventArgs.Empty);
+			Assert.NotEmpty(Shown);
+			Assert.All(Shown, k => Assert.Equal(4, Sims4.GameData.Resources.DDSFile.LoadFrom(Store.PackageInternal.OpenResource(k, false), true, 0).ImageCount));
 
 			Call("btnRemoveFilters_Click", (object)null, EventArgs.Empty);
 			Assert.Equal(all, Shown.Length);
