@@ -373,6 +373,9 @@ namespace ImageViewer
                 case Enums.ImageFormat.RLE:
                     saveFileDialog.Filter = Strings.Filter_RLEImages + "|" + Strings.Filter_AllFiles;
                     break;
+                case Enums.ImageFormat.TGA:
+                    saveFileDialog.Filter = string.Format(new CasingStringFormat(), Strings.Filter_CUSTOMImages, "tga") + "|" + Strings.Filter_AllFiles;
+                    break;
                 case Enums.ImageFormat.BMP:
                 default:
                     // BMP and unknown formats throw. Single-item extraction of those types

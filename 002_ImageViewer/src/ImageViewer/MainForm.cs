@@ -1200,6 +1200,7 @@ namespace ImageViewer
         this.lvGallery.EndUpdate();
         if (Theme.CurrentTheme != null)
           this.statusStrip1.BackColor = Theme.CurrentTheme.StatusColor0;
+        this.Text = this.title;
         this.ResetView();
       }
 
@@ -1311,6 +1312,8 @@ namespace ImageViewer
         this.previewPane.ImageType = ImageUtility.GetImageType(indexEntry.mType, (string) null);
         this.previewPane.ImageDimension = "";
         this.previewPane.ImageCount = "1";
+        // Only a DDS entry has a second image; it is set again below.
+        this.previewPane.ImageATI = (Image) null;
         // Entries with compression type 65504 or a non-image type show only their name and type.
         if ((int) indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
         {

@@ -175,6 +175,7 @@ namespace ImageViewer.Tests
 			Assert.Equal(Client, Field<OpenFileDialog>("openPackageFileDialog").InitialDirectory);
 
 			Call("miCloseFile_Click", (object)null, EventArgs.Empty);
+			Assert.Equal(Field<string>("title"), form.Text);
 			Assert.Null(Store.PackageInternal);
 			Assert.Equal(0, Gallery.VirtualListSize);
 			Assert.Equal("", Status);
@@ -199,9 +200,36 @@ namespace ImageViewer.Tests
 			var viewer = Field<global::SeldaZa.Windows.Forms.PictureViewer>(Preview, "pictureViewer");
 			Rectangle bounds = viewer.ImageBounds;
 			Form zoom = null;
+			string zoomed = null;
 			Answer(() => CallOn(Preview, "pictureViewer_Click", viewer, new MouseEventArgs(MouseButtons.Left, 1, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2, 0)),
-				f => { zoom = f; f.Close(); });
+				f =>
+				{
+					zoom = f;
+					All<global::SeldaZa.Windows.Forms.PictureViewer>(f).First().PerformMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 10, 10, 120));
+					zoomed = f.Text;
+					f.Close();
+				});
 			Assert.Equal("ImageViewerForm", zoom.GetType().Name);
+			Assert.EndsWith("%", zoomed);
+
+			Select(IndexOf(StandInGame.PNG));
+			Assert.Null(Preview.ImageATI);
+		}
+
+		[Fact]
+		public void PreviewOptionsMenuCopiesTheName()
+		{
+			Open(Path.Combine(Client, "ClientFullBuild0.package"));
+			Select(0);
+			var menu = Field<global::SeldaZa.Windows.Forms.ContextMenuEx>(Preview, "contextMenu1");
+			// Run by the menu's own message loop (Mono's, where timers don't tick) while it is open.
+			form.BeginInvoke((Action)delegate
+			{
+				Field<MenuItem>(Preview, "miCopyName").PerformClick();
+				typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
+			});
+			CallOn(Preview, "button1_Click", (object)null, EventArgs.Empty);
+			Assert.Equal(Name(Shown[0], "0x{1:x8}!0x{2:x16}.0x{0:x8}"), Clipboard.GetText());
 		}
 
 		[Fact]
@@ -255,6 +283,19 @@ namespace ImageViewer.Tests
 			Call("btnRemoveFilters_Click", (object)null, EventArgs.Empty);
 			Assert.Equal(all, Shown.Length);
 			Assert.Equal(all + " items found", Status);
+		}
+
+		[Fact]
+		public void ClearFiltersIsEnabledOnlyWhileAFilterIsSet()
+		{
+			Open(Path.Combine(Client, "ClientFullBuild0.package"));
+			var clear = Field<Button>("btnRemoveFilters");
+			Call("btnApply_Click", (object)null, EventArgs.Empty);
+			Assert.False(clear.Enabled);
+			foreach (string name in new[] { "chImageSizeValues", "chImageFormatValues", "chImageTypeValues" })
+				Field<ComboBox>(name).SelectedIndex = 1;
+			Call("btnApply_Click", (object)null, EventArgs.Empty);
+			Assert.True(clear.Enabled);
 		}
 
 		[Fact]
@@ -339,6 +380,12 @@ namespace ImageViewer.Tests
 				Store.PackageInternal.ExtractResource(Shown[i], bytes);
 				Assert.Equal(bytes.ToArray(), File.ReadAllBytes(Path.Combine(output, Name(Shown[i], "0x{1:x8}!0x{2:x16}.0x{0:x8}") + ext)));
 			}
+
+			Open(Path.Combine(Client, "UI.package"));
+			int tga = IndexOf(StandInGame.TGA);
+			Select(tga);
+			Answer(() => Click("miAction_ItemClicked", "miExtract"), Press("Save"));
+			Assert.True(File.Exists(Path.Combine(output, Name(Shown[tga], "0x{1:X8}!0x{2:X16}_0x{0:X8}") + ".tga")));
 		}
 
 		[Fact]
@@ -410,7 +457,13 @@ namespace ImageViewer.Tests
 			Select(Dds(false));
 			Image[] frames = null;
 			int interval = 0;
-			Answer(() => Click("miAnimation_Click", "miAnimation"), Press("OK"), f =>
+			Answer(() => Click("miAnimation_Click", "miAnimation"), Press("OK", f =>
+			{
+				var columns = Field<NumericUpDown>(f, "numColumns");
+				columns.Text = "150";
+				Assert.Equal(100, columns.Value);
+				columns.Text = "4";
+			}), f =>
 			{
 				frames = Field<Image[]>(f, "_frames");
 				Field<NumericUpDown>(f, "numInterval").Value = 250;
@@ -419,12 +472,12 @@ namespace ImageViewer.Tests
 					Press("Save", d => All<ComboBox>(d).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(output, "anim.gif")));
 				f.Close();
 			});
-			Assert.Equal(5, frames.Length);
-			Assert.Equal(Preview.Image.Width / 5, frames[0].Width);
+			Assert.Equal(4, frames.Length);
+			Assert.Equal(Preview.Image.Width / 4, frames[0].Width);
 			Assert.Equal(250, interval);
 			using (Image gif = Image.FromFile(Path.Combine(output, "anim.gif")))
 			{
-				Assert.Equal(5, gif.GetFrameCount(System.Drawing.Imaging.FrameDimension.Time));
+				Assert.Equal(4, gif.GetFrameCount(System.Drawing.Imaging.FrameDimension.Time));
 				Assert.Equal(frames[0].Size, gif.Size);
 			}
 		}

@@ -199,9 +199,9 @@ namespace ImageViewer.Components
         {
             get
             {
-                return selectedImageSize != ImageSize.All
-                    && selectedImageFormat != ImageFormat.Unknown
-                    && selectedImageType != ImageType.None;
+                return selectedImageSize == ImageSize.All
+                    && selectedImageFormat == ImageFormat.Unknown
+                    && selectedImageType == ImageType.None;
             }
         }
 

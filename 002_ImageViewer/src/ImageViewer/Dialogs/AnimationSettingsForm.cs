@@ -28,8 +28,15 @@ namespace ImageViewer.Dialogs {
 		}
 
 		private void btnOk_Click(object sender, EventArgs e) {
-			_dlg.Columns = (int) numColumns.Value;
-			_dlg.Rows = (int) numRows.Value;
+			_dlg.Columns = ShownValue(numColumns);
+			_dlg.Rows = ShownValue(numRows);
+		}
+
+		// The number the box shows, within its range: after clamping a value, Mono's box can keep
+		// that value while another number is typed.
+		static int ShownValue(NumericUpDown box) {
+			decimal value;
+			return (int) (decimal.TryParse(box.Text, out value) ? Math.Max(box.Minimum, Math.Min(box.Maximum, value)) : box.Value);
 		}
 	}
 }

@@ -134,6 +134,14 @@ namespace SeldaZa.Windows.Forms
                 throw new ArgumentException(ReflectionHelper.CallMethod<string>(ReflectionHelper.GetClass("SR", typeof(Control).Assembly, "System.Windows.Forms"), "GetString", null, new object[] { "ContextMenuInvalidParent" }), nameof(control));
 
 
+            // Off Windows (Mono) the menu is no Win32 menu: the framework shows it, and the items
+            // raise their own Click events.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                base.Show(control, pos, (flags & NativeMethods.TrackPopupMenuFlags.TPM_RIGHTALIGN) != 0 ? LeftRightAlignment.Left : LeftRightAlignment.Right);
+                return true;
+            }
+
             bool samecontrol = (control != null && control.ContextMenu == this);
             // Sets the base class's private sourceControl field so SourceControl reports this
             // control while the menu is open, just as the base Show does.

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
@@ -457,6 +458,35 @@ namespace SeldaZa.Windows.Forms
             // A tiled transparent background bitmap is set; SetEmptyBackgroundImage and
             // SetBackgroundImage show the details.
             SetEmptyBackgroundImage();
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            // Mono raises this before it selects. On Shift+click in an icon view it selects a
+            // rectangle of the grid, and fails in a virtual list; so off Windows its anchor is
+            // cleared, it selects the clicked item alone, and the range from the anchor to the
+            // clicked item is selected after it, as the native control does.
+            FieldInfo anchorField = typeof(ListView).GetField("selection_start", BindingFlags.Instance | BindingFlags.NonPublic);
+            if(!IsNativeCustomDraw && anchorField != null && MultiSelect && View != View.Details
+                && e.Button == MouseButtons.Left && (ModifierKeys & Keys.Shift) != 0)
+            {
+                ListViewItem anchor = anchorField.GetValue(this) as ListViewItem;
+                ListViewItem clicked = GetItemAt(e.X, e.Y);
+                if(anchor != null && clicked != null)
+                {
+                    anchorField.SetValue(this, null);
+                    int first = Math.Min(anchor.Index, clicked.Index), last = Math.Max(anchor.Index, clicked.Index);
+                    BeginInvoke((MethodInvoker)delegate
+                    {
+                        for(int i = first; i <= last; i++)
+                        {
+                            SelectedIndices.Add(i);
+                        }
+                        anchorField.SetValue(this, anchor);
+                    });
+                }
+            }
+            base.OnMouseDown(e);
         }
 
         protected override void OnKeyUp(KeyEventArgs e)

@@ -1052,11 +1052,10 @@ namespace SeldaZa.Windows.Forms
         {
             if (_allowMouseWheel)
             {
-                // Assumes the wheel event carries HandledMouseEventArgs, as wheel messages from
-                // Windows Forms do; a plain MouseEventArgs passed here would fail on the next
-                // line.
+                // Wheel messages from Windows Forms carry HandledMouseEventArgs; Mono passes a
+                // plain MouseEventArgs, which is never handled yet.
                 HandledMouseEventArgs he = e as HandledMouseEventArgs;
-                if (!he.Handled)
+                if (he == null || !he.Handled)
                 {
                     if (_image != null)
                     {
@@ -1097,7 +1096,8 @@ namespace SeldaZa.Windows.Forms
                     base.OnMouseWheel(e);
                     // Marked handled so a parent control does not also scroll on the same wheel
                     // turn.
-                    he.Handled = true;
+                    if (he != null)
+                        he.Handled = true;
                 }
                 return;
             }
