@@ -445,8 +445,16 @@ namespace ImageViewer
         this.ResetBackColor();
         this.statusStrip1.ResetBackColor();
         this.statusStrip1.ResetForeColor();
+        // Mono's ToolStrip keeps colours of its own, which the Reset calls don't reach.
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+        {
+          this.statusStrip1.BackColor = Control.DefaultBackColor;
+          this.statusStrip1.ForeColor = Control.DefaultForeColor;
+        }
         this.statusStrip1.SizingGrip = true;
-        this.ResetForeColor();
+        // As ResetForeColor does on Windows; Mono's ResetForeColor raises no ForeColorChanged,
+        // which the preview pane's labels and the filter lists wait for.
+        this.ForeColor = Color.Empty;
         this.splitContainerEx1.ResetSplitterColor();
         this.splitContainerEx1.BackColor = Color.WhiteSmoke;
         this.splitContainerEx1.Panel1.ResetBackColor();
@@ -455,11 +463,11 @@ namespace ImageViewer
         this.lvGallery.ResetBackColor();
         this.previewPane.BackColor = Color.White;
         this.chImageFormatValues.ResetBackColor();
-        this.chImageFormatValues.ResetForeColor();
+        this.chImageFormatValues.ForeColor = Color.Empty;
         this.chImageSizeValues.ResetBackColor();
-        this.chImageSizeValues.ResetForeColor();
+        this.chImageSizeValues.ForeColor = Color.Empty;
         this.chImageTypeValues.ResetBackColor();
-        this.chImageTypeValues.ResetForeColor();
+        this.chImageTypeValues.ForeColor = Color.Empty;
         this.searchTextBox1.ResetBackColor();
         this.btnApply.ResetBackColor();
         this.btnApply.FlatStyle = FlatStyle.System;
@@ -540,6 +548,9 @@ namespace ImageViewer
       /// </summary>
       private void MainMenuItem_DrawItem(object sender, DrawItemEventArgs e)
       {
+        // Mono asks for hidden items too.
+        if (!((MenuItem) sender).Visible)
+          return;
         try
         {
           Color color;
@@ -1138,9 +1149,19 @@ namespace ImageViewer
       }
 
       /// <summary>
-      /// Saves paths, recent files and theme on close. Errors are swallowed so closing never fails.
+      /// Saves the settings on close.
       /// </summary>
       protected override void OnFormClosed(FormClosedEventArgs e)
+      {
+        this.SaveSettings();
+        base.OnFormClosed(e);
+      }
+
+      /// <summary>
+      /// Saves paths, recent files and theme with the other settings. Errors are swallowed so
+      /// closing never fails.
+      /// </summary>
+      private void SaveSettings()
       {
         try
         {
@@ -1161,7 +1182,6 @@ namespace ImageViewer
         catch
         {
         }
-        base.OnFormClosed(e);
       }
 
       /// <summary>
@@ -3000,7 +3020,11 @@ namespace ImageViewer
       /// </summary>
       private void filterContainer_SizeChanged(object sender, EventArgs e)
       {
-        if (this.filterContainer.Width < this.searchTextBox1.Width + this.searchTextBox1.Margin.Horizontal + this.filterApplyLayout.Width)
+        bool narrow = this.filterContainer.Width < this.searchTextBox1.Width + this.searchTextBox1.Margin.Horizontal + this.filterApplyLayout.Width;
+        // Mono sizes the filters' column to their one-row width although they wrap, which pushes
+        // Apply out of sight; the filters keep to the room that Windows leaves them.
+        this.filterContainerLayout.MaximumSize = new Size(Math.Max(1, this.filterContainer.Width - (narrow ? 0 : this.filterApplyLayout.Width)), 0);
+        if (narrow)
         {
           if (this.filterContainer.GetColumn((Control) this.filterApplyLayout) == 0)
             return;
@@ -3063,9 +3087,9 @@ namespace ImageViewer
             ImageViewer.Properties.Settings.Default.AppLang = "fr";
           else
             ImageViewer.Properties.Settings.Default.AppLang = "en";
-          // Saved now: Mono's Application.Restart starts the new process first and raises no
-          // FormClosed.
-          ImageViewer.Properties.Settings.Default.Save();
+          // Saved now, as on close: Mono's Application.Restart starts the new process first and
+          // raises no FormClosed.
+          this.SaveSettings();
         }
         catch
         {
@@ -3822,7 +3846,8 @@ namespace ImageViewer
         this.txImageCountMin.Name = "txImageCountMin";
         this.txImageCountMin.Size = new Size(50, 20);
         this.txImageCountMin.TabIndex = 1;
-        this.txImageCountMin.TextAlign = HorizontalAlignment.Right;
+        // Mono 6.8 draws no text in a right-aligned NumericUpDown.
+        this.txImageCountMin.TextAlign = Environment.OSVersion.Platform == PlatformID.Win32NT ? HorizontalAlignment.Right : HorizontalAlignment.Left;
         // label3
         this.label3.Anchor = AnchorStyles.Left;
         this.label3.AutoSize = true;
@@ -3840,7 +3865,8 @@ namespace ImageViewer
         this.txImageCountMax.Name = "txImageCountMax";
         this.txImageCountMax.Size = new Size(50, 20);
         this.txImageCountMax.TabIndex = 2;
-        this.txImageCountMax.TextAlign = HorizontalAlignment.Right;
+        // Mono 6.8 draws no text in a right-aligned NumericUpDown.
+        this.txImageCountMax.TextAlign = Environment.OSVersion.Platform == PlatformID.Win32NT ? HorizontalAlignment.Right : HorizontalAlignment.Left;
         // filterApplyLayout
         this.filterApplyLayout.AutoSize = true;
         this.filterApplyLayout.AutoSizeMode = AutoSizeMode.GrowAndShrink;

@@ -286,6 +286,18 @@ namespace ImageViewer.Tests
 		}
 
 		[Fact]
+		public void FilterBarKeepsApplyInSightAtAnyWidth()
+		{
+			var container = Field<TableLayoutPanel>("filterContainer");
+			var apply = Field<FlowLayoutPanel>("filterApplyLayout");
+			foreach (int width in new[] { form.Width, 700, 520, 1200 })
+			{
+				form.Width = width;
+				Assert.InRange(apply.Right, 0, container.Width);
+			}
+		}
+
+		[Fact]
 		public void ClearFiltersIsEnabledOnlyWhileAFilterIsSet()
 		{
 			Open(Path.Combine(Client, "ClientFullBuild0.package"));
@@ -418,28 +430,49 @@ namespace ImageViewer.Tests
 		[Fact]
 		public void ThemeDarkThenDefault()
 		{
+			var status = Field<StatusStrip>("statusStrip1");
+			var label = Field<TextBox>(Preview, "lbNameValue");
+			Color back = status.BackColor, fore = label.ForeColor;
 			Click("miThemeDark_Click", "miThemeDark");
 			Assert.IsType<Themes.ThemeDark>(Themes.Theme.CurrentTheme);
 			Assert.True(Field<MenuItem>("miThemeDark").Checked);
+			using (var bitmap = new Bitmap(40, 20))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+					Call("MainMenuItem_DrawItem", Field<MenuItem>("miSearch"), new DrawItemEventArgs(g, form.Font, new Rectangle(0, 0, 40, 20), 3, DrawItemState.None));
+				Assert.Equal(0, bitmap.GetPixel(20, 10).A);
+			}
 			Click("miThemeDefault_Click", "miThemeDefault");
 			Assert.Null(Themes.Theme.CurrentTheme);
 			Assert.True(Field<MenuItem>("miThemeDefault").Checked);
+			Assert.Equal(back, status.BackColor);
+			Assert.Equal(fore.ToArgb(), label.ForeColor.ToArgb());
 		}
 
 		[Fact]
 		public void LanguageChoiceIsKeptAndAsksToRestart()
 		{
+			var settings = Properties.Settings.Default;
 			try
 			{
+				Field<MRUManager>("mruManager").LoadItems("a.package");
+				Click("miThemeDark_Click", "miThemeDark");
 				Answer(() => Click("miLangX_Click", "miLangFrench"), Press("No"));
-				Assert.Equal("fr", Properties.Settings.Default.AppLang);
+				Assert.Equal("fr", settings.AppLang);
 				Assert.True(Field<MenuItem>("miLangFrench").Checked);
+				// Saved before the restart that Yes starts, as on close.
+				settings.Reload();
+				Assert.Equal("a.package", settings.MRU);
+				Assert.Equal("Dark", settings.Theme);
 			}
 			finally
 			{
+				Themes.Theme.CurrentTheme = null;
 				Answer(() => Click("miLangX_Click", "miLangAuto"), Press("No"));
+				settings.MRU = settings.Theme = null;
+				settings.Save();
 			}
-			Assert.Null(Properties.Settings.Default.AppLang);
+			Assert.Null(settings.AppLang);
 		}
 
 		[Fact]
