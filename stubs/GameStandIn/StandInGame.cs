@@ -32,6 +32,7 @@ namespace GameStandIn
 		public const uint SimData = 0x545AC67A, StringTable = 0x220557DA, RegionDescription = 0xD65DAFF9;
 		public const uint BuffGroup = 0x0017E8F6, TraitGroup = 0x005FDD0C, AspirationGroup = 0x0020FC6D, StringTableGroup = 0x80000000;
 		public const ulong PackTuningInstance = 0x78E209CFD4410E5E;
+		public const uint PackTuningGroup = 0x006CA304;
 		/// <summary>The base game's region descriptions, read when its tuning lists no region.</summary>
 		public static readonly ulong[] BaseRegionInstances = { 0x1F96, 0x16D4D, 0x3D7C };
 
@@ -229,8 +230,9 @@ namespace GameStandIn
 		#region Tuning
 
 		/// <summary>
-		/// The pack tuning (SimData 0x78E209CFD4410E5E in ClientDeltaBuild0), the packs' icons in
-		/// their client package, their worlds' layers, and the base game's region descriptions.
+		/// The pack tuning (SimData 0x78E209CFD4410E5E in group 0x006CA304 of ClientDeltaBuild0), the
+		/// packs' icons in their client package, their worlds' layers, and the base game's region
+		/// descriptions.
 		/// </summary>
 		private static void AddPackTuning()
 		{
@@ -273,7 +275,7 @@ namespace GameStandIn
 			var writer = new SimDataWriter();
 			writer.AddTable("pack_tuning", new SimObject(rootSchema, new SimVector(DataType.Object, tuples.ToArray()),
 				new SimVector(DataType.Int64, Packs.Select(k => (object)(long)k.Id).ToArray())));
-			Add(Client + "ClientDeltaBuild0.package", SimData, 0, PackTuningInstance, writer.ToArray());
+			Add(Client + "ClientDeltaBuild0.package", SimData, PackTuningGroup, PackTuningInstance, writer.ToArray());
 		}
 
 		/// <summary>

@@ -398,8 +398,10 @@ namespace Sims4.GameData.IO {
                         var baseStream = new RangeStream(packageStream, indexEntries[i].mnPosition, indexEntries[i].mnSize);
                         switch (t) {
                             case Package.CompressionType.ZLIB:
-                                // leaveOpen is true so that disposing the deflate stream does not
-                                // close the shared window and package.
+                                // DeflateStream reads raw deflate data, so its window starts after
+                                // the 2-byte zlib header, as in ExtractResources. leaveOpen is true
+                                // so that disposing the deflate stream does not close the package.
+                                baseStream = new RangeStream(packageStream, indexEntries[i].mnPosition + 2L, indexEntries[i].mnSize - 2L);
                                 streams[i] = new DeflateStream(baseStream, CompressionMode.Decompress, true);
                                 break;
 

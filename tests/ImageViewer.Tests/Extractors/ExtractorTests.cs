@@ -109,6 +109,12 @@ namespace ImageViewer.Tests.Extractors
 				Get<CheckBox>(form, "checkSortDescending").Checked = true;
 				Assert.Equal(new[] { "GP01", "SP01", "EP01", "Base" }, list.Items.Cast<ListViewItem>().Select(k => Code(k.Text)));
 
+				// The base game first: three worlds and two store links, one under the other.
+				list.Items[3].Selected = true;
+				Call(form, "SelectionChanged");
+				LinkLabel url1 = Get<LinkLabel>(form, "lbPackUrl1"), url2 = Get<LinkLabel>(form, "lbPackUrl2");
+				Assert.Equal(url1.Left, url2.Left);
+				Assert.True(url2.Top > url1.Top);
 				list.SelectedItems.Clear();
 				list.Items[2].Selected = true;
 				Call(form, "SelectionChanged");
@@ -130,6 +136,24 @@ namespace ImageViewer.Tests.Extractors
 			Assert.Equal(new[] { "PacksExtractorForm" }, shown);
 			Assert.Contains("ID: " + (int)GamePackID.EP01 + "  (EP01)", copied);
 			Assert.EndsWith("Harbour Town\nA town by the sea.\nIsland Camp\nA camp to visit.\n", copied.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void PackReaderReadsThePackTuningOfTheInstallation()
+		{
+			UseInstallation(game.Install);
+			try
+			{
+				var packs = new Sims4TrayImporter.PackData.PackReader().PackInfos.Where(k => !k.IsExtra && k.ReleaseOrder >= 0).ToArray();
+				Assert.Equal(new[] { "Base", "EP01", "SP01", "GP01" }, packs.Select(k => k.PackName));
+				Assert.Equal(new[] { 0, 1, 2, 3 }, packs.Select(k => k.ReleaseOrder));
+				Assert.Equal(GamePackType.EXPANSION, packs[1].PackType);
+				Assert.Equal(2, packs[1].RegionList.Count);
+			}
+			finally
+			{
+				UseInstallation(null);
+			}
 		}
 
 		[Fact]

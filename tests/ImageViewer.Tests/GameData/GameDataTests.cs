@@ -87,7 +87,11 @@ namespace ImageViewer.Tests.GameData
                 }
             }
             using (var reader = new PackageStreamReader(path))
-                Assert.Equal(Small, Read(reader.OpenResources(Package.Open(path).Entries[0])[0]));
+            {
+                var entries = Package.Open(path).Entries;
+                Assert.Equal(Small, Read(reader.OpenResources(entries[0])[0]));
+                Assert.Equal(Big, Read(reader.OpenResource(entries[1])));
+            }
         }
 
         [Fact]

@@ -11,7 +11,8 @@ namespace ImageViewer.Tests
 	public class MtxCatalogTests
 	{
 		/// <summary>
-		/// A catalog saved in the binary form and loaded back has the same items in each section.
+		/// A catalog saved in the binary form, over a longer file, and loaded back has the same
+		/// items in each section and nothing of the old file.
 		/// </summary>
 		[Fact]
 		public void BinaryCatalogLoadsBackItsItems()
@@ -23,7 +24,9 @@ namespace ImageViewer.Tests
 			string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mtxBinCatalog");
 			try
 			{
+				File.WriteAllBytes(path, new byte[4096]);
 				catalog.Save(path, false);
+				Assert.InRange(new FileInfo(path).Length, 1, 1000);
 				var loaded = new MtxCatalogLoader().Load(path);
 				Assert.Empty(loaded.CreateASim.Items);
 				Assert.Empty(loaded.BuildMode.Items);

@@ -1118,7 +1118,8 @@ namespace ImageViewer.Dialogs
                 }
             }
 
-            if (worldLayout.Visible && !String.IsNullOrWhiteSpace(worldControl1.WorldName))
+            // The worlds shown may stand in any of the reused controls, not only worldControl1.
+            if (worldLayout.Visible && worldLayout.Controls.OfType<WorldControl>().Any(w => w.Visible && !String.IsNullOrWhiteSpace(w.WorldName)))
             {
                 str.AppendLine();
 
@@ -1452,6 +1453,7 @@ namespace ImageViewer.Dialogs
             this.urlLayout.Controls.Add(this.lbPackUrl1);
             this.urlLayout.Controls.Add(this.lbPackUrl2);
             this.urlLayout.FlowDirection = FlowDirection.TopDown;
+            this.urlLayout.WrapContents = false;
             this.urlLayout.Location = new Point(0, 96);
             this.urlLayout.Margin = new Padding(0);
             this.urlLayout.Name = "urlLayout";

@@ -104,15 +104,17 @@ namespace Sims4TrayImporter.Helpers
             }
         }
 
-        /// <summary>
-        /// OpenWrite neither truncates nor trims, so a shorter output over an existing longer file
-        /// would keep its old tail.
-        /// </summary>
         private void SaveBinary(string filename, List<MtxItem> casParts, List<MtxItem> buyParts, List<MtxItem> buildParts)
         {
             using (Stream strm = File.OpenWrite(filename))
             {
                 SaveBinary(strm, casParts, buyParts, buildParts);
+                // Cuts the file at the end of the new content, as the text writers do.
+                try
+                {
+                    strm.SetLength(strm.Position);
+                }
+                catch { }
             }
         }
 

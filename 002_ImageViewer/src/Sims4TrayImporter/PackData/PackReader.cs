@@ -34,7 +34,7 @@ namespace Sims4TrayImporter.PackData
 				string baseDirectory = GameInfoBasic.Default.InstallDir;
 
 				DataParser dataParser = null;
-				using (var package = Package.Open(Path.Combine(baseDirectory, @"Data\Client\ClientDeltaBuild0.package")))
+				using (var package = Package.Open(Path.Combine(baseDirectory, "Data", "Client", "ClientDeltaBuild0.package")))
 				{
 					// The resource is looked up by type, group and instance. If it is absent,
 					// dataParser stays null, the XML text is empty and no list is built.
