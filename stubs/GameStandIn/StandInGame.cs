@@ -1,6 +1,7 @@
 // Stand-in for the game's installation folder, its user folder in Documents and its registry
 // entry: writes the folders, packages and files the program reads, with pictures and texts made
-// here, through the project's PackageWriter and the stand-in's encoders and SimData/STBL writers.
+// here, through the project's PackageWriter and the stand-in's encoders, ZLIB compressor and
+// SimData/STBL writers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,10 +9,12 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Microsoft.Win32;
 using Sims4.Common.Enums;
 using Sims4.Common.Hash;
+using Sims4.GameData;
 using Sims4.GameData.Component;
 using Sims4.GameData.IO;
 using Sims4.GameData.Resources;
@@ -170,7 +173,7 @@ namespace GameStandIn
 				Add(table.Key + "/Strings_FRE_FR.package", StringTable, StringTableGroup, Id(table.Key) & 0x00FFFFFFFFFFFFFF | 0x0700000000000000, StblWriter.Write(table.Value.ToDictionary(k => k.Key, k => k.Value.Fr)));
 			}
 			foreach (var package in packages)
-				WritePackage(Path.Combine(installDir, package.Key), package.Value, Path.GetFileName(package.Key).StartsWith("Client") ? CompressionLib.ZLIB : CompressionLib.None);
+				WritePackage(Path.Combine(installDir, package.Key), package.Value, Path.GetFileName(package.Key).StartsWith("Client"));
 			Directory.CreateDirectory(Path.Combine(installDir, "Game", "Bin"));
 			File.WriteAllBytes(Path.Combine(installDir, "Game", "Bin", "TS4.exe"), new byte[0]);
 		}
@@ -195,7 +198,7 @@ namespace GameStandIn
 				string label = "Tray\n" + "0x" + trayTypes[i].ToString("X8");
 				entries.Add((trayTypes[i], 0, Id(label), ImageBytes("TRAY", 256, 192, Hue(i * 90 + 45), label, 1)));
 			}
-			WritePackage(Path.Combine(userDir, "localthumbcache.package"), entries, CompressionLib.None);
+			WritePackage(Path.Combine(userDir, "localthumbcache.package"), entries, false);
 			foreach (var folder in new[] { GameUserFolderName.Mods, GameUserFolderName.Tray, GameUserFolderName.saves })
 				Directory.CreateDirectory(Path.Combine(userDir, folder.ToString()));
 		}
@@ -546,17 +549,70 @@ namespace GameStandIn
 			return new LocalizationKey(key);
 		}
 
-		private static void WritePackage(string path, List<(uint Type, uint Group, ulong Instance, byte[] Data)> entries, CompressionLib compression)
+		private static void WritePackage(string path, List<(uint Type, uint Group, ulong Instance, byte[] Data)> entries, bool zlib)
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			using (var file = File.Create(path))
-			using (var writer = new PackageWriter(file, entries.Count, compression))
+			using (var writer = new PackageWriter(file, entries.Count, CompressionLib.None))
 			{
 				writer.BeginWrite();
 				foreach (var entry in entries)
-					writer.WriteEntry(entry.Type, entry.Group, entry.Instance, entry.Data);
+					WriteEntry(writer, entry.Type, entry.Group, entry.Instance, entry.Data, zlib);
 				writer.EndWrite();
 			}
+		}
+
+		/// <summary>
+		/// Adds a resource from its uncompressed bytes, ZLIB-compressed when asked and when that is
+		/// smaller, as the game's Client packages store theirs.
+		/// </summary>
+		public static void WriteEntry(PackageWriter writer, uint type, uint group, ulong instance, byte[] data, bool zlib)
+		{
+			var entry = new Package.IndexEntry
+			{
+				mType = type,
+				mGroup = group,
+				mInstanceEx = (uint)(instance >> 32),
+				mInstance = (uint)instance,
+				mnSizeDecompressed = (uint)data.Length,
+				mnCompressionType = Package.CompressionType.Uncompressed,
+				mnCommitted = 1,
+				mbExtendedCompressionType = 1
+			};
+			if (zlib)
+			{
+				var compressed = ZlibCompress(data);
+				if (compressed.Length < data.Length)
+				{
+					data = compressed;
+					entry.mnCompressionType = Package.CompressionType.ZLIB;
+				}
+			}
+			writer.WriteEntryRaw(entry, new MemoryStream(data, false));
+		}
+
+		/// <summary>
+		/// ZLIB stream: the 2-byte header, raw deflate data and the big-endian Adler-32 of data.
+		/// </summary>
+		private static byte[] ZlibCompress(byte[] data)
+		{
+			var ms = new MemoryStream();
+			ms.WriteByte(0x78);
+			ms.WriteByte(0x9C);
+			using (var deflate = new DeflateStream(ms, CompressionMode.Compress, true))
+				deflate.Write(data, 0, data.Length);
+			uint a = 1, b = 0;
+			foreach (var d in data)
+			{
+				a = (a + d) % 65521;
+				b = (b + a) % 65521;
+			}
+			var adler = (b << 16) | a;
+			ms.WriteByte((byte)(adler >> 24));
+			ms.WriteByte((byte)(adler >> 16));
+			ms.WriteByte((byte)(adler >> 8));
+			ms.WriteByte((byte)adler);
+			return ms.ToArray();
 		}
 
 		private static byte[] Encode(Action<Stream> write)

@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 
 namespace Sims4.GameData.IO {
     /// <summary>
-    /// How PackageWriter.WriteEntry stores the data it is given.
+    /// How PackageWriter stores the data it is given.
     /// </summary>
     public enum CompressionLib {
         /// <summary>Stored as given.</summary>
-        None,
-        /// <summary>Stored ZLIB-compressed when that is smaller.</summary>
-        ZLIB
+        None
     }
 
     /// <summary>
@@ -21,14 +18,12 @@ namespace Sims4.GameData.IO {
     /// </summary>
     public class PackageWriter : IDisposable {
         Stream baseStream;
-        CompressionLib compression;
         List<Package.IndexEntry> entries;
         long startPosition;
 
         /// <param name="count">Expected number of entries; more or fewer may be written.</param>
         public PackageWriter(Stream stream, int count, CompressionLib compression) {
             baseStream = stream ?? throw new ArgumentNullException(nameof(stream));
-            this.compression = compression;
             entries = new List<Package.IndexEntry>(Math.Max(count, 0));
         }
 
@@ -47,31 +42,6 @@ namespace Sims4.GameData.IO {
             data?.CopyTo(baseStream);
             entry.mnSize = (uint)(baseStream.Position - start);
             entries.Add(entry);
-        }
-
-        /// <summary>
-        /// Adds a resource from its uncompressed bytes, compressed as the writer's CompressionLib
-        /// asks.
-        /// </summary>
-        public void WriteEntry(uint type, uint group, ulong instance, byte[] data) {
-            var entry = new Package.IndexEntry {
-                mType = type,
-                mGroup = group,
-                mInstanceEx = (uint)(instance >> 32),
-                mInstance = (uint)instance,
-                mnSizeDecompressed = (uint)data.Length,
-                mnCompressionType = Package.CompressionType.Uncompressed,
-                mnCommitted = 1,
-                mbExtendedCompressionType = 1
-            };
-            if (compression == CompressionLib.ZLIB) {
-                var compressed = ZlibCompress(data);
-                if (compressed.Length < data.Length) {
-                    data = compressed;
-                    entry.mnCompressionType = Package.CompressionType.ZLIB;
-                }
-            }
-            WriteEntryRaw(entry, new MemoryStream(data, false));
         }
 
         /// <summary>
@@ -107,28 +77,6 @@ namespace Sims4.GameData.IO {
             writer.Write((ulong)indexPosition);
             writer.Flush();
             baseStream.Position = end;
-        }
-
-        /// <summary>
-        /// ZLIB stream: the 2-byte header, raw deflate data and the big-endian Adler-32 of data.
-        /// </summary>
-        static byte[] ZlibCompress(byte[] data) {
-            var ms = new MemoryStream();
-            ms.WriteByte(0x78);
-            ms.WriteByte(0x9C);
-            using (var deflate = new DeflateStream(ms, CompressionMode.Compress, true))
-                deflate.Write(data, 0, data.Length);
-            uint a = 1, b = 0;
-            foreach (var d in data) {
-                a = (a + d) % 65521;
-                b = (b + a) % 65521;
-            }
-            var adler = (b << 16) | a;
-            ms.WriteByte((byte)(adler >> 24));
-            ms.WriteByte((byte)(adler >> 16));
-            ms.WriteByte((byte)(adler >> 8));
-            ms.WriteByte((byte)adler);
-            return ms.ToArray();
         }
 
         /// <summary>

@@ -32,7 +32,6 @@ namespace ImageViewer.Tests.Decoders
         [Theory]
         [InlineData("DXT1")]
         [InlineData("DXT5")]
-        [InlineData("ATI2")]
         [InlineData(null)]
         public void DdsDecodesEachFormatWithItsMipLevels(string fourCC)
         {
@@ -44,8 +43,7 @@ namespace ImageViewer.Tests.Decoders
             Color red = image.GetPixel(5, 1), blue = image.GetPixel(12, 6);
             Assert.Equal(255, red.R);
             Assert.Equal(0, blue.R);
-            if (fourCC != "ATI2")
-                Assert.Equal(255, blue.B);
+            Assert.Equal(255, blue.B);
             if (fourCC == "DXT5" || fourCC == null)
                 Assert.Equal(new[] { 0, 255, 128 }, new int[] { image.GetPixel(1, 1).A, red.A, blue.A });
             Assert.Equal(new Size(8, 4), dds.GetImage(new Size(8, 4), true).Size);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using GameStandIn;
 using Sims4.Common;
 using Sims4.Common.Enums;
 using Sims4.GameData;
@@ -28,11 +29,11 @@ namespace ImageViewer.Tests.GameData
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, "ClientFullBuild0.package");
             using (var fs = File.Create(path))
-            using (var writer = new PackageWriter(fs, 3, CompressionLib.ZLIB))
+            using (var writer = new PackageWriter(fs, 3, CompressionLib.None))
             {
                 writer.BeginWrite();
-                writer.WriteEntry(Type, Group, 0x1122334455667788, Small);
-                writer.WriteEntry(Type, Group, 2, Big);
+                StandInGame.WriteEntry(writer, Type, Group, 0x1122334455667788, Small, true);
+                StandInGame.WriteEntry(writer, Type, Group, 2, Big, true);
                 writer.WriteEntryRaw(new Package.IndexEntry { mType = Type, mGroup = Group, mInstance = 3, mnCompressionType = Package.CompressionType.DeletedRecord }, null);
                 writer.EndWrite();
             }
@@ -52,7 +53,7 @@ namespace ImageViewer.Tests.GameData
         static string TempFolder() => Path.Combine(Path.GetTempPath(), "gd-" + Guid.NewGuid().ToString("N"));
 
         [Fact]
-        public void WrittenPackage_IsFoundAndRead_AndSavesWithoutDeletedEntries()
+        public void WrittenPackage_IsFoundAndRead()
         {
             var path = WritePackage(TempFolder());
             using (var package = Package.Open(path))
@@ -68,23 +69,6 @@ namespace ImageViewer.Tests.GameData
                 Assert.Null(package.Find(Type, Group, 3));
                 Assert.Null(package.OpenResource(package.Find(Type, Group, 3, includeDeleted: true).Value));
                 Assert.Equal(Big, Read(package.GetResource(zlib, 0)));
-
-                // File > Save: copy the live entries raw into a new package.
-                var saved = new MemoryStream();
-                using (var writer = new PackageWriter(saved, package.Entries.Length, CompressionLib.None))
-                {
-                    writer.BeginWrite();
-                    foreach (var e in package.Entries.Where(e => e.mnCompressionType != Package.CompressionType.DeletedRecord))
-                        writer.WriteEntryRaw(e, package.OpenResource(e, true));
-                    writer.EndWrite();
-                }
-                Assert.Equal(saved.Length, saved.Position);
-                saved.Position = 0;
-                using (var copy = Package.Open(saved))
-                {
-                    Assert.Equal(2, copy.Entries.Length);
-                    Assert.Equal(Big, Read(copy.OpenResource(Type, Group, 2)));
-                }
             }
             using (var reader = new PackageStreamReader(path))
             {

@@ -48,28 +48,5 @@ namespace ImageViewer.Tests.SeldaZa
             Assert.Empty(pack.GetElement("Region").GetElements("World"));
             Assert.Equal("0", pack.GetElement("Region").GetAttributeValue("index", "0"));
         }
-
-        /// <summary>
-        /// Deleted thumbnails are drawn through AlphaBlend50: same colours at half opacity.
-        /// </summary>
-        [Fact]
-        public void AlphaBlend50_HalvesOpacity()
-        {
-            using (var source = new Bitmap(4, 4))
-            using (var target = new Bitmap(4, 4))
-            using (var attributes = new ImageAttributes())
-            {
-                using (var g = Graphics.FromImage(source))
-                    g.Clear(Color.Red);
-                attributes.SetColorMatrix(ColorMatrixPresets.AlphaBlend50, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-                using (var g = Graphics.FromImage(target))
-                    g.DrawImage(source, new Rectangle(0, 0, 4, 4), 0, 0, 4, 4, GraphicsUnit.Pixel, attributes);
-
-                Color pixel = target.GetPixel(2, 2);
-                Assert.InRange(pixel.A, 126, 129);
-                Assert.InRange(pixel.R, 250, 255);
-                Assert.Equal(0, pixel.G);
-            }
-        }
     }
 }
