@@ -205,7 +205,17 @@ namespace GameStandIn
             body.Position = 0;
             w.Write(1);
             w.Write((int)body.Length - 24);
-            byte[] raw = body.ToArray();
+            byte[] packed = Zlib(body.ToArray());
+            stream.Write(packed, 0, packed.Length);
+        }
+
+        /// <summary>
+        /// A zlib stream of the data: the 2-byte header, raw deflate data and the big-endian
+        /// Adler-32 of the data.
+        /// </summary>
+        public static byte[] Zlib(byte[] raw)
+        {
+            var stream = new MemoryStream();
             uint a = 1, b = 0;
             foreach (byte x in raw)
             {
@@ -217,6 +227,7 @@ namespace GameStandIn
                 deflate.Write(raw, 0, raw.Length);
             uint adler = b << 16 | a;
             stream.Write(new byte[] { (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler }, 0, 4);
+            return stream.ToArray();
         }
 
         private static Bitmap Scale(Bitmap image, int mip)

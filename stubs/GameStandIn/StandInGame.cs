@@ -1,7 +1,6 @@
 // Stand-in for the game's installation folder, its user folder in Documents and its registry
 // entry: writes the folders, packages and files the program reads, with pictures and texts made
-// here, through the project's PackageWriter and the stand-in's encoders, ZLIB compressor and
-// SimData/STBL writers.
+// here, through the project's PackageWriter and the stand-in's encoders and SimData/STBL writers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Microsoft.Win32;
 using Sims4.Common.Enums;
@@ -581,7 +579,7 @@ namespace GameStandIn
 			};
 			if (zlib)
 			{
-				var compressed = ZlibCompress(data);
+				var compressed = ImageEncoders.Zlib(data);
 				if (compressed.Length < data.Length)
 				{
 					data = compressed;
@@ -589,30 +587,6 @@ namespace GameStandIn
 				}
 			}
 			writer.WriteEntryRaw(entry, new MemoryStream(data, false));
-		}
-
-		/// <summary>
-		/// ZLIB stream: the 2-byte header, raw deflate data and the big-endian Adler-32 of data.
-		/// </summary>
-		private static byte[] ZlibCompress(byte[] data)
-		{
-			var ms = new MemoryStream();
-			ms.WriteByte(0x78);
-			ms.WriteByte(0x9C);
-			using (var deflate = new DeflateStream(ms, CompressionMode.Compress, true))
-				deflate.Write(data, 0, data.Length);
-			uint a = 1, b = 0;
-			foreach (var d in data)
-			{
-				a = (a + d) % 65521;
-				b = (b + a) % 65521;
-			}
-			var adler = (b << 16) | a;
-			ms.WriteByte((byte)(adler >> 24));
-			ms.WriteByte((byte)(adler >> 16));
-			ms.WriteByte((byte)(adler >> 8));
-			ms.WriteByte((byte)adler);
-			return ms.ToArray();
 		}
 
 		private static byte[] Encode(Action<Stream> write)

@@ -394,14 +394,15 @@ namespace Sims4.GameData.IO {
                         streams[i] = new MemoryStream();
                     } else {
                         // Uses a live window onto the package, so this result depends on the
-                        // package stream staying open and unmoved.
-                        var baseStream = new RangeStream(packageStream, indexEntries[i].mnPosition, indexEntries[i].mnSize);
+                        // package stream staying open and unmoved. DeflateStream reads raw deflate
+                        // data, so a ZLIB window starts after the 2-byte zlib header, as in
+                        // ExtractResources.
+                        long header = t == Package.CompressionType.ZLIB ? 2 : 0;
+                        var baseStream = new RangeStream(packageStream, indexEntries[i].mnPosition + header, indexEntries[i].mnSize - header);
                         switch (t) {
                             case Package.CompressionType.ZLIB:
-                                // DeflateStream reads raw deflate data, so its window starts after
-                                // the 2-byte zlib header, as in ExtractResources. leaveOpen is true
-                                // so that disposing the deflate stream does not close the package.
-                                baseStream = new RangeStream(packageStream, indexEntries[i].mnPosition + 2L, indexEntries[i].mnSize - 2L);
+                                // leaveOpen is true so that disposing the deflate stream does not
+                                // close the shared window and package.
                                 streams[i] = new DeflateStream(baseStream, CompressionMode.Decompress, true);
                                 break;
 
