@@ -51,9 +51,9 @@ namespace Sims4.GameData.Resources
         internal void Load(BinaryReader reader)
         {
             this.versionCTProduct = reader.ReadUInt32();       // version 1
-            // Versions above 11 are rejected outright, so the later-version fields below are still
+            // Versions above 19 are rejected outright; the later-version fields below are still
             // read for every accepted version.
-            if (this.versionCTProduct > 11)
+            if (this.versionCTProduct > 19)
                 throw new Exception("Unknown version of CTProduct detected. Please update the template.");
             this.mNameKey = reader.ReadUInt32();               // version 1
             this.mDescriptionKey = reader.ReadUInt32();        // version 1
