@@ -36,10 +36,10 @@ namespace Sims4.GameData.Resources
         }
         protected void Parse(Stream stream, CTProductBaseResource common = null)
         {
-            // The common argument is not passed on here, so stream parsing always reads the header
-            // from the stream.
+            // The common argument is passed on here, so a shared header is copied rather than
+            // read from the stream.
             using (BinaryReader r = new BinaryReader(stream, Encoding.Unicode, true))
-                Parse(r);
+                Parse(r, common);
         }
         /// <summary>
         /// With a shared common header the stream is not read at all, and the product struct is
