@@ -158,6 +158,9 @@ namespace ImageViewer.Tests
 
 			CallOn(mru, "MenuItemClear_Clicked", (object)null, EventArgs.Empty);
 			Assert.Empty(mru.Items);
+			// A batch naming one path twice keeps it once, at its last place.
+			mru.LoadItems("a.package", "b.package", "A.package");
+			Assert.Equal(new[] { "b.package", "A.package" }, mru.Items);
 		}
 
 		[Fact]

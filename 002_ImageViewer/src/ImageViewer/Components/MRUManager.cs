@@ -19,7 +19,7 @@ namespace ImageViewer.Components
         private List<string> mruItems;
 
         // The normalized (all lowercased) list
-        private List<string> mruItemsNormalized;
+        private List<string> mruItemsNormalized = new List<string>();
 
         // The MRU drop down menu holder from the parent
         private MenuItem mruMenuItem;
@@ -156,21 +156,26 @@ namespace ImageViewer.Components
                 // Only the first maxItems (10) paths of a call are taken. For example, 15 paths
                 // add items 0 to 9.
                 var length = Math.Min(items.Length, maxItems);
+                var position = 0;
                 for (int i = 0; i < length; i++)
                 {
                     // Duplicates are found case-insensitively. Any earlier copy is removed, so
-                    // re-adding a path moves it into position i.
+                    // re-adding a path moves it into the current insert position.
                     string key = items[i].ToLowerInvariant();
                     var index = -1;
                     while ((index = mruItemsNormalized.IndexOf(key)) != -1)
                     {
                         mruItems.RemoveAt(index);
                         mruItemsNormalized.RemoveAt(index);
+                        if (index < position)
+                        {
+                            position--;
+                        }
                     }
-                    // Inserting at i keeps the batch in its given order at the top. For ["a","b"],
-                    // "a" ends up first and "b" second.
-                    mruItems.Insert(i, items[i]);
-                    mruItemsNormalized.Insert(i, key);
+                    // Inserting at the running position keeps the batch in its given order at the
+                    // top. For ["a","b"], "a" ends up first and "b" second.
+                    mruItems.Insert(position, items[i]);
+                    mruItemsNormalized.Insert(position, key);
                     // Removes any menu entry that already uses this key so that the list and the
                     // menu hold one entry per path.
                     MenuItem[] existingItems = mruMenuItem.MenuItems.Find(key, false);
@@ -183,7 +188,8 @@ namespace ImageViewer.Components
                     }
                     MenuItem menuItem = new MenuItem(Path.GetFileNameWithoutExtension(items[i]), MenuItem_Clicked) { Name = key };
                     menuItem.Select += MenuItem_Select;
-                    mruMenuItem.MenuItems.Add(i, menuItem);
+                    mruMenuItem.MenuItems.Add(position, menuItem);
+                    position++;
                 }
                 // Trims from the end (the oldest entries) until the count is maxItems, removing
                 // the matching menu entry before dropping the key it is found by.
