@@ -486,8 +486,8 @@ namespace ImageViewer.Dialogs
                     // and never on top of an earlier search.
                     displayedItems = preFilteredItems.Where(k =>
                         k.Name.IndexOf(s, 0, StringComparison.InvariantCultureIgnoreCase) != -1 ||
-                        k.DisplayName.IndexOf(s, 0, StringComparison.InvariantCultureIgnoreCase) != -1 ||
-                        k.Description.IndexOf(s, 0, StringComparison.InvariantCultureIgnoreCase) != -1
+                        (k.DisplayName?.IndexOf(s, 0, StringComparison.InvariantCultureIgnoreCase) ?? -1) != -1 ||
+                        (k.Description?.IndexOf(s, 0, StringComparison.InvariantCultureIgnoreCase) ?? -1) != -1
                     ).ToList();
                 }
                 lbItemCount.Text = string.Format(Strings.Status_XItemsFound.Split(new char[] { '|' }, 2)[displayedItems.Count > 1 ? 1 : 0], displayedItems.Count);
