@@ -208,10 +208,11 @@ namespace ImageViewer.Dialogs {
         }
 
         void cbLocale_SelectedIndexChanged(object sender, EventArgs e) {
+            if (!STATE_ready) return;
             this.STATE_dirty = true;
-            // Enables OK without checking the path; any language change counts as a change.
-            this.btnOk.Enabled = true;
-            this.ActiveControl = this.btnOk;
+            // Enables OK only with a valid path; any language change counts as a change.
+            this.btnOk.Enabled = isPathValid == true;
+            if (this.btnOk.Enabled) this.ActiveControl = this.btnOk;
         }
 
     }
