@@ -309,9 +309,14 @@ namespace ImageViewer.Dialogs
                                 // The image list key is the icon's resource key text and the image
                                 // index is taken before Add, so it always points at the image just
                                 // added, even when keys repeat.
-                                var key = pack.IconKeys[0].ToString();
-                                var imageIndex = imageListPacks.Images.Count;
-                                imageListPacks.Images.Add(key, pack.Icons[0]);
+                                var icon = pack.Icons?[0];
+                                var imageIndex = -1;
+                                if (icon != null)
+                                {
+                                    var key = pack.IconKeys[0].ToString();
+                                    imageIndex = imageListPacks.Images.Count;
+                                    imageListPacks.Images.Add(key, icon);
+                                }
                                 var item = new ListViewItem(label, imageIndex);
                                 item.Name = pack.FilterName;
                                 item.Tag = pack;
@@ -643,7 +648,7 @@ namespace ImageViewer.Dialogs
                     packInfo.WebStoreId = "mac-pc-download-base-game-standard-edition\nmac-pc-download-base-game-digital-deluxe-edition";
                 }
 
-                var webIds = packInfo.WebStoreId.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                var webIds = (packInfo.WebStoreId ?? "").Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 var urlLabels = new LinkLabel[] { lbPackUrl1, lbPackUrl2 };
 
                 for (int i = 0; i < Math.Min(webIds.Length, urlLabels.Length); ++i)
@@ -686,8 +691,8 @@ namespace ImageViewer.Dialogs
                 Size[] boxSizes = new Size[] { new Size(32, 32), new Size(64, 64), new Size(128, 128), new Size(68, 68) };
                 for (int i = 0; i < imageBoxes.Length; ++i)
                 {
-                    var image = packInfo.Icons[i];
-                    if (image == null)
+                    var image = packInfo.Icons?[i];
+                    if (image == null && packInfo.Icons != null)
                     {
                         packInfo.Icons[i] = image = ExtractImage(packInfo.IconKeys[i]);
                     }
@@ -1081,7 +1086,7 @@ namespace ImageViewer.Dialogs
 
         private void lvPacks_DrawItem(object sender, DrawListViewItemEventArgs e)
         {
-            var image = (e.Item.Tag as PackInfo).Icons[0];
+            var image = (e.Item.Tag as PackInfo).Icons?[0];
             if (image != null)
             {
                 // The icon is centred in a square the height of the row, minus a 2-pixel margin.
