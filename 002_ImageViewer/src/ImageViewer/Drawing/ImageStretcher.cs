@@ -107,7 +107,7 @@ namespace ImageViewer.Drawing
 			Size imageSize = image.Size;
 			Point imageLocation = constrainBounds.Location;
 
-			CalcDrawingSize(imageSize, constrainBounds.Size, stretch, direction);
+			imageSize = CalcDrawingSize(imageSize, constrainBounds.Size, stretch, direction);
 
 			Point imageOffset = CalcDrawingOffset(imageSize, constrainBounds.Size);
 
