@@ -377,11 +377,11 @@ namespace ImageViewer
                     saveFileDialog.Filter = string.Format(new CasingStringFormat(), Strings.Filter_CUSTOMImages, "tga") + "|" + Strings.Filter_AllFiles;
                     break;
                 case Enums.ImageFormat.BMP:
+                    saveFileDialog.Filter = string.Format(new CasingStringFormat(), Strings.Filter_CUSTOMImages, "bmp") + "|" + Strings.Filter_AllFiles;
+                    break;
                 default:
-                    // BMP and unknown formats throw. Single-item extraction of those types
-                    // therefore propagates to the caller, unlike the bulk path, which logs them as
-                    // errors.
-                    throw new NotSupportedException();
+                    // Unknown formats keep the all-files filter set above.
+                    break;
 
             }
 
