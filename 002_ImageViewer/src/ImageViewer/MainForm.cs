@@ -1289,8 +1289,8 @@ namespace ImageViewer
               }
               // An index past the list, possible after a filter shrank it, falls back to the first
               // selected item.
-              if (this.selectedIndex >= this.lvGallery.Items.Count)
-                this.selectedIndex = this.lvGallery.SelectedIndices[0];
+              if (num >= this.lvGallery.Items.Count)
+                num = this.lvGallery.SelectedIndices[0];
             }
             --this.STATE_skipCacheImages;
             if (this.STATE_skipCacheImages < 0)
@@ -2895,18 +2895,24 @@ namespace ImageViewer
           ++num;
         }
         while (MessageBox.Show((IWin32Window) this, Strings.Msg_FileNotSaved, Strings.Msg_FileNotSaved_Title, MessageBoxButtons.RetryCancel, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2) == DialogResult.Retry);
-        // Any leftover temporary file is removed, whether the save succeeded or not.
+        // A leftover temporary file is removed only after a successful save; after a failed save
+        // it is kept, since it may hold the only copy of the package.
         try
         {
           Application.DoEvents();
-          if (System.IO.File.Exists(filename + ".$NEW"))
+          if (!flag1 && System.IO.File.Exists(filename + ".$NEW"))
             System.IO.File.Delete(filename + ".$NEW");
         }
         catch
         {
         }
         if (flag1)
+        {
+          // The released package can no longer be read, so the list is emptied.
+          if (this.libStore.PackageInternal == null)
+            this.miCloseFile_Click((object) this, EventArgs.Empty);
           return;
+        }
         // Reopens the saved file so the list shows the package without the deleted entries.
         this.OpenFile(filename);
       }
