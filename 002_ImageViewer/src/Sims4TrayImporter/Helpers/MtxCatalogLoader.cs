@@ -290,12 +290,12 @@ namespace Sims4TrayImporter.Helpers
                 return collection;
             }
 
-            while (!(line.StartsWith("Indices", StringComparison.InvariantCultureIgnoreCase) || line.StartsWith("Items", StringComparison.InvariantCultureIgnoreCase) || line.StartsWith("-"))) 
+            while (!(line.StartsWith("Indices", StringComparison.InvariantCultureIgnoreCase) || line.StartsWith("Items", StringComparison.InvariantCultureIgnoreCase) || line.StartsWith("-") || line.StartsWith("["))) 
                 line = t.ReadLine();
 
             var packIdNames = Sims4TrayImporter.PackData.PackInfo.GetPackInfos().ToDictionary(k => k.PackName, v => new GamePackIDEx { Name = v.PackName, Value = v.PackId, Order = v.ReleaseOrder });
 
-            while (line != null)
+            while (line != null && !line.StartsWith("["))
             {
                 line = t.ReadLine();
                 if (line == null) break;
@@ -704,6 +704,7 @@ namespace Sims4TrayImporter.Helpers
                                 // item shifts down by one slot.
                                 group.Items.RemoveAt(i--);
                                 j--;
+                                break;
                             }
                         }
                     }
