@@ -293,7 +293,7 @@ namespace Sims4TrayImporter.PackData
 
 		/// <summary>
 		/// Expects three dash-separated hex parts. When the first part is longer than 10
-		/// characters, the parts are passed in the order 2, 0, 1 instead of 0, 1, 2. Any parse
+		/// characters, it is the instance, followed by type and group. Any parse
 		/// failure returns the default key.
 		/// </summary>
 		private ResourceKey ParseResourceKey(string value)
@@ -305,7 +305,7 @@ namespace Sims4TrayImporter.PackData
 				{
 					bool isBigEndian = (partList[0].Length > 10);
 					if (isBigEndian)
-						return new ResourceKey(uint.Parse(partList[2].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), uint.Parse(partList[0].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), ulong.Parse(partList[1].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier));
+						return new ResourceKey(uint.Parse(partList[1].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), uint.Parse(partList[2].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), ulong.Parse(partList[0].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier));
 					else
 						return new ResourceKey(uint.Parse(partList[0].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), uint.Parse(partList[1].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), ulong.Parse(partList[2].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier));
 				}
