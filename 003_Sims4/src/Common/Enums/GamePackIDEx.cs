@@ -107,8 +107,8 @@ namespace Sims4.Common.Enums
         }
 
         /// <summary>
-        /// Defined packs compare by Value alone. NOTDEFINED also compares Name. GetHashCode always
-        /// mixes in Name, so two defined packs can be equal yet hash differently.
+        /// Defined packs compare by Value alone. NOTDEFINED also compares Name. GetHashCode mixes
+        /// in Name only for NOTDEFINED, in line with this comparison.
         /// </summary>
         public bool Equals(GamePackIDEx other)
         {
@@ -122,7 +122,7 @@ namespace Sims4.Common.Enums
         {
             int hashCode = 483585195;
             hashCode = hashCode * -1521134295 + this.Value.GetHashCode();
-            hashCode = hashCode * -1521134295 + (this.Name ?? String.Empty).GetHashCode();
+            if (this.Value == GamePackID.NOTDEFINED) hashCode = hashCode * -1521134295 + (this.Name ?? String.Empty).GetHashCode();
             return hashCode;
         }
 
