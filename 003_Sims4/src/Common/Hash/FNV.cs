@@ -58,13 +58,12 @@ namespace Sims4.Common.Hash
         }
 
         /// <summary>
-        /// FNV-1 order: multiply by the prime, then XOR in the byte. The loop runs from ibStart up
-        /// to cbSize, treating cbSize as an end index, so the bytes matched up only when ibStart is
-        /// 0. ComputeHash(byte[]) passes 0.
+        /// FNV-1 order: multiply by the prime, then XOR in the byte. The loop runs over cbSize
+        /// bytes starting at ibStart. ComputeHash(byte[]) passes 0 and the array length.
         /// </summary>
         protected override void HashCore(byte[] array, int ibStart, int cbSize)
         {
-            for (var i = ibStart; i < cbSize; i++)
+            for (var i = ibStart; i < ibStart + cbSize; i++)
             {
                 hash *= Prime;
                 hash ^= array[i];
@@ -153,7 +152,7 @@ namespace Sims4.Common.Hash
         /// </summary>
         protected override void HashCore(byte[] array, int ibStart, int cbSize)
         {
-            for (var i = ibStart; i < cbSize; i++)
+            for (var i = ibStart; i < ibStart + cbSize; i++)
             {
                 hash *= Prime;
                 hash ^= array[i];
