@@ -278,6 +278,8 @@ namespace Sims4.Common
                     {
                         // A null Name throws here, because Dictionary keys cannot be null.
                         _packIds[packId.Name] = packId.Value;
+                        if (!_packNames.ContainsKey(packId.Value))
+                            _packNames[packId.Value] = packId.Name;
                         changed = true;
                     }
                 }
