@@ -71,12 +71,12 @@ namespace Sims4.GameSetup
 			public bool ContainsKey(string key)
 			{
 				owner.EnsurePropertyCache();
-				if (owner._propertyCache.ContainsKey(key))
+				if (owner._propertyCache.ContainsKey(key) && owner._propertyCache[key] != null)
 				{
 					return true;
 				}
 				owner.ReadValue(key);
-				return owner._propertyCache.ContainsKey(key);
+				return owner._propertyCache.ContainsKey(key) && owner._propertyCache[key] != null;
 			}
 
 			public bool TryGetValue(CommonPropertyName key, out string value)
@@ -97,12 +97,12 @@ namespace Sims4.GameSetup
 			public bool TryGetValue(string key, out string value)
 			{
 				owner.EnsurePropertyCache();
-				if (owner._propertyCache.TryGetValue(key, out value))
+				if (owner._propertyCache.TryGetValue(key, out value) && value != null)
 				{
 					return true;
 				}
 				owner.ReadValue(key);
-				return owner._propertyCache.TryGetValue(key, out value);
+				return owner._propertyCache.TryGetValue(key, out value) && value != null;
 			}
 
 			public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
