@@ -374,6 +374,7 @@ namespace Sims4.GameData
                 if (this.filename != null)
                 {
                     var fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    fs.Dispose();
                     input = OpenFileStream(this.filename); 
                 }
                 else input = null;
