@@ -49,15 +49,14 @@ namespace SeldaZa.Drawing
 
                 if (shortForm)
                 {
-                    // Short form applies when the low 12 bits equal the high 12 bits, for example
-                    // 0xABCABC.
+                    // Short form applies when each component has two equal digits, for example
+                    // 0xAABBCC.
                     hex = color.Value.ToArgb() & 0xFFFFFF;   // Supprime l'alpha
 
-                    if ((hex & 0x000FFF) == ((hex & 0xFFF000) >> 12))
+                    if (((hex & 0xF0F0F0) >> 4) == (hex & 0x0F0F0F))
                     {
-                        // The X6 format pads the value to six digits, so the 12-bit value comes
-                        // out as "#000ABC" and not a three-digit form.
-                        return string.Format(upperCase ? "#{0:X6}" : "#{0:x6}", hex & 0x000FFF);
+                        // One digit per component gives the three-digit form "#ABC".
+                        return string.Format(upperCase ? "#{0:X3}" : "#{0:x3}", ((hex >> 8) & 0xF00) | ((hex >> 4) & 0xF0) | (hex & 0xF));
                     }
                 }
                 hex = color.Value.ToArgb() & 0xFFFFFF;       // Supprime l'alpha
@@ -119,10 +118,9 @@ namespace SeldaZa.Drawing
                         }
 
                         uint.TryParse(data.Substring(0, countRead), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint hex);
-                        // Short inputs are widened by ORing the value with itself shifted left by
-                        // 8 bits.
-                        if (countRead < 3) // sextuor ARGB
-                            hex |= (uint)(hex << 8); // as same as ((hex & 0xfff) << 8)     // We shift 8 bits to the left to create the sextet pattern
+                        // Three-digit inputs are widened by doubling each digit.
+                        if (countRead == 3) // sextuor ARGB
+                            hex = ((hex & 0xF00) * 0x1100) | ((hex & 0xF0) * 0x110) | ((hex & 0xF) * 0x11); // 0xRGB becomes 0xRRGGBB
                         // Fewer than 6 digits means no alpha was given, so the colour is made
                         // opaque.
                         if (countRead < 6) // octet AARRGGBB
@@ -186,8 +184,8 @@ namespace SeldaZa.Drawing
                         }
 
                         uint.TryParse(data.Substring(0, countRead), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint hex);
-                        if (countRead < 3) // sextuor ARGB
-                            hex |= (uint)(hex << 8); // as same as ((hex & 0xfff) << 8)     // We shift 8 bits to the left to create the sextet pattern
+                        if (countRead == 3) // sextuor ARGB
+                            hex = ((hex & 0xF00) * 0x1100) | ((hex & 0xF0) * 0x110) | ((hex & 0xF) * 0x11); // 0xRGB becomes 0xRRGGBB
                         if (countRead < 6) // octet AARRGGBB
                             hex |= 0xff000000;
 
