@@ -187,9 +187,9 @@ namespace SeldaZa.Drawing
             {
                 try
                 {
-                    // The first family that can be constructed wins; the style entries in the list
-                    // are null, so the style comes out Regular rather than the requested one.
-                    return Cached(new FontFamily(fontAndStyle.Item1), size, fontAndStyle.Item2, scale);
+                    // The first family that can be constructed wins; the requested style is used,
+                    // falling back to the style entry in the list.
+                    return Cached(new FontFamily(fontAndStyle.Item1), size, style ?? fontAndStyle.Item2, scale);
                 }
                 catch (Exception exception)
                 {
