@@ -202,7 +202,12 @@ namespace SeldaZa.Drawing
                 size += (largeSize << 16);
             }
             int res = NativeMethods.PrivateExtractIcons(filename, iconIndex, size, size, pphicon, piconid, (uint)iconCount, ExtractIconFlags.Default);
-            // The array length is the count returned, so zero extracted icons give an empty array.
+            if (res < 0)
+            {
+                res = 0;
+            }
+            // The array length is the count returned, with an error code counted as zero, so zero
+            // extracted icons give an empty array.
             Icon[] icons = new Icon[res];
             for (int i = 0; i < res; i++)
             {
