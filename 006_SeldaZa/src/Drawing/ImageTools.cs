@@ -67,8 +67,8 @@ namespace SeldaZa.Drawing
         }
 
         /// <summary>
-        /// This overload locks the bits before any check, and the locked data is handed back
-        /// through bmpData.
+        /// This overload locks the bits before any check, and the data is handed back through
+        /// bmpData already unlocked.
         /// </summary>
         public static bool IsAlphaBitmap(this Bitmap bmp, out BitmapData bmpData)
         {
@@ -78,12 +78,18 @@ namespace SeldaZa.Drawing
 
             // Check if input image has alpha at all
             if (!Image.IsAlphaPixelFormat(bmp.PixelFormat))
+            {
+                bmp.UnlockBits(bmpData);
                 return false;
+            }
             else
             {
                 // Check if Flags property says that it really has transparency (alpha channel).
                 if ((bmp.Flags & (Int32)(ImageFlags.HasAlpha | ImageFlags.HasTranslucent)) != 0)
+                {
+                    bmp.UnlockBits(bmpData);
                     return true;
+                }
 
                 // If Flags property didn't say that bitmap contains alpha then still it may have the alpha.
                 // Direct opacity check needed
@@ -113,6 +119,8 @@ namespace SeldaZa.Drawing
                         bmp.UnlockBits(bmpData);
                     }
                 }
+                else
+                    bmp.UnlockBits(bmpData);
             }
 
             return false;
@@ -134,8 +142,8 @@ namespace SeldaZa.Drawing
             Size sizemask = mask.Size;
             var output = new Bitmap(size.Width, size.Height,
                 PixelFormat.Format32bppPArgb);
-            // One rectangle, taken from the mask's size, is used to lock all three bitmaps.
-            var r = new Rectangle(0, 0, sizemask.Width, sizemask.Height);
+            // One rectangle, covering the area shared by the mask and the input, is used to lock all three bitmaps.
+            var r = new Rectangle(0, 0, Math.Min(size.Width, sizemask.Width), Math.Min(size.Height, sizemask.Height));
             BitmapData bdMask = mask.LockBits(r, ImageLockMode.ReadOnly,
                 PixelFormat.Format32bppArgb);
             BitmapData bdInput = input.LockBits(r, ImageLockMode.ReadOnly,
