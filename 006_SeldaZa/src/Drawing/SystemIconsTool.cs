@@ -506,12 +506,12 @@ namespace SeldaZa.Drawing
 
         public static System.Drawing.Icon GetHandIcon(IconSize iconSize = IconSize.Default)
         {
-            return SystemIconsTool.GetErrorIcon(IconSize.Default);
+            return SystemIconsTool.GetErrorIcon(iconSize);
         }
 
         public static System.Drawing.Icon GetInformationIcon(IconSize iconSize = IconSize.Default)
         {
-            return SystemIconsTool.GetAsteriskIcon(IconSize.Default);
+            return SystemIconsTool.GetAsteriskIcon(iconSize);
         }
 
         public static System.Drawing.Icon GetQuestionIcon(IconSize iconSize = IconSize.Default)
@@ -564,7 +564,7 @@ namespace SeldaZa.Drawing
 
         public static System.Drawing.Icon GetWarningIcon(IconSize iconSize = IconSize.Default)
         {
-            return SystemIconsTool.GetExclamationIcon(IconSize.Default);
+            return SystemIconsTool.GetExclamationIcon(iconSize);
         }
 
         /// <summary>
