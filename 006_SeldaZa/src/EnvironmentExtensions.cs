@@ -11,14 +11,14 @@ namespace SeldaZa
     public static class EnvironmentExtensions
     {
         /// <summary>
-        /// Reports the OS bitness, not the process bitness, when the runtime major version is 4. On
-        /// other runtimes it falls back to pointer size, which only reflects the current process.
+        /// Reports the OS bitness, not the process bitness, when the runtime major version is 4 or
+        /// later. On older runtimes it falls back to pointer size, which only reflects the current process.
         /// </summary>
         public static bool Is64BitOperatingSystem
         {
             get
             {
-                if (Environment.Version.Major == 4)
+                if (Environment.Version.Major >= 4)
                 {
                     return Environment.Is64BitOperatingSystem;
                 }
@@ -254,9 +254,9 @@ namespace SeldaZa
                     OperatingSystem os = Environment.OSVersion;
                     if (os == null)
                         return false;
-                    // This needs Major 6 with Minor 4. A runtime that reports Windows 10 as major
-                    // version 10 makes this false.
-                    return (os.Platform == PlatformID.Win32NT && os.Version.Major == Major_AeroFamily && os.Version.Minor == Minor_10_0);
+                    // This accepts Major 6 with Minor 4, or major version 10 as reported by newer
+                    // runtimes.
+                    return (os.Platform == PlatformID.Win32NT && ((os.Version.Major == Major_AeroFamily && os.Version.Minor == Minor_10_0) || os.Version.Major == 10));
                 }
             }
 
@@ -308,9 +308,9 @@ namespace SeldaZa
                     OperatingSystem os = Environment.OSVersion;
                     if (os == null)
                         return false;
-                    // Needs minor version 4 and a build of 9600 or more. OpenUrl uses this to
-                    // decide whether to add the Edge prefix.
-                    return (os.Platform == PlatformID.Win32NT && os.Version.Major == Major_AeroFamily && os.Version.Minor == Minor_10_0 && os.Version.Build >= 9600);
+                    // Needs version 6.4 or major version 10 or later, and a build of 9600 or more.
+                    // OpenUrl uses this to decide whether to add the Edge prefix.
+                    return (os.Platform == PlatformID.Win32NT && ((os.Version.Major == Major_AeroFamily && os.Version.Minor == Minor_10_0) || os.Version.Major >= 10) && os.Version.Build >= 9600);
                 }
             }
 
@@ -325,9 +325,9 @@ namespace SeldaZa
                     OperatingSystem os = Environment.OSVersion;
                     if (os == null)
                         return false;
-                    // Every minor version from 2 upward counts, but any major version other than 6
-                    // is excluded.
-                    return (os.Platform == PlatformID.Win32NT && os.Version.Major == Major_AeroFamily && os.Version.Minor >= Minor_8_0);
+                    // Every minor version from 2 upward counts, and any major version above 6
+                    // counts too.
+                    return (os.Platform == PlatformID.Win32NT && ((os.Version.Major == Major_AeroFamily && os.Version.Minor >= Minor_8_0) || os.Version.Major > Major_AeroFamily));
                 }
             }
 
