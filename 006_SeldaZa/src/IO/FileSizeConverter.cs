@@ -284,6 +284,7 @@ namespace SeldaZa.IO
                     // Zero always shows as bytes. Without this branch the default options would
                     // show "0.00 bytes".
                     size = 0;
+                    options |= FileSizeConverterOptions.NoDecimal;
                 }
                 else if ((options & FileSizeConverterOptions.DontUseWinMode) == FileSizeConverterOptions.DontUseWinMode)
                 {
