@@ -85,18 +85,14 @@ namespace SeldaZa.IO
 						if( char.IsNumber( y[posY] ) )
 						{
 							// If we got this far. Both are digit; compare them as digits
-							int numX, numY;
 							int tmpX = posX, tmpY = posY;
 							while( tmpX < lenX && char.IsNumber( x[tmpX] ) ) ++tmpX;
 							while( tmpY < lenY && char.IsNumber( y[tmpY] ) ) ++tmpY;
-							// Digit runs are parsed as Int32, so a run longer than Int32 allows
-							// throws OverflowException. char.IsNumber also matches non-ASCII
-							// numerals that Int32.Parse rejects with FormatException.
-							numX = Int32.Parse( x.Substring( posX, ( tmpX - posX ) ) );
-							numY = Int32.Parse( y.Substring( posY, ( tmpY - posY ) ) );
+							// Digit runs are compared character by character on numeric value after
+							// leading zeros, so runs of any length and non-ASCII numerals work.
 							// Numbers are compared by value, so "A 2" comes before "A 11", and
 							// "01" equals "1".
-							returnVal = numX.CompareTo( numY );
+							returnVal = CompareDigitRuns( x, posX, tmpX, y, posY, tmpY );
 							if( returnVal != 0 )
 							{
 								break;
@@ -135,6 +131,20 @@ namespace SeldaZa.IO
 			{
 				return String.Compare( x, y, true );
 			}
+		}
+
+		private static int CompareDigitRuns( string x, int startX, int endX, string y, int startY, int endY )
+		{
+			while( startX < endX - 1 && char.GetNumericValue( x[startX] ) == 0 ) ++startX;
+			while( startY < endY - 1 && char.GetNumericValue( y[startY] ) == 0 ) ++startY;
+			int lenDiff = ( endX - startX ) - ( endY - startY );
+			if( lenDiff != 0 ) return lenDiff;
+			for( ; startX < endX; ++startX, ++startY )
+			{
+				int c = char.GetNumericValue( x[startX] ).CompareTo( char.GetNumericValue( y[startY] ) );
+				if( c != 0 ) return c;
+			}
+			return 0;
 		}
 
 		#endregion
