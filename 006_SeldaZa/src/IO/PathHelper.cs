@@ -222,7 +222,7 @@ namespace SeldaZa.IO
                 // A path such as "C:\" gives a null dirname here, and the next line then throws.
                 dirname = Path.GetDirectoryName( filename );
                 // Remove leading backslash:
-                tmpfilename = filename.Substring( dirname.Length + 1 );
+                tmpfilename = Path.GetFileName( filename );
             }
             else
             {
@@ -378,7 +378,7 @@ namespace SeldaZa.IO
             }
 
             collisionPath.Replace( "%n", index.ToString() )
-                .Replace( "%s", ( noExtension ? filename : Path.GetFileNameWithoutExtension( filename ) ) );
+                .Replace( "%s", ( noExtension ? Path.GetFileName( filename ) : Path.GetFileNameWithoutExtension( filename ) ) );
             // With noExtension the whole filename was put in %s, so no extension is added again.
             if( !noExtension ) { collisionPath.Append( Path.GetExtension( filename ) ); }
 
