@@ -393,9 +393,9 @@ public static class PathTools
 
 		if( path.StartsWith( userProfile ) )
 		{
-			// The + 1 removes the separator after the profile; a path equal to the profile throws
-			// here.
-			path = path.Remove( 0, userProfile.Length + 1 );
+			// The + 1 removes the separator after the profile; a path equal to the profile becomes
+			// empty.
+			path = path.Remove( 0, Math.Min( userProfile.Length + 1, path.Length ) );
 		}
 
 		// 0 or less means the path is not compacted; only the profile prefix is removed.
