@@ -26,7 +26,7 @@ namespace SeldaZa.IOShell
                 filename = System.IO.Path.GetDirectoryName(filename);
             // The macOS "open -R" reveals the item in Finder. On Windows, "/n," opens a new
             // Explorer window.
-            StringBuilder args = new StringBuilder(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? "-R " : "/n,");
+            StringBuilder args = new StringBuilder(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? (select ? "-R " : "") : "/n,");
             if (select && SeldaZaEnvironment.OSVersion.IsRunningOnWindows)
                 args.Append("/select,");
             // The path is wrapped in quotes so that paths with spaces stay a single argument. A

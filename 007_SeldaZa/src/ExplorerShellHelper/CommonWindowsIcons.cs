@@ -311,7 +311,7 @@ namespace SeldaZa.ExplorerShellHelper
                 filename = System.IO.Path.GetDirectoryName(filename);
 
             // "/n," asks Explorer for a new window. On macOS, "-R" reveals the item in Finder.
-            System.Text.StringBuilder argument = new(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? "-R " : "/n,");
+            System.Text.StringBuilder argument = new(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? (select ? "-R " : "") : "/n,");
 
             // "/select," is added only on Windows. On macOS, "-R" already reveals the item.
             if (select && SeldaZaEnvironment.OSVersion.IsRunningOnWindows)

@@ -126,7 +126,7 @@ namespace SeldaZa.IOShell
                 filename = Path.GetDirectoryName(filename);
 
             // Relative path is not permitted.
-            StringBuilder args = new StringBuilder(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? "-R " : "/n,");
+            StringBuilder args = new StringBuilder(SeldaZaEnvironment.OSVersion.IsRunningOnMacOSX ? (select ? "-R " : "") : "/n,");
             if (select && SeldaZaEnvironment.OSVersion.IsRunningOnWindows)
                 args.Append("/select,");
             args.Append('"');
