@@ -154,7 +154,7 @@ namespace SeldaZa
 
             // The base type's full name is used as a prefix, and the result is null when no type
             // has that joined name.
-            return Type.GetType(baseType.FullName + "." + className, false, alwaysIgnoreCasing);
+            return baseType.Assembly.GetType(baseType.FullName + "+" + className, false, alwaysIgnoreCasing);
         }
         #endregion
 
@@ -708,12 +708,12 @@ namespace SeldaZa
                 cacheKey = baseType.FullName + "." + memberName;
                 cacheKey += "(";
                 // Argument types are part of the key so that overloads called with different
-                // argument types get separate entries. Every argument must be non-null here,
-                // because GetType is called on each one.
+                // argument types get separate entries. A null argument is written as "null",
+                // since it has no type.
                 if (args != null && args.Length > 0) //should look for method's params. might be overriden in class. name+(arg_types)
                 {
                     foreach (var arg in args)
-                        cacheKey += arg.GetType().Name + ",";
+                        cacheKey += (arg == null ? "null" : arg.GetType().Name) + ",";
 
                     cacheKey.TrimEnd(new char[] { ',' });
                 }
@@ -743,7 +743,11 @@ namespace SeldaZa
                     Flags |= BindingFlags.IgnoreCase;   //:(
 
                 //Now R#
-                methodInfo = baseType.GetMethod(memberName, Flags);
+                Type[] argTypes = args == null ? Type.EmptyTypes : Array.ConvertAll(args, a => a == null ? null : a.GetType());
+                if (Array.IndexOf(argTypes, null) >= 0)
+                    methodInfo = baseType.GetMethod(memberName, Flags);
+                else
+                    methodInfo = baseType.GetMethod(memberName, Flags, null, argTypes, null);
 
                 //Save it to cache for next usage.
                 if (cacheKey != null && methodInfo != null)
@@ -865,6 +869,8 @@ namespace SeldaZa
 
                 //Now R#
                 fieldInfo = baseType.GetField(memberName, Flags);
+                if (fieldInfo == null) //if not found, search in base types recursively
+                    fieldInfo = GetMemberInfoFromInheritedBaseType(MemberType.Field, baseType.BaseType, memberName, Flags);
 
                 //Save it to cache for next usage.
                 if (cacheKey != null && fieldInfo != null)
