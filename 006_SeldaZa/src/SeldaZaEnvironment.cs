@@ -36,11 +36,9 @@ namespace SeldaZa
 		{
 			get
 			{
-				// On a version 4 runtime the framework answers directly; otherwise pointer size
-				// only reflects the current process, so a 32-bit process reports false even on a
-				// 64-bit system.
-				if (Environment.Version.Major == 4) return Environment.Is64BitOperatingSystem;
-				return 8 == IntPtr.Size;
+				// The framework answers directly on every runtime; pointer size alone would only
+				// reflect the current process, so it is not used to decide.
+				return Environment.Is64BitOperatingSystem;
 			}
 		}
 		#endregion
