@@ -467,9 +467,9 @@ namespace System.Windows.Forms
         /// </returns>
         private bool ShouldSerializeLinks()
         {
-            // if there's more than one link or the first isn't 
+            // if there isn't exactly one link or the first isn't 
             // (0, Text.Length), links must be serialized...
-            return this.Links.Count > 1 ||
+            return this.Links.Count != 1 ||
                   this.Links[0].Start != 0 ||
                   this.Links[0].Length != -1 &&
                   this.Links[0].Length != this.Text.Length;
