@@ -132,7 +132,7 @@ namespace SeldaZa.Text {
 					}
 					sb.Append("0x").Append(rowOffsetStr);
 				} else {
-					sb.Append(' ', padding);
+					sb.Append(' ', textPadding);
 				}
 
 				var rawBytesIndex = 0;
