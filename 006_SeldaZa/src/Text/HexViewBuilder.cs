@@ -18,6 +18,7 @@ namespace SeldaZa.Text
         private int _blockIndent;
         private int _lastBeginBlockEnd;
         private HexViewSetting _DefaultSetting;
+        private Stack<int> _blockIndentStack = new Stack<int>();
         public HexViewBuilder(string title, HexViewBuilderBytesFormat bytesFormat) : this(bytesFormat)
         {
             this.Title = title;
@@ -275,8 +276,8 @@ namespace SeldaZa.Text
             }
             else if (value is IEnumerable)
             {
-                var array = (from k in (value as IEnumerable<object>).Cast<string>()
-                             select k).ToArray<string>();
+                var array = (from k in (value as IEnumerable).Cast<object>()
+                             select Convert.ToString(k)).ToArray<string>();
                 JoinList(sb, array, Math.Max(fieldName.Length, fieldNameLen) + blockIndentTemp + 3, itemsPerRow);
             }
             else if (value is Enum)
@@ -313,7 +314,7 @@ namespace SeldaZa.Text
             }
             else if (value is decimal)
             {
-                sb.AppendFormat("0x{0:x8} ({0})", value);
+                sb.AppendFormat("{0}", value);
 
                 if (this._AppendType)
                 {
@@ -848,7 +849,7 @@ namespace SeldaZa.Text
                         {
                             if (setting.ExpandNumericValue)
                             {
-                                format = "0x{1} ({0})";
+                                format = "0x{1:x8} ({0})";
                                 vs = (from k in (value as IEnumerable).Cast<float>()
                                       select string.Format(culture, format, k, BitConverter.ToUInt32(BitConverter.GetBytes(k), 0))).ToArray();
                             }
@@ -863,8 +864,8 @@ namespace SeldaZa.Text
                     }
                     else
                     {
-                        vs = (from k in (value as IEnumerable).Cast<string>()
-                              select k).ToArray();
+                        vs = (from k in (value as IEnumerable).Cast<object>()
+                              select Convert.ToString(k, culture)).ToArray();
                     }
                 }
                 else if (value is Enum)
@@ -919,7 +920,7 @@ namespace SeldaZa.Text
                 // array's element type name and its item count.
                 if (setting.AppendArrayType && string.IsNullOrWhiteSpace(title))
                 {
-                    Type elementType = value.GetType().GetElementType();
+                    Type elementType = value.GetType().GetElementType() ?? value.GetType().GetGenericArguments().FirstOrDefault() ?? value.GetType();
                     title = string.Format("{0}[] // Size 0x{1:x8} ({1})", elementType.FullName, vs.Length);
                 }
                 if (!string.IsNullOrWhiteSpace(title))
@@ -929,7 +930,7 @@ namespace SeldaZa.Text
                     if (vs.Length != 0)
                     {
                         sb.AppendLine(title);
-                        sb.Append(new string(' ', Math.Max(name.Length, fieldlength) + indent + 3));
+                        sb.Append(new string(' ', Math.Max((name ?? string.Empty).Length, fieldlength) + indent + 3));
                     }
                     else
                     {
@@ -937,19 +938,19 @@ namespace SeldaZa.Text
                     }
                 }
                 // An ItemsPerRow of 0 in the setting is treated as 8 per row.
-                JoinList(sb, vs, Math.Max(name.Length, fieldlength) + indent + 3, setting.ItemsPerRow == 0 ? 8 : setting.ItemsPerRow, setting.MaximumRow);
+                JoinList(sb, vs, Math.Max((name ?? string.Empty).Length, fieldlength) + indent + 3, setting.ItemsPerRow == 0 ? 8 : setting.ItemsPerRow, setting.MaximumRow);
             }
             else
             {
                 if (setting.AppendArrayType && string.IsNullOrWhiteSpace(title))
                 {
-                    Type elementType = value.GetType().GetElementType();
+                    Type elementType = typeof(object);
                     title = string.Format("{0}[] // Size 0x{1:x8} ({1})", elementType.FullName, 0);
                 }
                 if (!string.IsNullOrWhiteSpace(title))
                 {
                     sb.AppendLine(title);
-                    sb.Append(new string(' ', Math.Max(name.Length, fieldlength) + indent + 3));
+                    sb.Append(new string(' ', Math.Max((name ?? string.Empty).Length, fieldlength) + indent + 3));
                 }
             }
             InnerStringBuilder.Append(sb);
@@ -1015,10 +1016,10 @@ namespace SeldaZa.Text
                 object[] objects = new object[a.Length];
                 a.CopyTo(objects, 0);
                 var vss = from k in objects.OrderBy(k => k)
-                          select k + " = " + (((ulong)value & (ulong)k) != 0).ToString();
+                          select k + " = " + ((EnumBits(value) & EnumBits(k)) != 0).ToString();
                 // A zero member after sorting is dropped, because a bitwise test against zero is
                 // never true.
-                if((ulong)objects[0]==0)
+                if(EnumBits(objects[0])==0)
                 {
                     this.Append(fieldName, vss.Skip<string>(1),fieldNameLen== fieldName.Length? fieldNameLen: fieldNameLen,_indent, itemsPerRow);
 
@@ -1034,6 +1035,14 @@ namespace SeldaZa.Text
                 this.Append(fieldName, value, fieldNameLen == fieldName.Length ? fieldNameLen : fieldNameLen, _indent, itemsPerRow);
             }
             return this;
+        }
+        private static ulong EnumBits(object value)
+        {
+            if (Enum.GetUnderlyingType(value.GetType()) == typeof(ulong))
+            {
+                return Convert.ToUInt64(value);
+            }
+            return unchecked((ulong)Convert.ToInt64(value));
         }
         public HexViewBuilder BeginBlock(int indent = 0)
         {
@@ -1060,6 +1069,7 @@ namespace SeldaZa.Text
             _InnerStringBuilder.AppendLine();
             // Lines inside the block are indented 2 more than the line that opened it. Nested
             // blocks add 2 per level.
+            _blockIndentStack.Push(_blockIndent);
             this._blockIndent = _indent + 2;
             _beginBlock = true;
             // Counts open blocks so that only the outermost EndBlock clears the open-block state.
@@ -1083,6 +1093,7 @@ namespace SeldaZa.Text
             _InnerStringBuilder.Append(')');
             _InnerStringBuilder.Append(" {");
             _InnerStringBuilder.AppendLine();
+            _blockIndentStack.Push(_blockIndent);
             this._blockIndent = _indent + 2;
             _beginBlock = true;
             _beginBlockCount++;
@@ -1101,8 +1112,10 @@ namespace SeldaZa.Text
             {
                 return this;
             }
-            // The indent never goes below zero, even if the block was opened with an extra indent.
-            this._blockIndent = Math.Max(0, _blockIndent - 2);
+            // The closing brace lines up with the line that opened the block; later lines return to
+            // the indent from before the block opened.
+            int closeIndent = Math.Max(0, _blockIndent - 2);
+            this._blockIndent = _blockIndentStack.Count > 0 ? _blockIndentStack.Pop() : closeIndent;
             if (_beginBlockCount <= 1)
             {
                 _beginBlockCount = 0;
@@ -1120,7 +1133,7 @@ namespace SeldaZa.Text
             }
             else
             {
-                int _indent = _blockIndent + indent;
+                int _indent = closeIndent + indent;
                 if (_indent > 0)
                 {
                     InnerStringBuilder.Append(new string(' ', _indent));
@@ -1147,7 +1160,8 @@ namespace SeldaZa.Text
             {
                 return this;
             }
-            this._blockIndent = Math.Max(0, _blockIndent - 2);
+            int closeIndent = Math.Max(0, _blockIndent - 2);
+            this._blockIndent = _blockIndentStack.Count > 0 ? _blockIndentStack.Pop() : closeIndent;
             if (_beginBlockCount <= 1)
             {
                 _beginBlockCount = 0;
@@ -1165,7 +1179,7 @@ namespace SeldaZa.Text
             }
             else
             {
-                int _indent = _blockIndent + indent;
+                int _indent = closeIndent + indent;
                 if (_indent > 0)
                 {
                     InnerStringBuilder.Append(new string(' ', _indent));
@@ -1222,6 +1236,7 @@ namespace SeldaZa.Text
         public void Clear()
         {
             this._InnerStringBuilder.Clear();
+            this._Title = null;
         }
         public override string ToString()
         {
