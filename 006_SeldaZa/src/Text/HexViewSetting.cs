@@ -55,8 +55,8 @@ namespace SeldaZa.Text
         internal int binaryMax;
 
         /// <summary>
-        /// Set only on the shared Default instance; every setter except BinaryValueMaximum checks
-        /// it and throws once it is true.
+        /// Set only on the shared Default instance; every setter checks it and throws once it is
+        /// true.
         /// </summary>
         private bool _readOnly;
 
@@ -86,14 +86,14 @@ namespace SeldaZa.Text
         public bool AlignColumn { get { return alignColumn; } set { if( _readOnly ) { throw new InvalidOperationException( "This object is marked as read only !" ); } alignColumn = value; } }
 
         /// <summary>
-        /// Unlike the other setters, this one has no read-only check, so the shared Default
-        /// instance can be changed here.
+        /// Like the other setters, this one throws InvalidOperationException on the shared Default
+        /// instance.
         /// </summary>
         public int BinaryValueMaximum
         {
             get { return binaryMax; }
             // -1 is the lowest accepted value; anything below it throws.
-            set { if( value < -1 ) { throw new ArgumentOutOfRangeException( "value" ); } binaryMax = value; }
+            set { if( _readOnly ) { throw new InvalidOperationException( "This object is marked as read only !" ); } if( value < -1 ) { throw new ArgumentOutOfRangeException( "value" ); } binaryMax = value; }
         }
 
         /// <summary>
