@@ -37,7 +37,7 @@ namespace SeldaZa
 			else if ((precision & TimestampPrecision.HighPrecision) == TimestampPrecision.HighPrecision)
 			{
 				// HighPrecision counts 100-nanosecond ticks, so one second is 10,000,000.
-				timestamp = (dateTime.Year < refDate.Year) ? refDate.Ticks : (dateTime - refDate).Ticks;
+				timestamp = (dateTime.Year < refDate.Year) ? refDate.TimeOfDay.Ticks : (dateTime - refDate).Ticks;
 			}
 			else
 			{
