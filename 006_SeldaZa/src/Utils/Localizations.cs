@@ -107,13 +107,14 @@ namespace SeldaZa.Utils
         /// </summary>
         public string Replace(string culture, string key)
         {
-            // ContainsCulture may change culture to en-US. The merged table below reads en-US
-            // directly, so en-US must be registered.
+            // ContainsCulture may change culture to en-US. Without an en-US table the culture's
+            // own table is used alone.
             if (!ContainsCulture(ref culture))
                 return key;
+            mLocalizations.TryGetValue(DefaultUICultureName, out var defaults);
             // The culture's entries override en-US entries with the same key. Longer keys are
             // replaced first, so "Open File" is substituted before "Open" can break it up.
-            foreach (var local in ConcatLocalizations(mLocalizations[DefaultUICultureName], mLocalizations[culture]))
+            foreach (var local in ConcatLocalizations(defaults ?? mLocalizations[culture], mLocalizations[culture]))
             {
                 // Replacement is ordinal and case-sensitive. It runs one pass per entry, so text
                 // inserted by an earlier value can be matched by a later key.
