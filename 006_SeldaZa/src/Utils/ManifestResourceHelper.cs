@@ -148,9 +148,8 @@ namespace SeldaZa.Utils
         /// <param name="resourceNames">资源名字</param>
         public static Stream[] GetManifestResources(AssemblySource source, string @namespace, string path, params string[] resourceNames)
         {
-            // Here a result counts as found as soon as the array is non-empty. Any names that are
-            // supplied produce a non-empty array even when every slot is null, so Calling usually
-            // wins and Entry is rarely tried.
+            // Here a result counts as found when the array holds at least one stream. An array
+            // whose slots are all null does not count, so Entry is tried next.
             if (source == AssemblySource.Find)
             {
                 for (int i = 2; i < 4; i++)
@@ -173,7 +172,7 @@ namespace SeldaZa.Utils
                             break;
                     }
                     Stream[] s = GetManifestResourcesCore(from, @namespace, path, resourceNames);
-                    if (s != null && s.Length > 0)
+                    if (s != null && s.Length > 0 && s.Any(k => k != null))
                         return s;
                 }
                 // When nothing is found, this overload returns an empty array, not null.
