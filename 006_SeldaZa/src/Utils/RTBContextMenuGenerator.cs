@@ -478,10 +478,10 @@ namespace SeldaZa.Utils
                         });
                     }
                 }
-                // The Replace item gets no caption here.
+                // The Replace item takes caption 7.
                 if ((commands & RTBContextMenuCommands.Replace) == RTBContextMenuCommands.Replace)
                 {
-                    items.Add(miReplace = new MenuItem() { Name = "miReplace", Enabled = false });
+                    items.Add(miReplace = new MenuItem(captions[7]) { Name = "miReplace", Enabled = false });
                 }
             }
 
