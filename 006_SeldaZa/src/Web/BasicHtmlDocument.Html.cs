@@ -11,6 +11,7 @@ namespace SeldaZa.Web {
 		/// Errors are swallowed so one bad offset does not stop extraction.
 		/// </summary>
 		private StringBuilder ExtractText(StringBuilder sb, BasicHtmlElement element) {
+			int begin = sb.Length;
 			try {
 
 				// pass childs
@@ -128,10 +129,10 @@ namespace SeldaZa.Web {
 					case "li":
 						// before this we can't assure if li is added to lines
 						sb.Append(Environment.NewLine);
-						// Bullets are inserted at the first non-whitespace position of sb, which
-						// is the item text only when sb was empty before this item.
-						if (element.NextSibling != null && element.NextSibling.TagName.Equals("li", StringComparison.OrdinalIgnoreCase)) {
-							int i = 0;
+						// Bullets are inserted at the first non-whitespace position of this item's
+						// text, when the list has more than one item.
+						if (element.Parent != null && element.Parent.FirstChild != element.Parent.LastChild) {
+							int i = begin;
 							for (; i < sb.Length && char.IsWhiteSpace(sb[i]); i++) ;
 							sb.Insert(i, "• ");
 						}
@@ -208,7 +209,7 @@ namespace SeldaZa.Web {
 			return content.Substring(element.Indexer.OutStart, element.Indexer.OutEnd - element.Indexer.OutStart);
 		}
 		internal string GetOuterText(BasicHtmlElement element) {
-			return content.Substring(element.Indexer.OutStart, element.Indexer.OutEnd - element.Indexer.OutStart);
+			return GetInnerText(element);
 		}
 		internal string GetInnerHtml(BasicHtmlElement element) {
 			return content.Substring(element.Indexer.InStart, element.Indexer.InEnd - element.Indexer.InStart);
@@ -265,7 +266,7 @@ namespace SeldaZa.Web {
 						break;
 
 					int currentIndex = attributes.IndexOf(attrName, scanIndex, len, StringComparison.OrdinalIgnoreCase);
-					if (currentIndex != -1) {
+					if (currentIndex != -1 && (currentIndex == 0 || char.IsWhiteSpace(attributes[currentIndex - 1]))) {
 						scanIndex = currentIndex + len;
 
 						// skip whitespace
@@ -481,7 +482,7 @@ namespace SeldaZa.Web {
 						break;
 
 					int currentIndex = attributes.IndexOf(attrName, scanIndex, len, StringComparison.OrdinalIgnoreCase);
-					if (currentIndex != -1) {
+					if (currentIndex != -1 && (currentIndex == 0 || char.IsWhiteSpace(attributes[currentIndex - 1]))) {
 						scanIndex = currentIndex + len;
 
 						// skip whitespace
@@ -509,7 +510,7 @@ namespace SeldaZa.Web {
 								attributes = attributes.Remove(scanIndex, currentIndex - scanIndex).Insert(scanIndex, value);
 
 							SetAttributes(element, attributes);
-							break;
+							return;
 						}
 					} else {
 						scanIndex++;
@@ -517,7 +518,11 @@ namespace SeldaZa.Web {
 
 					startIndex = scanIndex;
 				}
-				return;
+				if (!string.IsNullOrWhiteSpace(value)) {
+					// The value is written without quotes.
+					attributes += string.Format(" {0}={1}", attrName, value);
+					SetAttributes(element, attributes);
+				}
 			} else {
 				if (!string.IsNullOrWhiteSpace(value)) {
 					// The value is written without quotes.
