@@ -442,6 +442,8 @@ namespace SeldaZa.Web {
 			int offset = start;
 			bool lineComment = false;
 			while (content[offset] != '<') {
+				if (content[offset] != '/')
+					lineComment = false;
 				if (content[offset] == '/') {
 					if (lineComment) {
 						// second slash: skip the rest of the line
@@ -606,7 +608,7 @@ namespace SeldaZa.Web {
 			}
 
 			// A "/" just before ">" marks a self-closing tag such as "<br/>".
-			if (!closed && ((content[x - 1] == '/' && content[start] == '>') || content[x] == '/'))
+			if (!closed && content[x - 1] == '>' && content[x - 2] == '/')
 				closed = true;
 
 			// x2 is the offset after the tag; example: "<p>" at 10 gives x2 13 and length 3.
