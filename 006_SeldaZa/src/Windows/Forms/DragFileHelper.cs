@@ -351,11 +351,10 @@ namespace SeldaZa.Windows.Forms
                             return;
                         }
 
-                        // A single folder is rejected when folders are not allowed, or when plain
-                        // files are not allowed.
+                        // A single folder is rejected when folders are not allowed.
                         if (this.AllowedFileKinds != default(DragFileKinds)
                             && ((new FileInfo(ss[0]).Attributes & FileAttributes.Directory) == FileAttributes.Directory)
-                            && (!allowFolders || (this.AllowedFileKinds & DragFileKinds.File) == 0))
+                            && !allowFolders)
                             return;
                     }
                     else
