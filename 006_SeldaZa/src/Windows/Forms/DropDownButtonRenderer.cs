@@ -173,8 +173,8 @@ namespace SeldaZa.Windows.Forms {
         /// <param name="g">The graphics.</param>
         /// <param name="state">The state.</param>
         public virtual void DrawFlatButton(Graphics g, PushButtonState state) {
-            // The full control size is used so that the border pen runs along the edge; a
-            // DrawRectangle this size reaches one pixel past the right and bottom.
+            // The full control size is used for the fill; the border is drawn one pixel smaller,
+            // since a DrawRectangle of the full size reaches one pixel past the right and bottom.
             var rect = new Rectangle(0, 0, this.Button.Width, this.Button.Height);
             var colorBack = state == PushButtonState.Hot
                 ? this.Button.FlatAppearance.MouseOverBackColor
@@ -187,7 +187,7 @@ namespace SeldaZa.Windows.Forms {
             // A border is only drawn for a positive size, so a size of zero leaves just the fill.
             if (this.Button.FlatAppearance.BorderSize > 0) {
                 using (var pen = new Pen(this.Button.FlatAppearance.BorderColor, this.Button.FlatAppearance.BorderSize))
-                    g.DrawRectangle(pen, rect);
+                    g.DrawRectangle(pen, rect.X, rect.Y, rect.Width - 1, rect.Height - 1);
             }
         }
 
