@@ -154,7 +154,7 @@ namespace SeldaZa.Windows.Forms
 			if (item.Owner.IsDropDown || (item.OwnerItem != null && item.OwnerItem.IsOnDropDown))
 			{
 				ToolStripItemCollection items = item.OwnerItem != null
-					? ((item.OwnerItem as ToolStripMenuItem).DropDownItems)
+					? ((item.OwnerItem as ToolStripDropDownItem).DropDownItems)
 					: item.Owner.Items;
 				this.InitializeItemsInternal(item, items);
 			}
