@@ -1194,6 +1194,7 @@ namespace SeldaZa.Windows.Forms
                     throw new InvalidOperationException();
                 }
                 _animatedImageFrames = value;
+                _animatedFrameSize = (value != null && value.Length != 0 && value[0] != null) ? value[0].Size : Size.Empty;
             }
         }
 
