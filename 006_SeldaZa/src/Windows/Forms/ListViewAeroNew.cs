@@ -626,11 +626,14 @@ namespace SeldaZa.Windows.Forms
 
                 // Part 1 of the Explorer::ListView class is drawn twice, state 3 then state 2,
                 // over the item bounds.
-                VisualStyleRenderer renderer = new VisualStyleRenderer("Explorer::ListView", 1, 3);
-                renderer.DrawBackground(e.Graphics, e.Bounds);
+                if(VisualStyleRenderer.IsSupported && VisualStyleRenderer.IsElementDefined(VisualStyleElement.CreateElement("Explorer::ListView", 1, 3)))
+                {
+                    VisualStyleRenderer renderer = new VisualStyleRenderer("Explorer::ListView", 1, 3);
+                    renderer.DrawBackground(e.Graphics, e.Bounds);
 
-                renderer.SetParameters("Explorer::ListView", 1, 2);
-                renderer.DrawBackground(e.Graphics, e.Bounds);
+                    renderer.SetParameters("Explorer::ListView", 1, 2);
+                    renderer.DrawBackground(e.Graphics, e.Bounds);
+                }
             }
         }
 
