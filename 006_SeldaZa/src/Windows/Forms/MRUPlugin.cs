@@ -182,7 +182,7 @@ namespace SeldaZa.Windows.Forms
                     if (HasItems)
                     {
                         for (var i = 0; i < Math.Min(Items.Count, maximumDisplayedItems); i++)
-                            if (!cachedItems.ContainsKey(Items[i]))
+                            if (!dropDown.Items.Contains(CreateRecentItem(Items[i], true)))
                                 dropDown.Items.Add(CreateRecentItem(Items[i], true));
                         ToggleClearMenutem();
                         ToggleEditMenutem();
@@ -303,8 +303,10 @@ namespace SeldaZa.Windows.Forms
 
                 if (value < 3)
                     value = 3;
-                // While initializing, the value is neither stored nor checked against Maximum
+                // While initializing, the value is stored but not checked against Maximum
                 // here. EndInit later clamps the stored value to Maximum.
+                if (beginInit)
+                    maximumDisplayedItems = value;
                 if (!beginInit)
                 {
                     if (value > maximum)
@@ -319,7 +321,7 @@ namespace SeldaZa.Windows.Forms
                                 var oldEnableEvents = enableEvents;
                                 enableEvents = false;
 
-                                for (var i = items.Count - value - 1; i > value - 1; i--)
+                                for (var i = items.Count - 1; i > value - 1; i--)
                                 {
                                     var oldMenuItem = items[i];
                                     ToolStripItem item;
@@ -581,10 +583,9 @@ namespace SeldaZa.Windows.Forms
             ToggleClearMenutem();
             ToggleEditMenutem();
 
-            // Adding any item makes the submenu usable. This does not take the Enabled property
-            // into account.
+            // Adding any item makes the submenu usable, unless the Enabled property is false.
             if (dropDownItem != null)
-                dropDownItem.Enabled = true;
+                dropDownItem.Enabled = enabled;
         }
 
         /// <summary>
@@ -669,15 +670,15 @@ namespace SeldaZa.Windows.Forms
                 return;
             }
 
-            // Recent-entry clicks are handled only when AutoSort is on. With AutoSort off,
-            // ItemClicked is not raised from the menu.
-            if (autoSort && cachedItems.Values.Contains(e.ClickedItem))
+            // Recent-entry clicks always raise ItemClicked. The entry is moved to the top only
+            // when AutoSort is on.
+            if (cachedItems.Values.Contains(e.ClickedItem))
             {
                 MRUPluginItem item = cachedItems.First(k => k.Value == e.ClickedItem).Key;
 
                 if (item != null)
                 {
-                    if (items[0] != item)
+                    if (autoSort && items[0] != item)
                     {
                         bool oldEnableEvents = enableEvents;
                         enableEvents = false;
