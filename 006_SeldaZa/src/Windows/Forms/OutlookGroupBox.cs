@@ -58,6 +58,8 @@ namespace SeldaZa.Windows.Forms
 
           if (value != null)
           {
+            if (kImage != null)
+              Padding = new Padding(Padding.Left - (kImage.Width + 4), Padding.Top, Padding.Right, Padding.Bottom);
             kImage = null;
             Padding = new Padding(Padding.Left + value.Width + 4, Padding.Top, Padding.Right, Padding.Bottom);
           }
@@ -82,6 +84,8 @@ namespace SeldaZa.Windows.Forms
 
           if (value != null)
           {
+            if (kIcon != null)
+              Padding = new Padding(Padding.Left - (kIcon.Width + 4), Padding.Top, Padding.Right, Padding.Bottom);
             kIcon = null;
             Padding = new Padding(Padding.Left + value.Width + 4, Padding.Top, Padding.Right, Padding.Bottom);
           }
@@ -243,7 +247,7 @@ namespace SeldaZa.Windows.Forms
 
         // Replaces the whole padding, with the top set below the title. A 17 px title gives Top =
         // 22.
-        this.Padding = new Padding() { Left = 4, Top = measured.Height + 4 + 1, Right = 4, Bottom = 4 };
+        this.Padding = new Padding() { Left = 4 + (kImage != null ? kImage.Width + 4 : kIcon != null ? kIcon.Width + 4 : 0), Top = measured.Height + 4 + 1, Right = 4, Bottom = 4 };
       }
     }
 
