@@ -234,7 +234,7 @@ namespace SeldaZa.Windows.Forms
 				}
 				else
 				{
-					start -= len;
+					start = Math.Max(0, start - len);
 				}
 			}
 
@@ -267,14 +267,14 @@ namespace SeldaZa.Windows.Forms
 			if (box is RichTextBox)
 			{
 				RichTextBoxFinds findType = RichTextBoxFinds.None;
-				if (searchDialog.IgnoreCase) { findType |= RichTextBoxFinds.MatchCase; }
+				if (!searchDialog.IgnoreCase) { findType |= RichTextBoxFinds.MatchCase; }
 				if (start == -1) { start = box.SelectionStart; }
 
 				int start2, end2;
 				if (reverse)
 				{
 					start2 = 0;
-					end2 = start;
+					end2 = Math.Min(start + s.Length, box.TextLength);
 					findType |= RichTextBoxFinds.Reverse;
 				}
 				else
@@ -287,12 +287,15 @@ namespace SeldaZa.Windows.Forms
 			}
 			else
 			{
-				// Plain text boxes search from the current selection start, not from the start
-				// passed in.
+				// Plain text boxes search from the start passed in and select the match, as
+				// RichTextBox.Find does.
+				int last = Math.Min(start + s.Length, box.TextLength) - 1;
 				if (reverse)
-					index = box.Text.LastIndexOf(s, box.SelectionStart, searchDialog.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+					index = last < 0 ? -1 : box.Text.LastIndexOf(s, last, searchDialog.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
 				else
-					index = box.Text.IndexOf(s, box.SelectionStart, searchDialog.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+					index = box.Text.IndexOf(s, start, searchDialog.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+				if (index != -1)
+					box.Select(index, s.Length);
 			}
 
 			return index;
