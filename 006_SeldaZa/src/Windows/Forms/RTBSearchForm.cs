@@ -122,7 +122,7 @@ namespace SeldaZa.Windows.Forms
 			cbLoop.CheckedChanged -= new EventHandler(cbLoop_CheckedChanged);
 			rbBottom.CheckedChanged -= new EventHandler(rbBottom_CheckedChanged);
 
-			cbMatchCase.Checked = searchDialog.IgnoreCase;
+			cbMatchCase.Checked = !searchDialog.IgnoreCase;
 			cbLoop.Checked = searchDialog.Loop;
 			rbTop.Checked = searchDialog.Reverse;
 			textBox1.Text = searchDialog.SearchValue;
@@ -145,14 +145,6 @@ namespace SeldaZa.Windows.Forms
 				Size location = new Size((parentSize.Width - mySize.Width) / 2, (parentSize.Height - mySize.Height) / 2);
 
 				this.Location = Owner.PointToScreen(new Point(ctrPt.X + location.Width, ctrPt.Y + location.Height));
-			}
-
-			// A RichTextBox whose selection colour differs from the system highlight is marked for
-			// restoring when the form closes.
-			RichTextBox richTextBox = textBox as RichTextBox;
-			if (richTextBox != null && richTextBox.SelectionBackColor != SystemColors.Highlight)
-			{
-				hideSelectionOverride = true;
 			}
 
 			// The selection is kept visible while the form has focus, so that found matches stay
@@ -181,7 +173,7 @@ namespace SeldaZa.Windows.Forms
 			{
 				if (hideSelectionOverride)
 				{
-					textBox.HideSelection = false;
+					textBox.HideSelection = true;
 				}
 
 				if (!selectionBackColorOverride.IsEmpty)
@@ -256,7 +248,7 @@ namespace SeldaZa.Windows.Forms
 			{
 				if (hideSelectionOverride)
 				{
-					textBox.HideSelection = false;
+					textBox.HideSelection = true;
 				}
 
 				if (!selectionBackColorOverride.IsEmpty)
@@ -267,7 +259,7 @@ namespace SeldaZa.Windows.Forms
 
 			// null the textBox field so that OnClosing does not restore
 			// the selection settings a second time
-			textBox = null;
+			UnregisterTextBox(textBox);
 			Close();
 		}
 
@@ -355,7 +347,7 @@ namespace SeldaZa.Windows.Forms
 				if (reverse)
 				{
 					start2 = 0;
-					end2 = start;
+					end2 = Math.Min(start + s.Length, textBox.TextLength);
 					findType |= RichTextBoxFinds.Reverse;
 				}
 				else
@@ -368,10 +360,13 @@ namespace SeldaZa.Windows.Forms
 			}
 			else
 			{
+				int last = Math.Min(start + s.Length, textBox.TextLength) - 1;
 				if (reverse)
-					index = textBox.Text.LastIndexOf(s, textBox.SelectionStart, IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+					index = last < 0 ? -1 : textBox.Text.LastIndexOf(s, last, IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
 				else
-					index = textBox.Text.IndexOf(s, textBox.SelectionStart, IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+					index = textBox.Text.IndexOf(s, start, IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+				if (index != -1)
+					textBox.Select(index, s.Length);
 			}
 			return index;
 		}
@@ -391,7 +386,7 @@ namespace SeldaZa.Windows.Forms
 
         private void cbIgnoreCase_CheckedChanged(object sender, EventArgs e)
         {
-			searchDialog.IgnoreCase = cbMatchCase.Checked;
+			searchDialog.IgnoreCase = !cbMatchCase.Checked;
         }
 
         private void cbLoop_CheckedChanged(object sender, EventArgs e)
