@@ -74,9 +74,10 @@ namespace SeldaZa.Windows.Forms
         Multiselect = _multiselect;
         ShowNewFolderButton = _showNewFolderButton;
         CheckPathExists = _checkIfPathExists;
-        // On the classic browser this throws NotSupportedException when an initial directory is
+        // On the classic browser the selected path is only restored when no initial directory is
         // set.
-        SelectedPath = currentlySelected;
+        if (ofd != null || string.IsNullOrEmpty(_initialDir))
+          SelectedPath = currentlySelected;
       }
     }
 
@@ -348,14 +349,14 @@ namespace SeldaZa.Windows.Forms
       // later switch of the inner dialog does not move them.
       add
       {
-        if (UseVistaDialogInternal)
+        if (ofd != null)
           ofd.FileOk += value;
         Events.AddHandler(folderOkKey, value);
       }
 
       remove
       {
-        if (UseVistaDialogInternal)
+        if (ofd != null)
           ofd.FileOk -= value;
         Events.RemoveHandler(folderOkKey, value);
       }
