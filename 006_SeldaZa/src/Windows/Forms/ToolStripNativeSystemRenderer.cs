@@ -346,7 +346,7 @@ namespace SeldaZa.Windows.Forms
                     e.TextColor = e.Item.ForeColor;
                 }
             }
-            else if ( e.ToolStrip is MenuStrip )
+            else if ( e.ToolStrip is MenuStrip && StyleRenderer != null )
             {
                 // Top-level menu strip text takes its color from the theme's toolbar button part
                 // for the item's state. This branch uses the cached sStyleRenderer directly, so it
@@ -406,7 +406,7 @@ namespace SeldaZa.Windows.Forms
 
             if ( e.Item.Owner is MenuStrip )
             {
-                if ( e.Item is ToolStripMenuItem )
+                if ( e.Item is ToolStripMenuItem && StyleRenderer != null )
                 {
                     ToolBarState toolBarState = GetItemState( e.Item );
 
@@ -514,7 +514,7 @@ namespace SeldaZa.Windows.Forms
         /// </summary>
         protected override void OnRenderToolStripBackground( ToolStripRenderEventArgs e )
         {
-            if ( e.ToolStrip is StatusStrip )
+            if ( e.ToolStrip is StatusStrip && StyleRenderer != null )
             {
                 StyleRenderer.SetParameters( VisualStyleElement.Status.Bar.Normal );
                 sStyleRenderer.DrawBackground( e.Graphics, e.AffectedBounds );
@@ -629,7 +629,7 @@ namespace SeldaZa.Windows.Forms
         {
             RenderLabelInternal( e );
             ToolStripStatusLabel item = e.Item as ToolStripStatusLabel;
-            if ( !ToolStripManager.VisualStylesEnabled
+            if ( !ToolStripManager.VisualStylesEnabled || StyleRenderer == null
                  || item.BorderSides.HasFlag( ToolStripStatusLabelBorderSides.All )
                  || ( ( item.BorderSides & ( ToolStripStatusLabelBorderSides.Bottom | ToolStripStatusLabelBorderSides.Top ) ) != ToolStripStatusLabelBorderSides.None ) )
             {
@@ -663,7 +663,7 @@ namespace SeldaZa.Windows.Forms
 
         protected override void OnRenderStatusStripSizingGrip( ToolStripRenderEventArgs e )
         {
-            if ( IsVistaOverrideOrNewer )
+            if ( IsVistaOverrideOrNewer && StyleRenderer != null )
             {
                 StyleRenderer.SetParameters( VisualStyleElement.Status.Gripper.Normal );
                 // The gripper is drawn at the theme's own part size, right-aligned and stretched
@@ -693,8 +693,8 @@ namespace SeldaZa.Windows.Forms
 
             if ( item.Owner.IsDropDown || ( item.OwnerItem != null && item.OwnerItem.IsOnDropDown ) )
             {
-                // When an owner item exists, the cast assumes it is a ToolStripMenuItem.
-                ToolStripItemCollection items = item.OwnerItem != null ? ( item.OwnerItem as ToolStripMenuItem ).DropDownItems : item.Owner.Items;
+                // When an owner item exists, the cast assumes it is a ToolStripDropDownItem.
+                ToolStripItemCollection items = item.OwnerItem != null ? ( item.OwnerItem as ToolStripDropDownItem ).DropDownItems : item.Owner.Items;
                 InitializeItemsInternal( item, items );
             }
             else if ( item is ToolStripDropDownItem )
