@@ -263,6 +263,12 @@ namespace SeldaZa.Windows.Forms
             if (multiselect) this.ApplyTreeViewMultiselect(true);
         }
 
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            if (this.itemHeight == -1) base.ItemHeight = this.FontHeight + 8;
+        }
+
         /// <summary>
         /// Blank-text nodes cannot be selected. When the keyboard lands on one, the search goes on
         /// past blank nodes in the direction of travel, found by comparing the node's top edge with
@@ -279,9 +285,8 @@ namespace SeldaZa.Windows.Forms
 
                     TreeNode node;
 
-                    // SelectedNode is dereferenced here and has to be non-null when a keyboard
-                    // move reaches a blank node.
-                    if (e.Node.Bounds.Top < SelectedNode.Bounds.Top)
+                    // With no current selection the search goes forward.
+                    if (SelectedNode != null && e.Node.Bounds.Top < SelectedNode.Bounds.Top)
                     {
                         node = e.Node.PrevVisibleNode;
                         while (node != null)
@@ -291,7 +296,7 @@ namespace SeldaZa.Windows.Forms
                             node = node.PrevVisibleNode;
                         }
                     }
-                    else if (e.Node.Bounds.Top > SelectedNode.Bounds.Top)
+                    else if (SelectedNode == null || e.Node.Bounds.Top > SelectedNode.Bounds.Top)
                     {
                         node = e.Node.NextVisibleNode;
                         while (node != null)
