@@ -330,7 +330,7 @@ namespace SeldaZa.Windows.Forms
             public static IntPtr GetComboEditHandle(IntPtr handle)
             {
                 // Returns the first EDIT child of the combo, or zero when there is none.
-                return FindWindowEx(handle, IntPtr.Zero, "EDIT", "\0");
+                return FindWindowEx(handle, IntPtr.Zero, "EDIT", null);
             }
 
             public static IntPtr GetComboEditHandle(Control control)
