@@ -38,6 +38,8 @@ namespace SeldaZa.Windows.Forms
                     // Clearing the cached brush makes the getter rebuild it from the new colour on
                     // the next paint; the setter disposes the old one unless it is shared.
                     BackColorBrush = null;
+                    BorderDarkColorPen = null;
+                    BorderLightColorPen = null;
 
                     if (mContainerControl != null)
                     {
