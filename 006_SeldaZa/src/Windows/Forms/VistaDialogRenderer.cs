@@ -715,7 +715,7 @@ namespace SeldaZa.Windows.Forms
 			mContainerControl.BackColor = BackColor;
 
 			// attach event handlers
-			mContainerControl.Disposed +=
+			mContainerControl.Disposed -=
 				new EventHandler(ControlDisposedHandler);
 			mContainerControl.Disposed +=
 				new EventHandler(ControlDisposedHandler);
