@@ -51,7 +51,7 @@ namespace SeldaZa.ExplorerShellHelper
             int GetIDList(out IntPtr ppidl);
 
             [MethodImpl(MethodImplOptions.PreserveSig)]
-            int SetIDList([In] ref IntPtr pidl);
+            int SetIDList(IntPtr pidl);
 
             [MethodImpl(MethodImplOptions.PreserveSig)]
             int GetDescription(StringBuilder pszName, int cch);

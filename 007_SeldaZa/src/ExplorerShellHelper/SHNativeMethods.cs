@@ -100,7 +100,7 @@ namespace SeldaZa.ExplorerShellHelper
             /// Sets the pointer to an item identifier list object (PIDL) for a Shell link object
             /// </summary>
             [PreserveSig]
-            int SetIDList([In] ref IntPtr pidl);
+            int SetIDList(IntPtr pidl);
             /// <summary>
             /// Retrieves the description string for a Shell link object
             /// </summary>
