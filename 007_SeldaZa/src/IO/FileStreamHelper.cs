@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -18,6 +19,10 @@ namespace SeldaZa.IO
             catch (IOException ex)
             {
                 return IsFileLocked(ex);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
             }
 
             return false;
