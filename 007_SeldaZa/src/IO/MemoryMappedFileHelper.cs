@@ -47,7 +47,7 @@ namespace SeldaZa.IO
         {
             SafeMemoryMappedFileHandle safeMemoryMappedFileHandle;
 
-            if (MapExists(mapName, desiredAccessRights, inheritability, out safeMemoryMappedFileHandle))
+            if (MapExists(mapName, desiredAccessRights, inheritability, out safeMemoryMappedFileHandle) && !safeMemoryMappedFileHandle.IsInvalid)
             {
                 // MemoryMappedFile has no public constructor taking a handle, so the non-public
                 // constructor is invoked by reflection. The resulting object takes over the handle
