@@ -214,9 +214,9 @@ namespace SeldaZa.IO
             /// <returns>A new file header signature (identifier)</returns>
             public static ThumbCacheHeader Create(Size imageSize)
             {
-                // The object initializer sets the field directly, so this size skips the square
-                // 16..512 checks of the ImageSize setter.
-                return new ThumbCacheHeader { magic = ThumbCache.magic, imageSize = imageSize };
+                // The object initializer sets the size through the ImageSize property, so the
+                // square 16..512 checks of its setter apply.
+                return new ThumbCacheHeader { magic = ThumbCache.magic, ImageSize = imageSize };
             }
 
             #endregion
@@ -286,10 +286,8 @@ namespace SeldaZa.IO
             {
                 get
                 {
-                    // The key list is built once, on first access, from the keys present at that
-                    // time.
-                    if (keys == null)
-                        keys = new List<string>(Dictionary.Keys).AsReadOnly();
+                    // The key list is rebuilt on each access from the keys present at that time.
+                    keys = this.Select(item => GetKeyForItem(item)).ToList().AsReadOnly();
                     return keys;
                 }
             }
@@ -904,11 +902,9 @@ namespace SeldaZa.IO
                     }
                     else
                     {
-                        using (FileStream fs = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite))
-                        {
-                            Save(fs, true, keepCachedImages);
-                            stream = fs;
-                        }
+                        FileStream fs = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                        Save(fs, true, keepCachedImages);
+                        stream = fs;
                     }
                 }
                 else
@@ -976,9 +972,9 @@ namespace SeldaZa.IO
                     try
                     {
                         // A full rewrite packs every item's data back to back and rebuilds all
-                        // positions. It runs for a fresh cache or when saving over the cache's own
-                        // stream. Otherwise only changed items are written, in the else branch.
-                        if ((header.ItemCount == 0) | updateEntrie)
+                        // positions. It runs for a fresh cache or when saving to another target.
+                        // Otherwise only changed items are written, in the else branch.
+                        if ((header.ItemCount == 0) | !updateEntrie)
                         {
                             int tempPos = dataoffset;
                             foreach (ThumbCacheItem item in items)
@@ -1024,6 +1020,14 @@ namespace SeldaZa.IO
                         }
                         else
                         {
+                            int dataEnd = dataoffset;
+                            foreach (ThumbCacheItem item in items)
+                            {
+                                if (item.Position != -1)
+                                    dataEnd = Math.Max(dataEnd, item.Position + entrienoffset + item.Size);
+                                else if (item.OldPosition != -1 && item.OldSize != -1)
+                                    dataEnd = Math.Max(dataEnd, item.OldPosition + entrienoffset + item.OldSize);
+                            }
                             foreach (ThumbCacheItem item in items)
                             {
                                 // Position -1 marks an item whose data has to be written. Items
@@ -1043,8 +1047,9 @@ namespace SeldaZa.IO
                                     }
                                     else
                                     {
-                                        item.Position = pos - entrienoffset;
+                                        item.Position = dataEnd - entrienoffset;
                                         pos += data.Length;
+                                        dataEnd += data.Length;
                                     }
                                     item.OldPosition = -1;
                                     item.Size = data.Length;
@@ -1063,12 +1068,18 @@ namespace SeldaZa.IO
                                 }
                                 totalsize += item.Size;
                                 msWriter.Write(item.Name);
+                                if (header.Version > 1)
+                                {
+                                    msWriter.Write(item.VolumeLabel);
+                                    msWriter.Write(item.FileName);
+                                }
                                 msWriter.Write((uint)item.Position);
                                 msWriter.Write((uint)item.Size);
                                 msWriter.Write((long)item.Checksum);
                                 msWriter.Write((ushort)item.ImageSize.Width);
                                 msWriter.Write((ushort)item.ImageSize.Height);
                             }
+                            pos = dataEnd;
                             if ((items != null) && items.Count > 0)
                             {
                                 ThumbCacheItem lastItem = items[items.Count - 1];
