@@ -113,10 +113,8 @@ namespace SeldaZa.IOShell
 
                 try
                 {
-                    Native.SHFileOperationW(ref FileOp);
-                    // Returns true whenever the call does not throw, regardless of the shell's
-                    // result code.
-                    return true;
+                    // Returns true only when the shell returns zero and no operation was aborted.
+                    return (Native.SHFileOperationW(ref FileOp) == 0) && FileOp.fAnyOperationsAborted == 0;
                 }
                 catch
                 { }
