@@ -326,12 +326,12 @@ namespace SeldaZa.Imaging
 
                 do
                 {
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     length = BitConverterLittleEndian.ToInt32(sigdata, 0);
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     string type = Encoding.Default.GetString(sigdata, 0, 4);
                     chunkData = ReadChunkData(stream, length);
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     CRC = BitConverter.ToInt32(sigdata, 0);
 
                     chunk = _PngChunck.Parse(type, chunkData, CRC);
@@ -365,12 +365,12 @@ namespace SeldaZa.Imaging
 
                 do
                 {
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     length = BitConverterLittleEndian.ToInt32(sigdata, 0);
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     string type = Encoding.Default.GetString(sigdata, 0, 4);
                     chunkData = ReadChunkData(stream, length);
-                    stream.Read(sigdata, 0, 4);
+                    sigdata = ReadChunkData(stream, 4);
                     CRC = BitConverter.ToInt32(sigdata, 0);
 
                     chunk = _PngChunck.Parse(type, chunkData, CRC);
@@ -501,12 +501,10 @@ namespace SeldaZa.Imaging
                 stream.Write(_png_signature);
                 for (int i = 0; i < _chunks.Count; i++)
                 {
-                    // The length int is written little-endian, while PNG stores lengths
-                    // big-endian.
-                    stream.Write(_chunks[i].Length);
-                    // BinaryWriter puts a length-prefix byte before the string, so each type code
-                    // takes 5 bytes instead of 4.
-                    stream.Write(_chunks[i].type);
+                    // The length int is written big-endian, as PNG stores lengths.
+                    stream.Write(BitConverterLittleEndian.GetBytes(_chunks[i].Length));
+                    // The type code is written as its 4 raw bytes, with no length prefix.
+                    stream.Write(Encoding.Default.GetBytes(_chunks[i].type));
                     stream.Write(_chunks[i].data);
                     stream.Write(_chunks[i].crc);
                 }
