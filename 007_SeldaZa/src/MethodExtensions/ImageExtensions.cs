@@ -18,14 +18,13 @@ namespace SeldaZa.MethodExtensions
         public static Image BlendClone(
           this Image image, float opacity)
         {
-            // The copy is made at the source's own size, so the blend below draws pixel for pixel
-            // onto the copy and nothing is rescaled.
-            var smallImage = new Bitmap(image, image.Size);
+            // A blank bitmap is made at the source's own size, so the blend below draws pixel for
+            // pixel onto it and nothing is rescaled.
+            var smallImage = new Bitmap(image.Width, image.Height);
             using (var g = Graphics.FromImage(smallImage))
             {
-                // The image is drawn again on top of its own copy, so a partly transparent pixel
-                // ends up more opaque than in the source; an opacity of 0 leaves the copy
-                // unchanged. The caller owns the returned bitmap and must dispose it.
+                // The image is drawn onto the blank bitmap with the given opacity; an opacity of 0
+                // leaves it fully transparent. The caller owns the returned bitmap and must dispose it.
                 g.BlendImageUnscaled(image, opacity, Point.Empty);
             }
             return smallImage;
@@ -132,10 +131,10 @@ namespace SeldaZa.MethodExtensions
           this Graphics graphics, Image image, float opacity,
           Point point, int srcX, int srcY, int srcWidth, int srcHeight)
         {
-            // The destination keeps the full image size even when the source rectangle is smaller,
-            // so a smaller source part is stretched to fill it.
+            // The destination takes the source rectangle's size, so the source part is drawn
+            // one to one.
             graphics.BlendImageUnscaled(
-              image, opacity, new Rectangle(point, image.Size),
+              image, opacity, new Rectangle(point.X, point.Y, srcWidth, srcHeight),
               new Rectangle(srcX, srcY, srcWidth, srcHeight));
         }
     }
