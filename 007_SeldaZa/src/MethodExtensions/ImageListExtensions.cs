@@ -240,15 +240,15 @@ namespace SeldaZa.MethodExtensions
                 {
                     var dir = Path.Combine(Path.GetTempPath(), "FileTypeIcons");
                     var path = Path.Combine(dir, "dummyfile" + extension);
-                    // The FileTypeIcons folder is not created here, so it must already exist for
-                    // the write to succeed.
+                    // The FileTypeIcons folder is created when missing, so the write can succeed.
+                    Directory.CreateDirectory(dir);
                     File.WriteAllText(path, null);
                     imageList.Images.Add(existe, Icon.ExtractAssociatedIcon(path));
                     File.Delete(path);
-                    // If the key already exists, the method falls through and returns -1 instead
-                    // of the existing index.
+                    // If the key already exists, the method returns the existing index below.
                     return imageList.Images.Count - 1;
                 }
+                return imageList.Images.IndexOfKey(existe);
             }
             else {
                 // On Windows the size is always Small, whatever size the caller would want.
@@ -277,6 +277,7 @@ namespace SeldaZa.MethodExtensions
                     imageList.Images.Add(existe, Icon.ExtractAssociatedIcon(filename));
                     return imageList.Images.Count - 1;
                 }
+                return imageList.Images.IndexOfKey(existe);
             }
             else
             {
