@@ -138,7 +138,7 @@ namespace SeldaZa.Reflection
                 throw new ArgumentNullException("baseType");
             // Resolves a type nested by name under baseType's full name, not a type derived from
             // it.
-            return Type.GetType(baseType.FullName + "." + className, false, _ignoreCasing);
+            return baseType.Assembly.GetType(baseType.FullName + "+" + className, false, _ignoreCasing);
         }
 
         public Object GetFieldValue(string memberName, object owner)
@@ -390,8 +390,8 @@ namespace SeldaZa.Reflection
         }
 
         /// <summary>
-        /// The cache key appends argument type names in parentheses. A null argument throws on
-        /// GetType().
+        /// The cache key appends argument type names in parentheses. A null argument is keyed as
+        /// "null".
         /// </summary>
         private T CallMethodCore<T>(Type baseType, string memberName, object owner, bool useCaching, params object[] args)
         {
@@ -419,7 +419,7 @@ namespace SeldaZa.Reflection
                 {
                     foreach (var arg in args)
                     {
-                        key += arg.GetType().Name + ",";
+                        key += (arg == null ? "null" : arg.GetType().Name) + ",";
                     }
                     key.TrimEnd(',');
                 }
@@ -446,9 +446,13 @@ namespace SeldaZa.Reflection
                 if (_ignoreCasing)
                     flags |= BindingFlags.IgnoreCase;
 
-                // GetMethod by name throws AmbiguousMatchException for overloaded names, and it
-                // does not search private methods of base types.
-                mi = baseType.GetMethod(memberName, flags);
+                // Overloads are told apart by the argument types; GetMethod does not search
+                // private methods of base types.
+                Type[] argTypes = args == null ? Type.EmptyTypes : Array.ConvertAll(args, a => a == null ? null : a.GetType());
+                if (Array.IndexOf(argTypes, null) >= 0)
+                    mi = baseType.GetMethod(memberName, flags);
+                else
+                    mi = baseType.GetMethod(memberName, flags, null, argTypes, null);
                 if (mi != null & useCaching)
                     ReflectionCache[key] = mi;
             }
