@@ -177,6 +177,7 @@ namespace SeldaZa.Text
                             }
                             sb.Insert(lineStart + 1, '\n');
                             pos += 1;
+                            currentText = sb.ToString(lineStart + 2, sb.Length - lineStart - 2);
 
                         }
                     }
@@ -192,12 +193,11 @@ namespace SeldaZa.Text
         }
 
         /// <summary>
-        /// The wrapping uses SystemFonts.DefaultFont, not font, but selectedSize is measured with
-        /// font. The out size can therefore differ from the font used to wrap.
+        /// The wrapping uses font, and selectedSize is measured with the same font.
         /// </summary>
         public static string AdjustString(string text, System.Drawing.Font font, int maxWidth, bool noPadding, out System.Drawing.Size selectedSize)
         {
-            string newString = AdjustString(text, SystemFonts.DefaultFont, maxWidth, false);
+            string newString = AdjustString(text, font, maxWidth, false);
             selectedSize = TextRenderer.MeasureText(newString, font, new Size(maxWidth, 0));
             return newString;
         }
@@ -295,6 +295,7 @@ namespace SeldaZa.Text
                             }
                             sb.Insert(lineStart + 1, '\n');
                             pos += 1;
+                            currentText = sb.ToString(lineStart + 2, sb.Length - lineStart - 2);
 
                         }
                     }
@@ -310,12 +311,11 @@ namespace SeldaZa.Text
         }
 
         /// <summary>
-        /// Wraps with the Graphics-free overload and the default font, then measures the result
-        /// with graphics and font.
+        /// Wraps with graphics and font, then measures the result with graphics and font.
         /// </summary>
         public static string AdjustString(System.Drawing.Graphics graphics, string text, System.Drawing.Font font, int maxWidth, bool noPadding, out System.Drawing.Size selectedSize)
         {
-            string newString = AdjustString(text, SystemFonts.DefaultFont, maxWidth, false);
+            string newString = AdjustString(graphics, text, font, maxWidth, false);
             selectedSize = TextRenderer.MeasureText(graphics, newString, font, new Size(maxWidth, 0));
             return newString;
         }
@@ -366,8 +366,10 @@ namespace SeldaZa.Text
                 ms.Position = 0;
                 using (var zip = new System.IO.Compression.GZipStream(ms, System.IO.Compression.CompressionMode.Decompress))
                 {
-                    // A single Read call fills the buffer.
-                    zip.Read(buffer, 0, buffer.Length);
+                    // Read until the buffer is full or the stream ends.
+                    int read = 0, n;
+                    while (read < buffer.Length && (n = zip.Read(buffer, read, buffer.Length - read)) > 0)
+                        read += n;
                 }
 
                 return System.Text.Encoding.UTF8.GetString(buffer);
