@@ -73,11 +73,19 @@ namespace SeldaZa.Windows.Forms
 		}
 
 		/// <summary>
-		/// Clears every subscriber and unhooks from the control. After this, a new handle of the
-		/// same control is not attached until a different control is assigned first.
+		/// Clears every subscriber and unhooks from the control, unless the handle is being
+		/// recreated. Otherwise, a new handle of the same control is not attached until a
+		/// different control is assigned first.
 		/// </summary>
 		internal void OnHandleDestroyed(object sender, EventArgs e)
 		{
+			if (((Control)sender).RecreatingHandle)
+			{
+				this.ReleaseHandle();
+
+				return;
+			}
+
 			this.AnyCommandPressed = null;
 			this.AudioCommandPressed = null;
 			this.BrowserCommandPressed = null;
@@ -301,7 +309,7 @@ namespace SeldaZa.Windows.Forms
 		public ApplicationCommandInfo(System.IntPtr intptr)
 		{
 			// Layout: bits 0-15 key state, bits 16-27 command, bits 28-31 device.
-			int lParam = intptr.ToInt32();
+			int lParam = unchecked((int)intptr.ToInt64());
 			this.keystate = (ushort)(lParam);
 			// Shifting left 4 drops the device bits, and the arithmetic shift right 20 leaves the
 			// 12-bit command. For lParam 0x800E0000 the command is 0x00E = 14.
