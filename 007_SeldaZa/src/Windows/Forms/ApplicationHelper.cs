@@ -22,7 +22,8 @@ namespace SeldaZa.Windows.Forms
 			get
 			{
 				return GetDataPath(
-					Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
+					Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+					false, true
 					);
 			}
 		}
@@ -37,7 +38,7 @@ namespace SeldaZa.Windows.Forms
 			{
 				return GetDataPath(
 					Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-					true
+					true, true
 					);
 			}
 		}
@@ -117,10 +118,10 @@ namespace SeldaZa.Windows.Forms
 				productName, version
 				);
 			// The check and the create run under one lock so calls in this process don't race to
-			// create the same folder. The folder exists when the path is returned.
+			// create the same folder. When requested, the folder exists when the path is returned.
 			lock (internalSyncObject)
 			{
-				if (!Directory.Exists(dataPath))
+				if (createIfNotExists && !Directory.Exists(dataPath))
 				{
 					Directory.CreateDirectory(dataPath);
 				}
