@@ -38,7 +38,10 @@ namespace SeldaZa.Windows.Forms
 		{
 			this.choiceDialog = choiceDialog;
 			if (choiceDialog == null)
+			{
+				buttons = new[] { button1 };
 				return;
+			}
 
 			if (!string.IsNullOrEmpty(choiceDialog.Title))
 				this.Text = choiceDialog.Title;
@@ -383,7 +386,8 @@ namespace SeldaZa.Windows.Forms
 			// Tag holds the item set in the constructors.
 			ChoiceDialogItem item = ((Control)sender).Tag as ChoiceDialogItem;
 			item.Checked = true;
-			choiceDialog.SelectedItem = item;
+			if (choiceDialog != null)
+				choiceDialog.SelectedItem = item;
 			DialogResult = DialogResult.OK;
 			Close();
 		}
