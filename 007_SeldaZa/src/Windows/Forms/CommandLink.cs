@@ -199,10 +199,13 @@ namespace SeldaZa.Windows.Forms
         }
         protected override void OnBackColorChanged(EventArgs e)
         {
-            // A changed back color keeps a flat border in the normal states and a darker one in
-            // the others. The darkening here is 0.075, while the State setter uses 0.25.
-            if (mState == CommandLinkState.UncheckedNormal || mState == CommandLinkState.CheckedNormal)
+            // A changed back color keeps a flat border in the unchecked normal state, the Highlight
+            // border in the checked normal state and a darker one in the others.
+            // The darkening here is 0.075, while the State setter uses 0.25.
+            if (mState == CommandLinkState.UncheckedNormal)
                 BorderColorPen = new Pen(BackColor);
+            else if (mState == CommandLinkState.CheckedNormal)
+                BorderColorPen = SystemPens.Highlight;
             else
                 BorderColorPen = new Pen(ColorMixer.Dark(BackColor, 0.075f));
 
