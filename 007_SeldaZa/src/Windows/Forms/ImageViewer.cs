@@ -327,6 +327,7 @@ namespace SeldaZa.Windows.Forms
             {
                 this.cachedImageSize = Size.Empty;
                 this.panel1.Enabled = false;
+                this.thumb = null;
 
                 this.filename = "Sans-nom";
                 this.fileType = "Inconnu";
@@ -439,7 +440,7 @@ namespace SeldaZa.Windows.Forms
                                 // 128 x 128. It is extracted once and reused. If nothing is
                                 // returned, the thumbnail box is left empty.
                                 using (Icon x = SeldaZa.Drawing.IconTools.ExtractIcon(Environment.ExpandEnvironmentVariables(@"%systemroot%\system32\imageres.dll"), -72, 128, 128))
-                                    this.defaultImage = x.ToBitmap();
+                                    this.defaultImage = x != null ? x.ToBitmap() : null;
                             }
                             if (this.defaultImage != null)
                                 e.Graphics.DrawImageCentered(this.defaultImage, new Rectangle(infopanelLayout.X, infopanelLayout.Y + 11, infopanelLayout.Width, 90));
@@ -493,16 +494,16 @@ namespace SeldaZa.Windows.Forms
                 // threshold, and bit 0x2 records which side of it the last change was for.
                 if ((this.showInfoPanel & 0x2) == 0)
                 {
-                    if (size.Width < (100 + this.infoPanelWidth))
+                    if (size.Width >= (100 + this.infoPanelWidth))
                     {
                         this.showInfoPanel |= (0x2);
-                        this.pictureViewer1.Width = size.Width;
+                        this.pictureViewer1.Width = size.Width - this.infoPanelWidth;
                     }
                 }
-                else if (size.Width >= (100 + this.infoPanelWidth))
+                else if (size.Width < (100 + this.infoPanelWidth))
                 {
                     this.showInfoPanel &= unchecked((short)(~(0x2)));
-                    this.pictureViewer1.Width = size.Width - this.infoPanelWidth;
+                    this.pictureViewer1.Width = size.Width;
                 }
             }
 
@@ -569,7 +570,7 @@ namespace SeldaZa.Windows.Forms
         private void OnBrowseImage(ImageViewerBrowseImageEventArgs e)
         {
             ImageViewerBrowseImageEventHandler handler = this.BrowseImage;
-            if (handler != null) handler(this, e);
+            if (handler != null) handler(this, e); else return;
 
             if (!e.Cancel)
             {
