@@ -31,6 +31,7 @@ namespace SeldaZa.Windows.Forms
 		private object userData = null;
 
 		private Timer closeTimer = null;
+		private bool userClosePending = false;
 
 		private ProgressDialogForm form = null;
 
@@ -635,6 +636,13 @@ namespace SeldaZa.Windows.Forms
 
 		private void StartCloseTimer()
 		{
+			ProgressDialogForm f = form;
+			if (f != null && f.InvokeRequired)
+			{
+				f.BeginInvoke(new MethodInvoker(StartCloseTimer));
+				return;
+			}
+
 			// Auto-close needs all three: the flag set, the window shown, and the value at or past
 			// Maximum. Otherwise any pending timer is torn down.
 			if (closeOnCompleted && visible && progressValue >= Maximum)
@@ -649,7 +657,7 @@ namespace SeldaZa.Windows.Forms
 				// The one-second delay lets the finished bar be seen before the window closes.
 				closeTimer.Start();
 			}
-			else
+			else if (!userClosePending)
 				StopCloseTimer();
 		}
 
@@ -663,6 +671,7 @@ namespace SeldaZa.Windows.Forms
 					// stops the old timer first, so the new delay applies.
 					closeTimer = new Timer() { Interval = delay };
 					closeTimer.Tick += userCloseTimer_Tick;
+					userClosePending = true;
 				}
 				closeTimer.Start();
 			}
@@ -692,6 +701,7 @@ namespace SeldaZa.Windows.Forms
 				catch { }
 				closeTimer.Dispose();
 				closeTimer = null;
+				userClosePending = false;
 			}
 		}
 
