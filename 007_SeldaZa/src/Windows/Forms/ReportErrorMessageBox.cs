@@ -29,7 +29,7 @@ namespace SeldaZa.Windows.Forms
 
         public static DialogResult Show(string message, string caption, string instruction, string expandedMessage, string footer)
         {
-            return Show((IWin32Window)null, message, caption, instruction, expandedMessage, footer);
+            return Show((IWin32Window)null, message, caption, instruction, expandedMessage, null, footer);
         }
 
         public static DialogResult Show(IWin32Window form, string message)
@@ -124,9 +124,9 @@ namespace SeldaZa.Windows.Forms
 
                     foreach (Match current in matches)
                     {
-                        // Start is the tag's index in the unmodified footer, and Length is the
+                        // Start is the tag's index in the rewritten footer, and Length is the
                         // inner text length, not the tag length.
-                        var hReference = new ReportErrorLinkArea(current.Index, current.Groups["innerHtml"].Length, current.Groups["innerHtml"].Value, null);
+                        var hReference = new ReportErrorLinkArea(current.Index - totalLength, current.Groups["innerHtml"].Length, current.Groups["innerHtml"].Value, null);
 
                         if (current.Groups["attributes"].Success 
                             && current.Groups["attribute"].Success 
@@ -151,15 +151,16 @@ namespace SeldaZa.Windows.Forms
                         // hLength is kept parallel to linkareas and holds each whole tag's length,
                         // which the rewrite loop needs.
                         hLength.Add(current.Length);
+                        totalLength += current.Length - current.Groups["innerHtml"].Length;
                     }
 
-                    // Each tag is replaced by its inner text. totalLength counts the characters
-                    // already removed, so later indexes shift into the shortened string. For
+                    // Each tag is replaced by its inner text. Start already excludes the characters
+                    // removed by earlier tags, so later indexes fall in the shortened string. For
                     // example, an 18-character tag around "go" pulls every later link 16
                     // characters left.
                     foreach (var area in linkareas)
                     {
-                        fMessage = fMessage.Remove(area.Start - totalLength, hLength[linkareas.IndexOf(area)]).Insert(area.Start - totalLength, area.Text);
+                        fMessage = fMessage.Remove(area.Start, hLength[linkareas.IndexOf(area)]).Insert(area.Start, area.Text);
                         totalLength += hLength[linkareas.IndexOf(area)] - area.Length;
                     }
                 }
