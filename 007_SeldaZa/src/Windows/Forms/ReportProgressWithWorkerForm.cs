@@ -94,6 +94,12 @@ namespace SeldaZa.Windows.Forms
             this.AllowCancel = true;
             this.ProgressValue = this.lastPercent = this.ProgressMinimum;
             this.Message = this.lastStatus = this.DefaultMessage;
+            this.BackgroundWorker.DoWork -= new DoWorkEventHandler(backgroundWorker_DoWork);
+            this.BackgroundWorker.ProgressChanged -= new System.ComponentModel.ProgressChangedEventHandler(backgroundWorker_ProgressChanged);
+            this.BackgroundWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
+            this.BackgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
+            this.BackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(backgroundWorker_ProgressChanged);
+            this.BackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
             this.BackgroundWorker.RunWorkerAsync(this.Argument);
         }
 
@@ -132,8 +138,8 @@ namespace SeldaZa.Windows.Forms
                 this.DialogResult = DialogResult.OK;
             }
 
-            // Once detached, the worker raises nothing more into this form, and a later OnLoad
-            // calls RunWorkerAsync without handlers attached.
+            // Once detached, the worker raises nothing more into this form until a later OnLoad
+            // attaches the handlers again.
             this.BackgroundWorker.DoWork -= new DoWorkEventHandler(backgroundWorker_DoWork);
             this.BackgroundWorker.ProgressChanged -= new System.ComponentModel.ProgressChangedEventHandler(backgroundWorker_ProgressChanged);
             this.BackgroundWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
