@@ -641,11 +641,10 @@ namespace SeldaZa.Windows.Forms
                         foreach (TaskDialogButton b in mButtons)
                             b.Selected = (int)b.DialogResult == button;
 
-                    // Compares the returned radio id against the list position j. Radio buttons
-                    // given ids of 9 or more by the counter will therefore not match position j.
-                    if (radioButton >= currentButtonIndex)
-                        for (int j = 0; j < mRadioButtons.Count; j++)
-                            mRadioButtons[j].Selected = (j == radioButton);
+                    // Compares the returned radio id against each radio button's assigned id,
+                    // so the button whose id matches is marked selected.
+                    for (int j = 0; j < mRadioButtons.Count; j++)
+                        mRadioButtons[j].Selected = (mRadioButtons[j].Index == radioButton);
 
                     VerificationChecked = verificationCheckMark;
 
