@@ -40,7 +40,7 @@ namespace SeldaZa.Windows.Forms
 
         /// <summary>
         /// An item that already carries an index is taken to be in another collection and is
-        /// rejected. A TaskDialogButton with a DialogResult set is rejected too, because its Index
+        /// rejected. A TaskDialogButton with a DialogResult set is exempt, because its Index
         /// is never -1.
         /// </summary>
         protected override void InsertItem(int index, T item)
@@ -55,7 +55,7 @@ namespace SeldaZa.Windows.Forms
                 TaskDialogButton b = item as TaskDialogButton;
                 if (b != null)
                 {
-                    if (item.Index > -1 && b.DialogResult != TaskDialogResult.None)
+                    if (item.Index > -1 && b.DialogResult == TaskDialogResult.None)
                         throw new ArgumentException("TaskButton is already owned by a TaskDialog.");
                 }
                 else
@@ -76,8 +76,7 @@ namespace SeldaZa.Windows.Forms
             else
             {
                 for (int i = index; i < Items.Count; i++)
-                    if (Items[i].Index == -1)
-                        Items[i].Index = i;
+                    Items[i].Index = i;
             }
         }
 
@@ -98,8 +97,7 @@ namespace SeldaZa.Windows.Forms
                 }
                 else
                 {
-                    if (Items[i].Index == -1)
-                        Items[i].Index = i;
+                    Items[i].Index = i;
                 }
             }
         }
@@ -116,7 +114,7 @@ namespace SeldaZa.Windows.Forms
                 TaskDialogButton b = item as TaskDialogButton;
                 if (b != null)
                 {
-                    if (item.Index > -1 && b.DialogResult != TaskDialogResult.None)
+                    if (item.Index > -1 && b.DialogResult == TaskDialogResult.None)
                         throw new ArgumentException("TaskButton is already owned by a TaskDialog.");
                 }
                 else
