@@ -97,9 +97,9 @@ namespace SeldaZa.Windows.Forms
         private void SetDefaultDropDownDirection()
         {
             this.skipDropDownDirection = true;
-            // PopupMenuAlignment (Left = 0, Right = 1) plus 2 gives
+            // PopupMenuAlignment (Left = 0, Right = 1) plus 4 gives
             // ToolStripDropDownDirection.Left or Right.
-            var wmt = (ToolStripDropDownDirection)(SystemInformation.PopupMenuAlignment + 2);
+            var wmt = (ToolStripDropDownDirection)(SystemInformation.PopupMenuAlignment + 4);
             this.DropDownDirection = wmt;
             this.skipDropDownDirection = false;
         }
