@@ -27,6 +27,11 @@ namespace SeldaZa.Windows.Forms
                     // Walks up OwnerItem links to the top-level item, whose drop-down closes all
                     // nested ones.
                     ToolStripItem parentDropDownItem = toolStripItem.OwnerItem;
+                    if(parentDropDownItem == null)
+                    {
+                        (toolStripItem.Owner as ToolStripDropDown)?.Close();
+                        return true;
+                    }
                     while(parentDropDownItem.OwnerItem != null)
                     {
                         parentDropDownItem = parentDropDownItem.OwnerItem;
