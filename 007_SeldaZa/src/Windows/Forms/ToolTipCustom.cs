@@ -473,6 +473,9 @@ namespace SeldaZa.Windows.Forms
                         mouseHook.Control = null;
                         mouseHook = null;
                     }
+                    if (kTopLevelControl is System.Windows.Forms.Form) {
+                        (kTopLevelControl as System.Windows.Forms.Form).Deactivate -= new EventHandler(topLevelControl_Deactivate);
+                    }
                     currentOwner = null;
                 }
                 kIsDisposed = true;
@@ -771,7 +774,7 @@ namespace SeldaZa.Windows.Forms
             ToolStripDropDownDirection dir;
             switch (direction) {
                 case ToolTipDirection.AboveLeft: dir = ToolStripDropDownDirection.AboveLeft; break;
-                case ToolTipDirection.AboveRight: dir = ToolStripDropDownDirection.AboveLeft; break;
+                case ToolTipDirection.AboveRight: dir = ToolStripDropDownDirection.AboveRight; break;
                 case ToolTipDirection.BelowLeft: dir = ToolStripDropDownDirection.BelowLeft; break;
                 case ToolTipDirection.BelowRight: dir = ToolStripDropDownDirection.BelowRight; break;
                 case ToolTipDirection.Left: dir = ToolStripDropDownDirection.Left; break;
@@ -1026,8 +1029,8 @@ namespace SeldaZa.Windows.Forms
             DetachMainEvents(control);
             DetachTrackingEvents(control);
 
+            StopShowTimer(control);
             if (currentOwner == control) {
-                StopShowTimer(control);
                 HideInternal(control, true);
                 currentOwner = null;
             }
