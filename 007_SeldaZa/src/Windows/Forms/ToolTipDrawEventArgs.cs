@@ -136,7 +136,7 @@ namespace SeldaZa.Windows.Forms
         }
         public void DrawTitle(TextFormatFlags flags)
         {
-            TextRenderer.DrawText(this.graphics, this.toolTipText, this.titleFont, this.titleBounds, this.foreColor, flags);
+            TextRenderer.DrawText(this.graphics, this.associatedToolTip.Title, this.titleFont, this.titleBounds, this.foreColor, flags);
         }
     }
 }
