@@ -303,8 +303,8 @@ namespace Sims4TrayImporter.PackData
 				string[] partList = value.Split('-');
 				if (partList.Length > 0)
 				{
-					bool isBigEndian = (partList[0].Length > 10);
-					if (isBigEndian)
+					bool isInstanceFirst = (partList[0].Length > 10);
+					if (isInstanceFirst)
 						return new ResourceKey(uint.Parse(partList[1].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), uint.Parse(partList[2].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), ulong.Parse(partList[0].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier));
 					else
 						return new ResourceKey(uint.Parse(partList[0].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), uint.Parse(partList[1].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier), ulong.Parse(partList[2].Replace("0x", ""), System.Globalization.NumberStyles.AllowHexSpecifier));
