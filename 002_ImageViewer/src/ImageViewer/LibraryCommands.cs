@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using SeldaZa.Windows.Forms;
+using Sims4.GameData;
 using Sims4.GameData.Resources;
 
 namespace ImageViewer
@@ -175,7 +176,7 @@ namespace ImageViewer
                     }
                     // Entries with compression type 0xFFE0 or a non-image type are ignored
                     // silently. No file is written and no message is shown.
-                    if ((int)selectedEntry.mnCompressionType != 0xFFE0 && ImageUtility.IsImage(selectedEntry.mType))
+                    if (selectedEntry.mnCompressionType != Package.CompressionType.DeletedRecord && ImageUtility.IsImage(selectedEntry.mType))
                     {
                         bool error = false;
                         using (Image image = ConvertToImage(ref selectedEntry, null, restore))
@@ -258,7 +259,7 @@ namespace ImageViewer
                                 // without being reported. An instance already in restoredDDS is
                                 // also skipped, so once a restored texture has been written, later
                                 // entries sharing that FullInstance produce no second file.
-                                if ((int)item.mnCompressionType != 0xFFE0 && ImageUtility.IsImage(item.mType) && restoredDDS.IndexOf(item.FullInstance) == -1)
+                                if (item.mnCompressionType != Package.CompressionType.DeletedRecord && ImageUtility.IsImage(item.mType) && restoredDDS.IndexOf(item.FullInstance) == -1)
                                 {
                                     using (Image image = ConvertToImage(ref item, restoredDDS, restore))
                                     {
@@ -457,7 +458,7 @@ namespace ImageViewer
                                 for (int i = c; i < Math.Min(c + 500, count); i++)
                                 {
                                     var item = Store.DisplayedEntriesInternal[SourceControl.SelectedIndices[i]];
-                                    if ((int)item.mnCompressionType != 0xFFE0 && ImageUtility.IsImage(item.mType) && restoredDDS.IndexOf(item.FullInstance) == -1)
+                                    if (item.mnCompressionType != Package.CompressionType.DeletedRecord && ImageUtility.IsImage(item.mType) && restoredDDS.IndexOf(item.FullInstance) == -1)
                                     {
                                         try
                                         {

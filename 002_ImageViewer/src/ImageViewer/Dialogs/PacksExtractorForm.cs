@@ -289,8 +289,8 @@ namespace ImageViewer.Dialogs
                                                             Name = GetLocalizedString(regionDesc.RegionNameKey),
                                                             Description = GetLocalizedString(regionDesc.RegionDescKey),
                                                             IsDestination = regionDesc.IsDestinationWorld,
-                                                            OverlayLayerKey = new ResourceKeyInstanceFirst(regionDesc.OverlayImageFileNameHash, 0x00B2D882, 0),
-                                                            ParallaxLayerKeys = regionDesc.ParallaxLayerImageFileNameHash.Select(k => new ResourceKeyInstanceFirst(k, 0x00B2D882, 0)).ToArray()
+                                                            OverlayLayerKey = new ResourceKeyInstanceFirst(regionDesc.OverlayImageFileNameHash, (uint)Enums.ImageType.DDS, 0),
+                                                            ParallaxLayerKeys = regionDesc.ParallaxLayerImageFileNameHash.Select(k => new ResourceKeyInstanceFirst(k, (uint)Enums.ImageType.DDS, 0)).ToArray()
                                                         });
                                                     }
                                                 }

@@ -144,7 +144,7 @@ namespace Sims4TrayImporter.Helpers
                     foreach (var pi in p.Entries)
                     {
                         // Ignore deleted items
-                        if ((int)pi.mnCompressionType == 0xFFE0)
+                        if (pi.mnCompressionType == Package.CompressionType.DeletedRecord)
                             continue;
 
                         // MTX only needs a limited resource set
