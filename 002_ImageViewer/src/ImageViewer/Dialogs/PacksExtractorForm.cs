@@ -762,8 +762,8 @@ namespace ImageViewer.Dialogs
                             var image = region.ParallaxLayers.FirstOrDefault(k => k != null);
                             if (image != null)
                             {
-                                var aspect1 = image.Size;
-                                var layered = new Bitmap(aspect1.Width, aspect1.Height, PixelFormat.Format32bppPArgb);
+                                var layerSize = image.Size;
+                                var layered = new Bitmap(layerSize.Width, layerSize.Height, PixelFormat.Format32bppPArgb);
                                 using (Graphics g = Graphics.FromImage(layered))
                                 {
                                     for (int l = 0; l < depth; ++l)
@@ -771,7 +771,7 @@ namespace ImageViewer.Dialogs
                                         var layer = region.ParallaxLayers[l];
                                         if (layer != null)
                                         {
-                                            g.DrawImage(layer, new Rectangle(Point.Empty, aspect1));
+                                            g.DrawImage(layer, new Rectangle(Point.Empty, layerSize));
                                         }
                                     }
                                 }
@@ -788,17 +788,17 @@ namespace ImageViewer.Dialogs
 
                                 // Frames take the first parallax layer's size, or 512x512 when
                                 // there is none.
-                                var aspect1 = region.ParallaxLayers?.FirstOrDefault()?.Size ?? new Size(512, 512);
-                                var size1 = region.OverlayLayer?.Size ?? Size.Empty;
+                                var frameSize = region.ParallaxLayers?.FirstOrDefault()?.Size ?? new Size(512, 512);
+                                var overlaySize = region.OverlayLayer?.Size ?? Size.Empty;
 
-                                if (!size1.IsEmpty)
+                                if (!overlaySize.IsEmpty)
                                 {
                                     // The overlay is an 8x8 sprite sheet; each cell becomes a
                                     // frame placed centred at the bottom. E.g. a 1024x1024 sheet
                                     // gives 64 frames of 128x128.
                                     var layered = new Image[8 * 8];
-                                    int width = size1.Width / 8;
-                                    int height = size1.Height / 8;
+                                    int width = overlaySize.Width / 8;
+                                    int height = overlaySize.Height / 8;
                                     int idx = 0;
 
                                     for (int y = 0; y < 8; ++y)
@@ -806,12 +806,12 @@ namespace ImageViewer.Dialogs
                                         for (int x = 0; x < 8; ++x)
                                         {
                                             var image = region.OverlayLayer;
-                                            var layer = new Bitmap(aspect1.Width, aspect1.Height, PixelFormat.Format32bppPArgb);
+                                            var layer = new Bitmap(frameSize.Width, frameSize.Height, PixelFormat.Format32bppPArgb);
                                             using (Graphics g = Graphics.FromImage(layer))
                                             {
                                                 g.DrawImage(
                                                     image, 
-                                                    new Rectangle((aspect1.Width - width) / 2, aspect1.Height - height, width, height), 
+                                                    new Rectangle((frameSize.Width - width) / 2, frameSize.Height - height, width, height), 
                                                     new Rectangle(x * width, y * height, width, height),
                                                     GraphicsUnit.Pixel);
                                             }

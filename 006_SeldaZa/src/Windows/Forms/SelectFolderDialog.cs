@@ -524,7 +524,7 @@ namespace SeldaZa.Windows.Forms
       // The modern dialog is driven through non-public members of System.Windows.Forms, so
       // renaming on that side makes these calls fail at run time.
       var reflector = new Reflector("System.Windows.Forms");
-      uint num = 0;
+      uint cookie = 0;
       var type = reflector.GetType("FileDialogNative.IFileDialog");
       var frm = reflector.Call(ofd, "CreateVistaDialog");
       reflector.Call(ofd, "OnBeforeVistaDialog", frm);
@@ -537,21 +537,21 @@ namespace SeldaZa.Windows.Forms
       // The event sink lets the OpenFileDialog raise FileOk, which is how FolderOk handlers wired
       // to ofd get called.
       var vistaDialogEvent = reflector.New("FileDialog.VistaDialogEvents", ofd);
-      var parameters = new object[] { vistaDialogEvent, num };
+      var parameters = new object[] { vistaDialogEvent, cookie };
       // Advise writes the cookie back into the array, so it is read from parameters after the call
-      // rather than from num.
+      // rather than from the local.
       reflector.CallAs2(type, frm, "Advise", parameters);
-      num = (uint)parameters[1];
+      cookie = (uint)parameters[1];
       try
       {
         // Show returns an HRESULT; zero means the user confirmed, anything else, including cancel,
         // counts as not OK.
-        int num2 = (int)reflector.CallAs(type, frm, "Show", hWndOwner);
-        return num2 == 0;
+        int hresult = (int)reflector.CallAs(type, frm, "Show", hWndOwner);
+        return hresult == 0;
       }
       finally
       {
-        reflector.CallAs(type, frm, "Unadvise", num);
+        reflector.CallAs(type, frm, "Unadvise", cookie);
         // Keeps the event sink reachable until Unadvise has run, so it is not collected while the
         // native dialog still holds it.
         GC.KeepAlive(vistaDialogEvent);
