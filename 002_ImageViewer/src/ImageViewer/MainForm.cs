@@ -268,9 +268,9 @@ namespace ImageViewer
         float amount = 10f * (1f - backColor.GetBrightness());
         if ((double) amount > 1.0)
           amount = 1f;
-        this.imageSizeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
-        this.imageFormatLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
-        this.imageTypeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
+        this.imageSizeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
+        this.imageFormatLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
+        this.imageTypeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
       }
 
       /// <summary>
@@ -314,12 +314,12 @@ namespace ImageViewer
         this.miFindCovers.Text = Strings.TOOLS_FindCovers;
         this.miAbout.Text = Strings.HELP_About;
         this.searchTextBox1.PlaceholderText = Strings.IDHint;
-        this.toolTip1.SetToolTip((Control) this.imageSizeLabel, Strings.SEARCH_Size);
-        this.toolTip1.SetToolTip((Control) this.imageFormatLabel, Strings.SEARCH_Format);
-        this.toolTip1.SetToolTip((Control) this.imageTypeLabel, Strings.SEARCH_Type);
-        this.toolTip1.SetToolTip((Control) this.imageCountLabel, Strings.SEARCH_TextureCount);
-        this.toolTip1.SetToolTip((Control) this.btnRemoveImageCustomSize, Strings.Hint_RemoveCustomSize);
-        this.toolTip1.SetToolTip((Control) this.btnRemoveFilters, Strings.Hint_RemoveFilters);
+        this.toolTip1.SetToolTip(this.imageSizeLabel, Strings.SEARCH_Size);
+        this.toolTip1.SetToolTip(this.imageFormatLabel, Strings.SEARCH_Format);
+        this.toolTip1.SetToolTip(this.imageTypeLabel, Strings.SEARCH_Type);
+        this.toolTip1.SetToolTip(this.imageCountLabel, Strings.SEARCH_TextureCount);
+        this.toolTip1.SetToolTip(this.btnRemoveImageCustomSize, Strings.Hint_RemoveCustomSize);
+        this.toolTip1.SetToolTip(this.btnRemoveFilters, Strings.Hint_RemoveFilters);
         // BeginUpdate/EndUpdate pair so the combo box redraws once after the item texts change in
         // place.
         this.chImageSizeValues.BeginUpdate();
@@ -372,7 +372,7 @@ namespace ImageViewer
           return;
         this.miThemeDefault.Checked = false;
         this.miThemeDark.Checked = true;
-        Theme.CurrentTheme = (Theme) new ThemeDark();
+        Theme.CurrentTheme = new ThemeDark();
         this.rootLayout.Padding = new Padding(6, 4, 6, 6);
         Theme currentTheme = Theme.CurrentTheme;
         this.BackColor = currentTheme.MainColor;
@@ -415,7 +415,7 @@ namespace ImageViewer
         // Cached menu sizes are dropped before owner-draw is turned on, so measuring starts from
         // the current texts and fonts.
         this.ClearCalcCache();
-        this.InitMenuItemsOwnerDraw((System.Windows.Forms.Menu) this.mainMenu);
+        this.InitMenuItemsOwnerDraw(this.mainMenu);
         // Must follow InitMenuItemsOwnerDraw: the native menu handle it changes belongs to the
         // main menu that was just rebuilt.
         this.settheme();
@@ -425,9 +425,9 @@ namespace ImageViewer
         float amount = 10f * (1f - backColor.GetBrightness());
         if ((double) amount > 1.0)
           amount = 1f;
-        this.imageSizeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
-        this.imageFormatLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
-        this.imageTypeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
+        this.imageSizeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
+        this.imageFormatLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
+        this.imageTypeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
         this.BringToFront();
       }
 
@@ -486,7 +486,7 @@ namespace ImageViewer
         IEnumerable<SeldaZa.Windows.Forms.PictureViewer> source = this.previewPane.Controls[0].Controls.OfType<SeldaZa.Windows.Forms.PictureViewer>();
         foreach (SeldaZa.Windows.Forms.PictureViewer pictureViewer in source)
         {
-          ((Control) pictureViewer).BackColor = Color.Silver;
+          pictureViewer.BackColor = Color.Silver;
           pictureViewer.ResetCheckerColor();
           pictureViewer.ResetBoardColor();
         }
@@ -515,7 +515,7 @@ namespace ImageViewer
             menuItem.MeasureItem -= new MeasureItemEventHandler(this.MainMenuItem_MeasureItem);
             menuItem.MeasureItem -= new MeasureItemEventHandler(this.MainMenuItem_MeasureItem);
           }
-          this.UninitMenuItemsOwnerDraw((System.Windows.Forms.Menu) menuItem);
+          this.UninitMenuItemsOwnerDraw(menuItem);
         }
         // Called after owner-draw is removed so the native menu falls back to default brushes.
         this.unsettheme();
@@ -523,11 +523,11 @@ namespace ImageViewer
         float amount = 10f * (1f - backColor.GetBrightness());
         if ((double) amount > 1.0)
           amount = 1f;
-        this.imageSizeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
-        this.imageFormatLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
-        this.imageTypeLabel.Image = (Image) this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
+        this.imageSizeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagesize, amount);
+        this.imageFormatLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imageformat2, amount);
+        this.imageTypeLabel.Image = this.ImageBlackToWhite(ImageViewer.Properties.Resources.imagetype, amount);
         // Cleared last because the calls above still read the theme.
-        Theme.CurrentTheme = (Theme) null;
+        Theme.CurrentTheme = null;
       }
 
       /// <summary>
@@ -558,19 +558,19 @@ namespace ImageViewer
           {
             color = Theme.CurrentTheme.WorkColor;
             using (SolidBrush solidBrush = new SolidBrush(color))
-              e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+              e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
           else if ((e.State & DrawItemState.HotLight) != DrawItemState.None)
           {
             color = Theme.CurrentTheme.ButtonHotColor;
             using (SolidBrush solidBrush = new SolidBrush(color))
-              e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+              e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
           else
           {
             color = Theme.CurrentTheme.MainColor;
             using (SolidBrush solidBrush = new SolidBrush(color))
-              e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+              e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
           Rectangle bounds = e.Bounds;
           TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding;
@@ -578,7 +578,7 @@ namespace ImageViewer
           // menu.
           if ((e.State & DrawItemState.NoAccelerator) == DrawItemState.NoAccelerator)
             flags |= TextFormatFlags.HidePrefix;
-          TextRenderer.DrawText((IDeviceContext) e.Graphics, (sender as MenuItem).Text, e.Font, bounds, (e.State & DrawItemState.Disabled) == DrawItemState.None ? Theme.CurrentTheme.ForeColor : Color.Gray, color, flags);
+          TextRenderer.DrawText(e.Graphics, (sender as MenuItem).Text, e.Font, bounds, (e.State & DrawItemState.Disabled) == DrawItemState.None ? Theme.CurrentTheme.ForeColor : Color.Gray, color, flags);
           // Only the first bar item goes on to paint the strip below the bar.
           if (e.Index != 0)
             return;
@@ -588,7 +588,7 @@ namespace ImageViewer
           Rectangle rectangle = new Rectangle(0, e.Bounds.Bottom, System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width + 20, 1);
           color = Theme.CurrentTheme.MainColor;
           using (SolidBrush solidBrush = new SolidBrush(color))
-            e.Graphics.FillRectangle((Brush) solidBrush, rectangle);
+            e.Graphics.FillRectangle(solidBrush, rectangle);
           // Handed back at once: unlike .NET's, Mono's Graphics keeps the DC busy when disposed.
           IntPtr hdc = e.Graphics.GetHdc();
           Standards.ExcludeClipRect(hdc, rectangle.X, rectangle.Y, rectangle.Right, rectangle.Bottom);
@@ -614,9 +614,9 @@ namespace ImageViewer
 
       private void ClearCalcCache()
       {
-        this._menuitemMeasureCache = (Dictionary<System.Windows.Forms.Menu, MainForm.MenuItemCacheInfo>) null;
-        this._menuitemMeasureTextCache = (Dictionary<string, Size>) null;
-        this._menuitemMeasureShortcutCache = (Dictionary<string, Size>) null;
+        this._menuitemMeasureCache = null;
+        this._menuitemMeasureTextCache = null;
+        this._menuitemMeasureShortcutCache = null;
       }
 
       /// <summary>
@@ -638,7 +638,7 @@ namespace ImageViewer
             MainForm.MenuItemCacheInfo menuItemCacheInfo;
             // Re-measures when the item is new to the cache or its text changed, for example after
             // UpdateLocale.
-            if (!this._menuitemMeasureCache.TryGetValue((System.Windows.Forms.Menu) menuItem, out menuItemCacheInfo) || !(menuItemCacheInfo.Text == menuItem.Text))
+            if (!this._menuitemMeasureCache.TryGetValue(menuItem, out menuItemCacheInfo) || !(menuItemCacheInfo.Text == menuItem.Text))
             {
               Size sizeInternal = this.CalcTextSize(menuItem, graphics);
               if (val2_1 < sizeInternal.Width)
@@ -650,7 +650,7 @@ namespace ImageViewer
                 if (val2_2 < shorcutSize.Width)
                   val2_2 = shorcutSize.Width;
               }
-              this._menuitemMeasureCache[(System.Windows.Forms.Menu) menuItem] = new MainForm.MenuItemCacheInfo(menuItem.Text, sizeInternal);
+              this._menuitemMeasureCache[menuItem] = new MainForm.MenuItemCacheInfo(menuItem.Text, sizeInternal);
             }
             else
             {
@@ -694,7 +694,7 @@ namespace ImageViewer
           foreach (MenuItem menuItem in menu.MenuItems)
           {
             MainForm.MenuItemCacheInfo menuItemCacheInfo;
-            if (menuItem.Visible && this._menuitemMeasureCache.TryGetValue((System.Windows.Forms.Menu) menuItem, out menuItemCacheInfo) && menuItemCacheInfo.Size.Width < val1)
+            if (menuItem.Visible && this._menuitemMeasureCache.TryGetValue(menuItem, out menuItemCacheInfo) && menuItemCacheInfo.Size.Width < val1)
               menuItemCacheInfo.Size = new Size(val1, menuItemCacheInfo.Size.Height);
           }
         }
@@ -718,7 +718,7 @@ namespace ImageViewer
           }
           else
           {
-            size = TextRenderer.MeasureText((IDeviceContext) graphics, item.Text, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.HidePrefix | TextFormatFlags.NoPadding);
+            size = TextRenderer.MeasureText(graphics, item.Text, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.HidePrefix | TextFormatFlags.NoPadding);
             this._menuitemMeasureTextCache[item.Text] = size;
             size.Height += 7;
           }
@@ -731,7 +731,7 @@ namespace ImageViewer
         }
         else
         {
-          size = TextRenderer.MeasureText((IDeviceContext) graphics, item.Text, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.HidePrefix | TextFormatFlags.NoPadding);
+          size = TextRenderer.MeasureText(graphics, item.Text, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.HidePrefix | TextFormatFlags.NoPadding);
           this._menuitemMeasureTextCache[item.Text] = size;
           size.Height += 8;
           // Popup items reserve room for the check mark (menuitem_margin) and the submenu arrow
@@ -747,7 +747,7 @@ namespace ImageViewer
       /// </summary>
       private Size CalcShorcutSize(MenuItem item)
       {
-        string str = new KeysConverter().ConvertToString((object) (Keys) item.Shortcut);
+        string str = new KeysConverter().ConvertToString((Keys) item.Shortcut);
         Size proposedSize;
         if (!this._menuitemMeasureShortcutCache.TryGetValue(str, out proposedSize))
         {
@@ -765,7 +765,7 @@ namespace ImageViewer
         MenuItem menu = sender as MenuItem;
         int width1 = this.CalcMenuItemSizes(menu.Parent, e.Graphics);
         MainForm.MenuItemCacheInfo menuItemCacheInfo;
-        this._menuitemMeasureCache.TryGetValue((System.Windows.Forms.Menu) menu, out menuItemCacheInfo);
+        this._menuitemMeasureCache.TryGetValue(menu, out menuItemCacheInfo);
         e.ItemHeight = menuItemCacheInfo.Size.Height;
         e.ItemWidth = Math.Max(width1, menuItemCacheInfo.Size.Width);
       }
@@ -785,13 +785,13 @@ namespace ImageViewer
           {
             color = Theme.CurrentTheme.MainColor;
             using (SolidBrush solidBrush = new SolidBrush(color))
-              e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+              e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
           else
           {
             color = Theme.CurrentTheme.WorkColor;
             using (SolidBrush solidBrush = new SolidBrush(color))
-              e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+              e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
           bounds1.Inflate(-2, -2);
           MenuItem menuItem = sender as MenuItem;
@@ -817,7 +817,7 @@ namespace ImageViewer
             TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding;
             if ((e.State & DrawItemState.NoAccelerator) == DrawItemState.NoAccelerator)
               flags |= TextFormatFlags.HidePrefix;
-            TextRenderer.DrawText((IDeviceContext) e.Graphics, menuItem.Text, e.Font, bounds2, color2, color, flags);
+            TextRenderer.DrawText(e.Graphics, menuItem.Text, e.Font, bounds2, color2, color, flags);
           }
           if (menuItem.IsParent)
           {
@@ -912,8 +912,8 @@ namespace ImageViewer
             Rectangle bounds3 = e.Bounds;
             bounds3.Inflate(-4, -4);
             bounds3.Width -= 8;
-            string text = new KeysConverter().ConvertToString((object) (Keys) menuItem.Shortcut);
-            TextRenderer.DrawText((IDeviceContext) e.Graphics, text, e.Font, bounds3, color2, color, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
+            string text = new KeysConverter().ConvertToString((Keys) menuItem.Shortcut);
+            TextRenderer.DrawText(e.Graphics, text, e.Font, bounds3, color2, color, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
           }
         }
         catch
@@ -1027,7 +1027,7 @@ namespace ImageViewer
             }
             menuItem.OwnerDraw = true;
           }
-          this.InitMenuItemsOwnerDraw((System.Windows.Forms.Menu) menuItem);
+          this.InitMenuItemsOwnerDraw(menuItem);
         }
         if (!menu.IsParent)
           return;
@@ -1056,7 +1056,7 @@ namespace ImageViewer
           menuItem.MeasureItem -= new MeasureItemEventHandler(this.MenuItem_MeasureItem);
           menuItem.DrawItem -= new DrawItemEventHandler(this.MenuItem_DrawItem);
           menuItem.DrawItem -= new DrawItemEventHandler(this.MenuItem_DrawItem);
-          this.UninitMenuItemsOwnerDraw((System.Windows.Forms.Menu) menuItem);
+          this.UninitMenuItemsOwnerDraw(menuItem);
         }
         if (!menu.IsParent)
           return;
@@ -1096,7 +1096,7 @@ namespace ImageViewer
       {
         Rectangle rectangle = new Rectangle(Point.Empty, image.Size);
         Bitmap bitmap = new Bitmap(rectangle.Width, rectangle.Height, PixelFormat.Format32bppPArgb);
-        Graphics graphics = Graphics.FromImage((Image) bitmap);
+        Graphics graphics = Graphics.FromImage(bitmap);
         using (ImageAttributes imageAttributes = new ImageAttributes())
         {
           ColorMatrix newColorMatrix = new ColorMatrix(new float[5][]
@@ -1110,22 +1110,22 @@ namespace ImageViewer
           imageAttributes.SetColorMatrix(newColorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
           graphics.DrawImage(image, 0, 0, imageAttributes);
         }
-        return (Image) bitmap;
+        return bitmap;
       }
 
       private void InitImageSizeMenu()
       {
         this.chImageSizeValues.Items.Clear();
-        this.chImageSizeValues.Items.AddRange((object[]) this.filterManager.ImageSizes.ToArray<FilterItem>());
+        this.chImageSizeValues.Items.AddRange(this.filterManager.ImageSizes.ToArray<FilterItem>());
         // Needs an image size item named "Icon". Its text prefixes the three icon sizes, for
         // example "Icon" + " " + size text.
-        FilterItem filterItem = this.filterManager.ImageSizes.FirstOrDefault<FilterItem>((Func<FilterItem, bool>) (k => k.Name == "Icon"));
+        FilterItem filterItem = this.filterManager.ImageSizes.FirstOrDefault<FilterItem>(k => k.Name == "Icon");
         this.filterManager.IconSizes[1].Text = filterItem.Text + " " + this.filterManager.IconSizes[1].Text;
         this.filterManager.IconSizes[2].Text = filterItem.Text + " " + this.filterManager.IconSizes[2].Text;
         this.filterManager.IconSizes[3].Text = filterItem.Text + " " + this.filterManager.IconSizes[3].Text;
         // The first icon size is the "all icons" entry, already shown through the "Icon" image
         // size, so it is skipped.
-        this.chImageSizeValues.Items.AddRange((object[]) this.filterManager.IconSizes.Skip<FilterItem>(1).ToArray<FilterItem>());
+        this.chImageSizeValues.Items.AddRange(this.filterManager.IconSizes.Skip<FilterItem>(1).ToArray<FilterItem>());
         this.chImageSizeValues.DisplayMember = "Text";
         this.chImageSizeValues.SelectedIndex = 0;
       }
@@ -1135,7 +1135,7 @@ namespace ImageViewer
         this.chImageFormatValues.Items.Clear();
         // Only formats marked available are offered. Index 0 must stay the "all" entry that the
         // code selects by default.
-        this.chImageFormatValues.Items.AddRange((object[]) this.filterManager.ImageFormats.Where<FilterItem>((Func<FilterItem, bool>) (k => k.IsAvailable)).ToArray<FilterItem>());
+        this.chImageFormatValues.Items.AddRange(this.filterManager.ImageFormats.Where<FilterItem>(k => k.IsAvailable).ToArray<FilterItem>());
         this.chImageFormatValues.DisplayMember = "Text";
         this.chImageFormatValues.SelectedIndex = 0;
       }
@@ -1143,7 +1143,7 @@ namespace ImageViewer
       private void InitImageTypeMenu()
       {
         this.chImageTypeValues.Items.Clear();
-        this.chImageTypeValues.Items.AddRange((object[]) this.filterManager.ImageTypes.Where<FilterItem>((Func<FilterItem, bool>) (k => k.IsAvailable)).ToArray<FilterItem>());
+        this.chImageTypeValues.Items.AddRange(this.filterManager.ImageTypes.Where<FilterItem>(k => k.IsAvailable).ToArray<FilterItem>());
         this.chImageTypeValues.DisplayMember = "Text";
         this.chImageTypeValues.SelectedIndex = 0;
       }
@@ -1171,11 +1171,11 @@ namespace ImageViewer
           if (this.mruManager.Items.Count > 0)
             ImageViewer.Properties.Settings.Default.MRU = string.Join(";", (IEnumerable<string>) this.mruManager.Items);
           else
-            ImageViewer.Properties.Settings.Default.MRU = (string) null;
+            ImageViewer.Properties.Settings.Default.MRU = null;
           if (Theme.CurrentTheme?.Name == "Dark")
             ImageViewer.Properties.Settings.Default.Theme = "Dark";
           else
-            ImageViewer.Properties.Settings.Default.Theme = (string) null;
+            ImageViewer.Properties.Settings.Default.Theme = null;
           ImageViewer.Properties.Settings.Default.Save();
           ImageViewer.Properties.Settings.Default.Save();
         }
@@ -1234,9 +1234,9 @@ namespace ImageViewer
           this.previewPane.IsCopyNameEnabled = false;
         if (this.previewPane.IsConvertImageEnabled)
           this.previewPane.IsConvertImageEnabled = false;
-        this.libStore.SelectedEntryImage = (Image) null;
-        this.previewPane.Image = (Image) null;
-        this.previewPane.ImageATI = (Image) null;
+        this.libStore.SelectedEntryImage = null;
+        this.previewPane.Image = null;
+        this.previewPane.ImageATI = null;
         this.previewPane.ImageInvalidate();
         this.previewPane.ImageName = "--";
         this.previewPane.ImageType = "--";
@@ -1328,12 +1328,12 @@ namespace ImageViewer
         // Shown as type!group.instance, in that order, while the arguments are listed as type,
         // group, instance. Example: type 1, group 2 and instance 3 give
         // "0x00000002!0x0000000000000003.0x00000001".
-        this.previewPane.ImageName = string.Format("0x{1:x8}!0x{2:x16}.0x{0:x8}", (object) indexEntry.mType, (object) indexEntry.mGroup, (object) indexEntry.FullInstance);
+        this.previewPane.ImageName = string.Format("0x{1:x8}!0x{2:x16}.0x{0:x8}", indexEntry.mType, indexEntry.mGroup, indexEntry.FullInstance);
         this.previewPane.ImageType = ImageUtility.GetImageType(indexEntry.mType, (string) null);
         this.previewPane.ImageDimension = "";
         this.previewPane.ImageCount = "1";
         // Only a DDS entry has a second image; it is set again below.
-        this.previewPane.ImageATI = (Image) null;
+        this.previewPane.ImageATI = null;
         // Entries with compression type 65504 or a non-image type show only their name and type.
         if ((int) indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType))
         {
@@ -1377,7 +1377,7 @@ namespace ImageViewer
               }
               catch
               {
-                image = (Image) null;
+                image = null;
                 break;
               }
             case ImageViewer.Enums.ImageFormat.PNG:
@@ -1398,11 +1398,11 @@ namespace ImageViewer
               }
               catch
               {
-                image = (Image) null;
+                image = null;
                 break;
               }
             default:
-              image = (Image) null;
+              image = null;
               break;
           }
           if (image != null)
@@ -1507,14 +1507,14 @@ namespace ImageViewer
                   image1 = this.AdjustImage(image2, size2, ImageStretchMode.UniformToFill);
                 }
                 else
-                  image1 = (Image) (image2 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
+                  image1 = (image2 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
                 this.contentImageCache[itemIndex] = image1;
                 break;
               }
               catch
               {
                 // A failed decode stores null, so the item is not retried and draws nothing.
-                this.contentImageCache[itemIndex] = (Image) null;
+                this.contentImageCache[itemIndex] = null;
                 break;
               }
             case ImageViewer.Enums.ImageFormat.PNG:
@@ -1552,11 +1552,11 @@ namespace ImageViewer
                 image1 = this.AdjustImage(image5, size2, ImageStretchMode.UniformToFill);
               }
               else
-                image1 = (Image) (image5 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
+                image1 = (image5 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
               this.contentImageCache[itemIndex] = image1;
               break;
             default:
-              this.contentImageCache[itemIndex] = (Image) null;
+              this.contentImageCache[itemIndex] = null;
               break;
           }
         }
@@ -1622,7 +1622,7 @@ namespace ImageViewer
         {
           Size destSize = ImageStretcher.CalcDrawingSize(size, constrainSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
           Point offset = ImageStretcher.CalcDrawingOffset(destSize, constrainSize);
-          Image image1 = (Image) new Bitmap(constrainSize.Width, constrainSize.Height, PixelFormat.Format32bppPArgb);
+          Image image1 = new Bitmap(constrainSize.Width, constrainSize.Height, PixelFormat.Format32bppPArgb);
           using (Graphics graphics = Graphics.FromImage(image1))
           {
             graphics.Save();
@@ -1818,7 +1818,7 @@ namespace ImageViewer
             break;
           case 14:
             // "More" has no file name and opens the dialog in the game's client folder.
-            filename = (string) null;
+            filename = null;
             break;
           default:
             return;
@@ -1840,34 +1840,34 @@ namespace ImageViewer
             {
               // For a missing folder or file the message is shown. A missing file also clears the
               // path, so the dialog opens with the file name suggested.
-              MessageBox.Show((IWin32Window) this, Strings.Msg_GameFolderNotFound);
+              MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
               if (filename != null)
-                str1 = (string) null;
+                str1 = null;
             }
           }
           else
           {
             string str2 = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.localPath, false);
             if (str2 == null)
-              MessageBox.Show((IWin32Window) this, Strings.Msg_GameFolderNotFound);
+              MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
             string mUserFolder = GameInfoBasic.Default.GetUserFolder(GameUserFolderName.Sims4UserDir, str2);
             str1 = filename == null ? mUserFolder : Path.Combine(mUserFolder, filename);
             if (!Directory.Exists(mUserFolder) || !System.IO.File.Exists(str1))
             {
-              MessageBox.Show((IWin32Window) this, Strings.Msg_GameConfigErrorFound);
-              str1 = (string) null;
+              MessageBox.Show(this, Strings.Msg_GameConfigErrorFound);
+              str1 = null;
             }
           }
         }
         catch
         {
-          MessageBox.Show((IWin32Window) this, Strings.Msg_GameConfigErrorFound);
-          str1 = (string) null;
+          MessageBox.Show(this, Strings.Msg_GameConfigErrorFound);
+          str1 = null;
         }
         if (str1 != null)
         {
           if (filename == null)
-            this.ChooseFile(str1, (string) null);
+            this.ChooseFile(str1, null);
           else
             this.OpenFile(str1);
         }
@@ -1892,7 +1892,7 @@ namespace ImageViewer
         }
         else if (filename != null)
           this.openPackageFileDialog.FileName = filename;
-        if (this.openPackageFileDialog.ShowDialog((IWin32Window) this) != DialogResult.OK || !this.OpenFile(this.openPackageFileDialog.FileName))
+        if (this.openPackageFileDialog.ShowDialog(this) != DialogResult.OK || !this.OpenFile(this.openPackageFileDialog.FileName))
           return;
         this.libStore.LastOpenPath = Path.GetDirectoryName(this.openPackageFileDialog.FileName);
         this.mruManager.AppendItems(new string[1]
@@ -1903,7 +1903,7 @@ namespace ImageViewer
 
       private void OpenFile()
       {
-        this.ChooseFile((string) null);
+        this.ChooseFile(null);
       }
 
       /// <summary>
@@ -1918,7 +1918,7 @@ namespace ImageViewer
         this.lvGallery.BeginUpdate();
         bool flag = false;
         int num1 = 0;
-        string str = (string) null;
+        string str = null;
         // DoEvents lets the wait cursor and the cleared preview show before the package is read.
         this.Cursor = Cursors.WaitCursor;
         Application.DoEvents();
@@ -1926,19 +1926,19 @@ namespace ImageViewer
         this.STATE_containsDELETED = false;
         // Size and count caches are keyed by entry and belong to one package, so they are dropped
         // before a new one is read.
-        this.imageSizes = (Dictionary<IndexEntry, Size>) null;
-        this.imageCounts = (Dictionary<IndexEntry, int>) null;
+        this.imageSizes = null;
+        this.imageCounts = null;
         try
         {
           Package package = Package.Open(filename);
           this.lvGallery.VirtualListSize = 0;
-          this.lvcontentCache = (ListViewItem[]) null;
+          this.lvcontentCache = null;
           // The list is emptied before LoadContent runs, so virtual item requests during loading
           // see no stale indices.
           this.libStore.DisplayedEntriesInternal = new IndexEntry[0];
           this.contentImageCache = new Dictionary<int, Image>();
           this._restoredImageCache = new Dictionary<ulong, Image>();
-          this.libStore.DeletedEntriesInternal = (Dictionary<IndexEntry, bool>) null;
+          this.libStore.DeletedEntriesInternal = null;
           this.libStore.DisplayedEntriesInternal = this.LoadContent(package);
           // The package is stored only after LoadContent succeeded. On failure the error block
           // below clears it.
@@ -1967,12 +1967,12 @@ namespace ImageViewer
         if (flag)
         {
           this.lvGallery.VirtualListSize = 0;
-          this.lvcontentCache = (ListViewItem[]) null;
+          this.lvcontentCache = null;
           this.libStore.DisplayedEntriesInternal = new IndexEntry[0];
           this.contentImageCache = new Dictionary<int, Image>();
           this._restoredImageCache = new Dictionary<ulong, Image>();
-          this.libStore.DeletedEntriesInternal = (Dictionary<IndexEntry, bool>) null;
-          this.libStore.PackageInternal = (Package) null;
+          this.libStore.DeletedEntriesInternal = null;
+          this.libStore.PackageInternal = null;
         }
         this.ResetCursor();
         this.lvGallery.EndUpdate();
@@ -2010,8 +2010,8 @@ namespace ImageViewer
         else
           str2 = filename;
         string str3 = str2.Substring(0, str2.Length - fileName.Length).TrimEnd('\\', '/');
-        this.Text = string.Format(fileName.Length > 0 ? this.format_title2 : this.format_title, (object) this.title, (object) fileName, (object) str3);
-        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], (object) this.lvGallery.VirtualListSize);
+        this.Text = string.Format(fileName.Length > 0 ? this.format_title2 : this.format_title, this.title, fileName, str3);
+        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], this.lvGallery.VirtualListSize);
         if (flag)
         {
           if (num1 == 1)
@@ -2028,7 +2028,7 @@ namespace ImageViewer
         else
         {
           this.statusReady.Text = Strings.State_Ready;
-          this.statusReady.ToolTipText = (string) null;
+          this.statusReady.ToolTipText = null;
           this.statusStrip1.ShowItemToolTips = false;
           if (Theme.CurrentTheme != null)
             this.statusStrip1.BackColor = Theme.CurrentTheme.StatusColor1;
@@ -2046,26 +2046,26 @@ namespace ImageViewer
         List<ImageViewer.Enums.ImageType> filterTypes = new List<ImageViewer.Enums.ImageType>();
         // With no type chosen, all types of the chosen format are allowed.
         if (selectedImageType == ImageViewer.Enums.ImageType.None)
-          filterTypes.AddRange((IEnumerable<ImageViewer.Enums.ImageType>) ImageUtility.GetAllImageTypes(this.filterManager.SelectedImageFormat));
+          filterTypes.AddRange(ImageUtility.GetAllImageTypes(this.filterManager.SelectedImageFormat));
         else
           filterTypes.Add(selectedImageType);
         IEnumerable<IndexEntry> source;
         if (this.filterManager.ImageId.HasValue)
         {
           ulong id = this.filterManager.ImageId.Value;
-          source = pp.Entries.Where<IndexEntry>((Func<IndexEntry, bool>) (k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1 && k.FullInstance == id));
+          source = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1 && k.FullInstance == id);
         }
         else
-          source = pp.Entries.Where<IndexEntry>((Func<IndexEntry, bool>) (k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1));
+          source = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1);
         IndexEntry[] filtered = this.FilterImageSize(pp, source.ToArray<IndexEntry>());
         if (this.STATE_findCovers)
         {
           // Each OrderBy re-sorts, and since LINQ sorting is stable the final order is by type,
           // then instance, then group.
-          IOrderedEnumerable<IndexEntry> orderedEnumerable = filtered.OrderBy<IndexEntry, uint>((Func<IndexEntry, uint>) (k => k.mGroup)).OrderBy<IndexEntry, ulong>((Func<IndexEntry, ulong>) (k => k.FullInstance)).OrderBy<IndexEntry, uint>((Func<IndexEntry, uint>) (k => k.mType));
+          IOrderedEnumerable<IndexEntry> orderedEnumerable = filtered.OrderBy<IndexEntry, uint>(k => k.mGroup).OrderBy<IndexEntry, ulong>(k => k.FullInstance).OrderBy<IndexEntry, uint>(k => k.mType);
           return new CustomSorter().Sort(orderedEnumerable, false).ToArray<IndexEntry>();
         }
-        return filtered.OrderBy<IndexEntry, uint>((Func<IndexEntry, uint>) (k => k.mGroup)).OrderBy<IndexEntry, ulong>((Func<IndexEntry, ulong>) (k => k.FullInstance)).OrderBy<IndexEntry, uint>((Func<IndexEntry, uint>) (k => k.mType)).ToArray<IndexEntry>();
+        return filtered.OrderBy<IndexEntry, uint>(k => k.mGroup).OrderBy<IndexEntry, ulong>(k => k.FullInstance).OrderBy<IndexEntry, uint>(k => k.mType).ToArray<IndexEntry>();
       }
 
       /// <summary>
@@ -2389,7 +2389,7 @@ namespace ImageViewer
         try
         {
           this.lvGallery.VirtualListSize = 0;
-          this.lvcontentCache = (ListViewItem[]) null;
+          this.lvcontentCache = null;
           this.libStore.DisplayedEntriesInternal = new IndexEntry[0];
           this.contentImageCache = new Dictionary<int, Image>();
           this._restoredImageCache = new Dictionary<ulong, Image>();
@@ -2422,7 +2422,7 @@ namespace ImageViewer
           this.selectedIndex = -1;
           this.libStore.SelectedEntryInternal = new IndexEntry?();
         }
-        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], (object) this.lvGallery.VirtualListSize);
+        this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], this.lvGallery.VirtualListSize);
       }
 
       /// <summary>
@@ -2479,14 +2479,14 @@ namespace ImageViewer
         // changes.
         this.isReady = false;
         this.chImageTypeValues.Items.Clear();
-        this.chImageTypeValues.Items.AddRange((object[]) allowed.Where<FilterItem>((Func<FilterItem, bool>) (k => k.IsAvailable)).ToArray<FilterItem>());
-        FilterItem filterItem3 = this.filterManager.ImageTypes.FirstOrDefault<FilterItem>((Func<FilterItem, bool>) (k => (ImageViewer.Enums.ImageType) k.Value == this.filterManager.SelectedImageType));
+        this.chImageTypeValues.Items.AddRange(allowed.Where<FilterItem>(k => k.IsAvailable).ToArray<FilterItem>());
+        FilterItem filterItem3 = this.filterManager.ImageTypes.FirstOrDefault<FilterItem>(k => (ImageViewer.Enums.ImageType) k.Value == this.filterManager.SelectedImageType);
         // The current type stays selected if the new format still offers it; otherwise "all" is
         // selected.
-        if (filterItem3 == null || this.chImageTypeValues.Items.IndexOf((object) filterItem3) == -1)
+        if (filterItem3 == null || this.chImageTypeValues.Items.IndexOf(filterItem3) == -1)
           this.chImageTypeValues.SelectedIndex = 0;
         else
-          this.chImageTypeValues.SelectedItem = (object) filterItem3;
+          this.chImageTypeValues.SelectedItem = filterItem3;
         FilterItem filterItem4 = this.chImageFormatValues.SelectedItem as FilterItem;
         // The texture count filter is shown only for formats that can hold several textures.
         this.imageCountLayout.Visible = filterItem4.Name == "Unknown" || filterItem4.Name == "DDS" || filterItem4.Name == "RLE";
@@ -2533,7 +2533,7 @@ namespace ImageViewer
         if (this.columnWidth == -1)
           this.CalcColumnWidth();
         using (SolidBrush solidBrush = new SolidBrush(e.BackColor))
-          e.Graphics.FillRectangle((Brush) solidBrush, e.Bounds);
+          e.Graphics.FillRectangle(solidBrush, e.Bounds);
         FilterItem filterItem = this.chImageTypeValues.Items[e.Index] as FilterItem;
         TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding;
         Rectangle bounds = e.Bounds;
@@ -2543,17 +2543,17 @@ namespace ImageViewer
           bounds.Inflate(-1, 0);
         if (filterItem.IsDefault)
         {
-          TextRenderer.DrawText((IDeviceContext) e.Graphics, filterItem.Text, e.Font, bounds, e.ForeColor, e.BackColor, flags);
+          TextRenderer.DrawText(e.Graphics, filterItem.Text, e.Font, bounds, e.ForeColor, e.BackColor, flags);
         }
         else
         {
           Rectangle rectangle = bounds;
           rectangle.Width = this.columnWidth;
-          TextRenderer.DrawText((IDeviceContext) e.Graphics, filterItem.Text.Substring(0, 10), e.Font, rectangle, e.ForeColor, e.BackColor, flags);
+          TextRenderer.DrawText(e.Graphics, filterItem.Text.Substring(0, 10), e.Font, rectangle, e.ForeColor, e.BackColor, flags);
           flags |= TextFormatFlags.WordEllipsis;
           bounds.X += this.columnWidth;
           bounds.Width -= this.columnWidth;
-          TextRenderer.DrawText((IDeviceContext) e.Graphics, filterItem.Text.Substring(10), e.Font, bounds, e.ForeColor, e.BackColor, flags);
+          TextRenderer.DrawText(e.Graphics, filterItem.Text.Substring(10), e.Font, bounds, e.ForeColor, e.BackColor, flags);
         }
       }
 
@@ -2567,9 +2567,9 @@ namespace ImageViewer
       private void btnRemoveFilters_Click(object sender, EventArgs e)
       {
         this.STATE_findCovers = false;
-        this.searchTextBox1.Text = (string) null;
-        this.textBox1.Text = (string) null;
-        this.textBox2.Text = (string) null;
+        this.searchTextBox1.Text = null;
+        this.textBox1.Text = null;
+        this.textBox2.Text = null;
         this.chImageSizeValues.SelectedIndex = 0;
         this.chImageFormatValues.SelectedIndex = 0;
         this.chImageTypeValues.SelectedIndex = 0;
@@ -2614,7 +2614,7 @@ namespace ImageViewer
           };
         }
         else
-          this.filterManager.TextureCount = (int[]) null;
+          this.filterManager.TextureCount = null;
         if (this.filterManager.SelectedImageSize == ImageViewer.Enums.ImageSize.Custom)
         {
           int result1;
@@ -2650,7 +2650,7 @@ namespace ImageViewer
           if (this.searchTextBox1.Text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
           {
             ulong result;
-            if (ulong.TryParse(this.searchTextBox1.Text.Substring(2), NumberStyles.HexNumber, (IFormatProvider) null, out result))
+            if (ulong.TryParse(this.searchTextBox1.Text.Substring(2), NumberStyles.HexNumber, null, out result))
             {
               this.filterManager.ImageId = new ulong?(result);
               if (this.searchTextBox1.Text != "0x" + result.ToString("X8"))
@@ -2784,7 +2784,7 @@ namespace ImageViewer
           return;
         this.savePackageFileDialog.InitialDirectory = Path.GetDirectoryName(this.libStore.PackageInternal.FileName);
         this.savePackageFileDialog.FileName = Path.GetFileName(this.libStore.PackageInternal.FileName);
-        if (this.savePackageFileDialog.ShowDialog((IWin32Window) this) != DialogResult.OK)
+        if (this.savePackageFileDialog.ShowDialog(this) != DialogResult.OK)
           return;
         this.SaveFile(this.savePackageFileDialog.FileName);
       }
@@ -2837,7 +2837,7 @@ namespace ImageViewer
         int length = this.libStore.PackageInternal.Entries.Length;
         using (FileStream fileStream = System.IO.File.Create(filename + ".$NEW"))
         {
-          using (PackageWriter packageWriter = new PackageWriter((Stream) fileStream, length, CompressionLib.None))
+          using (PackageWriter packageWriter = new PackageWriter(fileStream, length, CompressionLib.None))
           {
             packageWriter.BeginWrite();
             for (int index = 0; index < length; ++index)
@@ -2869,7 +2869,7 @@ namespace ImageViewer
             if (filename.Equals(fileName, StringComparison.InvariantCultureIgnoreCase))
             {
               this.libStore.PackageInternal.Dispose();
-              this.libStore.PackageInternal = (Package) null;
+              this.libStore.PackageInternal = null;
             }
             Application.DoEvents();
             if (System.IO.File.Exists(filename))
@@ -2894,7 +2894,7 @@ namespace ImageViewer
             break;
           ++num;
         }
-        while (MessageBox.Show((IWin32Window) this, Strings.Msg_FileNotSaved, Strings.Msg_FileNotSaved_Title, MessageBoxButtons.RetryCancel, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2) == DialogResult.Retry);
+        while (MessageBox.Show(this, Strings.Msg_FileNotSaved, Strings.Msg_FileNotSaved_Title, MessageBoxButtons.RetryCancel, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2) == DialogResult.Retry);
         // A leftover temporary file is removed only after a successful save; after a failed save
         // it is kept, since it may hold the only copy of the package.
         try
@@ -2910,7 +2910,7 @@ namespace ImageViewer
         {
           // The released package can no longer be read, so the list is emptied.
           if (this.libStore.PackageInternal == null)
-            this.miCloseFile_Click((object) this, EventArgs.Empty);
+            this.miCloseFile_Click(this, EventArgs.Empty);
           return;
         }
         // Reopens the saved file so the list shows the package without the deleted entries.
@@ -2973,18 +2973,18 @@ namespace ImageViewer
       {
         if (e.Button != MouseButtons.Right)
           return;
-        this.lvContextMenu.Show((Control) this.lvGallery, e.Location);
+        this.lvContextMenu.Show(this.lvGallery, e.Location);
       }
 
       private void miPacksExtractor_Click(object sender, EventArgs e)
       {
         if (GameInfoBasic.Default.IsValidInstallation())
         {
-          new PacksExtractorForm().ShowDialog((IWin32Window) this);
+          new PacksExtractorForm().ShowDialog(this);
         }
         else
         {
-          MessageBox.Show((IWin32Window) this, Strings.Msg_GameFolderNotFound);
+          MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
         }
       }
 
@@ -2996,7 +2996,7 @@ namespace ImageViewer
         }
         else
         {
-          MessageBox.Show((IWin32Window) this, Strings.Msg_GameFolderNotFound);
+          MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
         }
       }
 
@@ -3011,13 +3011,13 @@ namespace ImageViewer
         this.chImageSizeValues.SelectedIndex = 1;
         this.textBox1.Text = "270";
         this.textBox2.Text = "380";
-        this.chImageTypeValues.SelectedItem = (object) this.chImageTypeValues.Items.OfType<FilterItem<ImageViewer.Enums.ImageType>>().FirstOrDefault<FilterItem<ImageViewer.Enums.ImageType>>((Func<FilterItem<ImageViewer.Enums.ImageType>, bool>) (k => k.Value == ImageViewer.Enums.ImageType.DDS));
+        this.chImageTypeValues.SelectedItem = this.chImageTypeValues.Items.OfType<FilterItem<ImageViewer.Enums.ImageType>>().FirstOrDefault<FilterItem<ImageViewer.Enums.ImageType>>(k => k.Value == ImageViewer.Enums.ImageType.DDS);
         this.SetFilterDetails();
       }
 
       private void miAbout_Click(object sender, EventArgs e)
       {
-        new AboutBox().ShowDialog((IWin32Window) this);
+        new AboutBox().ShowDialog(this);
       }
 
       /// <summary>
@@ -3032,19 +3032,19 @@ namespace ImageViewer
         this.filterContainerLayout.MaximumSize = new Size(Math.Max(1, this.filterContainer.Width - (narrow ? 0 : this.filterApplyLayout.Width)), 0);
         if (narrow)
         {
-          if (this.filterContainer.GetColumn((Control) this.filterApplyLayout) == 0)
+          if (this.filterContainer.GetColumn(this.filterApplyLayout) == 0)
             return;
           this.filterContainer.SuspendLayout();
-          this.filterContainer.SetCellPosition((Control) this.filterApplyLayout, new TableLayoutPanelCellPosition(0, 1));
+          this.filterContainer.SetCellPosition(this.filterApplyLayout, new TableLayoutPanelCellPosition(0, 1));
           this.filterContainer.ResumeLayout();
           this.filterContainer.PerformLayout();
         }
         else
         {
-          if (this.filterContainer.GetColumn((Control) this.filterApplyLayout) == 1)
+          if (this.filterContainer.GetColumn(this.filterApplyLayout) == 1)
             return;
           this.filterContainer.SuspendLayout();
-          this.filterContainer.SetCellPosition((Control) this.filterApplyLayout, new TableLayoutPanelCellPosition(1, 0));
+          this.filterContainer.SetCellPosition(this.filterApplyLayout, new TableLayoutPanelCellPosition(1, 0));
           this.filterContainer.ResumeLayout();
           this.filterContainer.PerformLayout();
         }
@@ -3057,8 +3057,8 @@ namespace ImageViewer
           return;
         if (configPathsDialog.AutoDetected)
         {
-          ImageViewer.Properties.Settings.Default.GamePath = (string) null;
-          ImageViewer.Properties.Settings.Default.GameLang = (string) null;
+          ImageViewer.Properties.Settings.Default.GamePath = null;
+          ImageViewer.Properties.Settings.Default.GameLang = null;
           GameInfoBasic.Default.Update(new GameInfoBasic.CommonPropertyName[2]
           {
             GameInfoBasic.CommonPropertyName.rootDir,
@@ -3088,7 +3088,7 @@ namespace ImageViewer
         {
           MenuItem menuItem = sender as MenuItem;
           if (menuItem.Index == 0)
-            ImageViewer.Properties.Settings.Default.AppLang = (string) null;
+            ImageViewer.Properties.Settings.Default.AppLang = null;
           else if (menuItem.Index == 2)
             ImageViewer.Properties.Settings.Default.AppLang = "fr";
           else
@@ -3101,7 +3101,7 @@ namespace ImageViewer
         {
           return;
         }
-        if (MessageBox.Show((IWin32Window) this, Strings.LangChanged, (string) null, MessageBoxButtons.YesNo) == DialogResult.Yes)
+        if (MessageBox.Show(this, Strings.LangChanged, (string) null, MessageBoxButtons.YesNo) == DialogResult.Yes)
           Application.Restart();
         else
           this.UpdateLanguagesMenu();
@@ -3120,7 +3120,7 @@ namespace ImageViewer
         }
         catch
         {
-          str = (string) null;
+          str = null;
         }
         bool flag = string.IsNullOrWhiteSpace(str);
         this.miLangAuto.Checked = flag;
@@ -3575,7 +3575,7 @@ namespace ImageViewer
         // savePackageFileDialog
         this.savePackageFileDialog.Filter = "Fichier Package|*.package";
         // rootLayout
-        this.rootLayout.Controls.Add((Control) this.splitContainerEx1);
+        this.rootLayout.Controls.Add(this.splitContainerEx1);
         this.rootLayout.Dock = DockStyle.Fill;
         this.rootLayout.Location = new Point(0, 0);
         this.rootLayout.Name = "rootLayout";
@@ -3587,10 +3587,10 @@ namespace ImageViewer
         this.splitContainerEx1.FixedPanel = FixedPanel.Panel2;
         this.splitContainerEx1.Location = new Point(0, 0);
         this.splitContainerEx1.Name = "splitContainerEx1";
-        this.splitContainerEx1.Panel1.Controls.Add((Control) this.lvGallery);
-        this.splitContainerEx1.Panel1.Controls.Add((Control) this.filterContainer);
+        this.splitContainerEx1.Panel1.Controls.Add(this.lvGallery);
+        this.splitContainerEx1.Panel1.Controls.Add(this.filterContainer);
         this.splitContainerEx1.Panel1MinSize = 190;
-        this.splitContainerEx1.Panel2.Controls.Add((Control) this.previewPane);
+        this.splitContainerEx1.Panel2.Controls.Add(this.previewPane);
         this.splitContainerEx1.Panel2.SizeChanged += new EventHandler(this.splitContainerEx1_Panel2_SizeChanged);
         this.splitContainerEx1.Panel2MinSize = 250;
         this.splitContainerEx1.Size = new Size(932, 438);
@@ -3623,8 +3623,8 @@ namespace ImageViewer
         this.filterContainer.ColumnCount = 2;
         this.filterContainer.ColumnStyles.Add(new ColumnStyle());
         this.filterContainer.ColumnStyles.Add(new ColumnStyle());
-        this.filterContainer.Controls.Add((Control) this.filterContainerLayout, 0, 0);
-        this.filterContainer.Controls.Add((Control) this.filterApplyLayout, 1, 0);
+        this.filterContainer.Controls.Add(this.filterContainerLayout, 0, 0);
+        this.filterContainer.Controls.Add(this.filterApplyLayout, 1, 0);
         this.filterContainer.Dock = DockStyle.Top;
         this.filterContainer.Location = new Point(0, 0);
         this.filterContainer.Name = "filterContainer";
@@ -3637,11 +3637,11 @@ namespace ImageViewer
         // filterContainerLayout
         this.filterContainerLayout.AutoSize = true;
         this.filterContainerLayout.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        this.filterContainerLayout.Controls.Add((Control) this.searchTextBox1);
-        this.filterContainerLayout.Controls.Add((Control) this.imageSizeLayout);
-        this.filterContainerLayout.Controls.Add((Control) this.imageFormatLayout);
-        this.filterContainerLayout.Controls.Add((Control) this.imageTypeLayout);
-        this.filterContainerLayout.Controls.Add((Control) this.imageCountLayout);
+        this.filterContainerLayout.Controls.Add(this.searchTextBox1);
+        this.filterContainerLayout.Controls.Add(this.imageSizeLayout);
+        this.filterContainerLayout.Controls.Add(this.imageFormatLayout);
+        this.filterContainerLayout.Controls.Add(this.imageTypeLayout);
+        this.filterContainerLayout.Controls.Add(this.imageCountLayout);
         this.filterContainerLayout.Location = new Point(0, 0);
         this.filterContainerLayout.Margin = new Padding(0);
         this.filterContainerLayout.Name = "filterContainerLayout";
@@ -3658,9 +3658,9 @@ namespace ImageViewer
         // imageSizeLayout
         this.imageSizeLayout.Anchor = AnchorStyles.Left;
         this.imageSizeLayout.AutoSize = true;
-        this.imageSizeLayout.Controls.Add((Control) this.imageSizeLabel);
-        this.imageSizeLayout.Controls.Add((Control) this.chImageSizeValues);
-        this.imageSizeLayout.Controls.Add((Control) this.layoutImageCustomSize);
+        this.imageSizeLayout.Controls.Add(this.imageSizeLabel);
+        this.imageSizeLayout.Controls.Add(this.chImageSizeValues);
+        this.imageSizeLayout.Controls.Add(this.layoutImageCustomSize);
         this.imageSizeLayout.Location = new Point(148, 0);
         this.imageSizeLayout.Margin = new Padding(0);
         this.imageSizeLayout.Name = "imageSizeLayout";
@@ -3668,14 +3668,14 @@ namespace ImageViewer
         this.imageSizeLayout.TabIndex = 1;
         // imageSizeLabel
         this.imageSizeLabel.Anchor = AnchorStyles.Left;
-        this.imageSizeLabel.Image = (Image) ImageViewer.Properties.Resources.imagesize;
+        this.imageSizeLabel.Image = ImageViewer.Properties.Resources.imagesize;
         this.imageSizeLabel.Location = new Point(9, 6);
         this.imageSizeLabel.Margin = new Padding(9, 6, 6, 6);
         this.imageSizeLabel.Name = "imageSizeLabel";
         this.imageSizeLabel.RenderQuality.GlobalQuality = SeldaZa.Windows.Forms.ImageBoxRenderOptionsQuality.High;
         this.imageSizeLabel.Size = new Size(16, 16);
         this.imageSizeLabel.Stretch = SeldaZa.Windows.Forms.ImageBoxStretchMode.UniformToFill;
-        this.toolTip1.SetToolTip((Control) this.imageSizeLabel, "Taille des images");
+        this.toolTip1.SetToolTip(this.imageSizeLabel, "Taille des images");
         // chImageSizeValues
         this.chImageSizeValues.DropDownStyle = ComboBoxStyle.DropDownList;
         this.chImageSizeValues.FormattingEnabled = true;
@@ -3688,10 +3688,10 @@ namespace ImageViewer
         this.chImageSizeValues.SelectedIndexChanged += new EventHandler(this.chImageSizeValues_SelectedIndexChanged);
         // layoutImageCustomSize
         this.layoutImageCustomSize.AutoSize = true;
-        this.layoutImageCustomSize.Controls.Add((Control) this.textBox1);
-        this.layoutImageCustomSize.Controls.Add((Control) this.label1);
-        this.layoutImageCustomSize.Controls.Add((Control) this.textBox2);
-        this.layoutImageCustomSize.Controls.Add((Control) this.btnRemoveImageCustomSize);
+        this.layoutImageCustomSize.Controls.Add(this.textBox1);
+        this.layoutImageCustomSize.Controls.Add(this.label1);
+        this.layoutImageCustomSize.Controls.Add(this.textBox2);
+        this.layoutImageCustomSize.Controls.Add(this.btnRemoveImageCustomSize);
         this.layoutImageCustomSize.Location = new Point(129, 0);
         this.layoutImageCustomSize.Margin = new Padding(0);
         this.layoutImageCustomSize.Name = "layoutImageCustomSize";
@@ -3744,7 +3744,7 @@ namespace ImageViewer
         this.btnRemoveImageCustomSize.Size = new Size(16, 22);
         this.btnRemoveImageCustomSize.TabIndex = 3;
         this.btnRemoveImageCustomSize.Text = "✕";
-        this.toolTip1.SetToolTip((Control) this.btnRemoveImageCustomSize, "Annuler taille personnalisée");
+        this.toolTip1.SetToolTip(this.btnRemoveImageCustomSize, "Annuler taille personnalisée");
         this.btnRemoveImageCustomSize.UseVisualStyleBackColor = true;
         this.btnRemoveImageCustomSize.Click += new EventHandler(this.btnRemoveImageCustomSize_Click);
         this.btnRemoveImageCustomSize.MouseEnter += new EventHandler(this.btnRemoveFilter_MouseEnter);
@@ -3752,8 +3752,8 @@ namespace ImageViewer
         // imageFormatLayout
         this.imageFormatLayout.Anchor = AnchorStyles.Left;
         this.imageFormatLayout.AutoSize = true;
-        this.imageFormatLayout.Controls.Add((Control) this.imageFormatLabel);
-        this.imageFormatLayout.Controls.Add((Control) this.chImageFormatValues);
+        this.imageFormatLayout.Controls.Add(this.imageFormatLabel);
+        this.imageFormatLayout.Controls.Add(this.chImageFormatValues);
         this.imageFormatLayout.Location = new Point(383, 0);
         this.imageFormatLayout.Margin = new Padding(0);
         this.imageFormatLayout.Name = "imageFormatLayout";
@@ -3761,14 +3761,14 @@ namespace ImageViewer
         this.imageFormatLayout.TabIndex = 2;
         // imageFormatLabel
         this.imageFormatLabel.Anchor = AnchorStyles.Left;
-        this.imageFormatLabel.Image = (Image) ImageViewer.Properties.Resources.imageformat2;
+        this.imageFormatLabel.Image = ImageViewer.Properties.Resources.imageformat2;
         this.imageFormatLabel.Location = new Point(9, 6);
         this.imageFormatLabel.Margin = new Padding(9, 6, 6, 6);
         this.imageFormatLabel.Name = "imageFormatLabel";
         this.imageFormatLabel.RenderQuality.GlobalQuality = SeldaZa.Windows.Forms.ImageBoxRenderOptionsQuality.High;
         this.imageFormatLabel.Size = new Size(16, 16);
         this.imageFormatLabel.Stretch = SeldaZa.Windows.Forms.ImageBoxStretchMode.UniformToFill;
-        this.toolTip1.SetToolTip((Control) this.imageFormatLabel, "Format des images");
+        this.toolTip1.SetToolTip(this.imageFormatLabel, "Format des images");
         // chImageFormatValues
         this.chImageFormatValues.Anchor = AnchorStyles.Left;
         this.chImageFormatValues.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -3783,8 +3783,8 @@ namespace ImageViewer
         // imageTypeLayout
         this.imageTypeLayout.Anchor = AnchorStyles.Left;
         this.imageTypeLayout.AutoSize = true;
-        this.imageTypeLayout.Controls.Add((Control) this.imageTypeLabel);
-        this.imageTypeLayout.Controls.Add((Control) this.chImageTypeValues);
+        this.imageTypeLayout.Controls.Add(this.imageTypeLabel);
+        this.imageTypeLayout.Controls.Add(this.chImageTypeValues);
         this.imageTypeLayout.Location = new Point(2, 29);
         this.imageTypeLayout.Margin = new Padding(0);
         this.imageTypeLayout.Name = "imageTypeLayout";
@@ -3792,14 +3792,14 @@ namespace ImageViewer
         this.imageTypeLayout.TabIndex = 3;
         // imageTypeLabel
         this.imageTypeLabel.Anchor = AnchorStyles.Left;
-        this.imageTypeLabel.Image = (Image) ImageViewer.Properties.Resources.imagetype;
+        this.imageTypeLabel.Image = ImageViewer.Properties.Resources.imagetype;
         this.imageTypeLabel.Location = new Point(9, 6);
         this.imageTypeLabel.Margin = new Padding(9, 6, 6, 6);
         this.imageTypeLabel.Name = "imageTypeLabel";
         this.imageTypeLabel.RenderQuality.GlobalQuality = SeldaZa.Windows.Forms.ImageBoxRenderOptionsQuality.High;
         this.imageTypeLabel.Size = new Size(16, 16);
         this.imageTypeLabel.Stretch = SeldaZa.Windows.Forms.ImageBoxStretchMode.UniformToFill;
-        this.toolTip1.SetToolTip((Control) this.imageTypeLabel, "Type des images");
+        this.toolTip1.SetToolTip(this.imageTypeLabel, "Type des images");
         // chImageTypeValues
         this.chImageTypeValues.Anchor = AnchorStyles.Left;
         this.chImageTypeValues.DrawMode = DrawMode.OwnerDrawFixed;
@@ -3816,11 +3816,11 @@ namespace ImageViewer
         this.chImageTypeValues.SelectedIndexChanged += new EventHandler(this.chImageTypeValues_SelectedIndexChanged);
         // imageCountLayout
         this.imageCountLayout.AutoSize = true;
-        this.imageCountLayout.Controls.Add((Control) this.imageCountLabel);
-        this.imageCountLayout.Controls.Add((Control) this.label2);
-        this.imageCountLayout.Controls.Add((Control) this.txImageCountMin);
-        this.imageCountLayout.Controls.Add((Control) this.label3);
-        this.imageCountLayout.Controls.Add((Control) this.txImageCountMax);
+        this.imageCountLayout.Controls.Add(this.imageCountLabel);
+        this.imageCountLayout.Controls.Add(this.label2);
+        this.imageCountLayout.Controls.Add(this.txImageCountMin);
+        this.imageCountLayout.Controls.Add(this.label3);
+        this.imageCountLayout.Controls.Add(this.txImageCountMax);
         this.imageCountLayout.Location = new Point(131, 29);
         this.imageCountLayout.Margin = new Padding(0);
         this.imageCountLayout.Name = "imageCountLayout";
@@ -3834,7 +3834,7 @@ namespace ImageViewer
         this.imageCountLabel.Size = new Size(25, 13);
         this.imageCountLabel.TabIndex = 5;
         this.imageCountLabel.Text = "123";
-        this.toolTip1.SetToolTip((Control) this.imageCountLabel, "Nombre de texture dans les images");
+        this.toolTip1.SetToolTip(this.imageCountLabel, "Nombre de texture dans les images");
         // label2
         this.label2.Anchor = AnchorStyles.Left;
         this.label2.AutoSize = true;
@@ -3876,8 +3876,8 @@ namespace ImageViewer
         // filterApplyLayout
         this.filterApplyLayout.AutoSize = true;
         this.filterApplyLayout.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        this.filterApplyLayout.Controls.Add((Control) this.btnApply);
-        this.filterApplyLayout.Controls.Add((Control) this.btnRemoveFilters);
+        this.filterApplyLayout.Controls.Add(this.btnApply);
+        this.filterApplyLayout.Controls.Add(this.btnRemoveFilters);
         this.filterApplyLayout.Location = new Point(501, 0);
         this.filterApplyLayout.Margin = new Padding(0);
         this.filterApplyLayout.Name = "filterApplyLayout";
@@ -3907,7 +3907,7 @@ namespace ImageViewer
         this.btnRemoveFilters.Size = new Size(20, 22);
         this.btnRemoveFilters.TabIndex = 1;
         this.btnRemoveFilters.Text = "✕";
-        this.toolTip1.SetToolTip((Control) this.btnRemoveFilters, "Annuler les filtres");
+        this.toolTip1.SetToolTip(this.btnRemoveFilters, "Annuler les filtres");
         this.btnRemoveFilters.UseVisualStyleBackColor = true;
         this.btnRemoveFilters.Click += new EventHandler(this.btnRemoveFilters_Click);
         this.btnRemoveFilters.MouseEnter += new EventHandler(this.btnRemoveFilter_MouseEnter);
@@ -3992,8 +3992,8 @@ namespace ImageViewer
         this.AutoScaleDimensions = new SizeF(6f, 13f);
         this.AutoScaleMode = AutoScaleMode.Font;
         this.ClientSize = new Size(932, 461);
-        this.Controls.Add((Control) this.rootLayout);
-        this.Controls.Add((Control) this.statusStrip1);
+        this.Controls.Add(this.rootLayout);
+        this.Controls.Add(this.statusStrip1);
         this.Menu = this.mainMenu;
         this.MinimumSize = new Size(470, 500);
         this.Name = "MainForm";
