@@ -483,8 +483,8 @@ namespace ImageViewer
         this.previewPane.ResetTheme();
         // Reaches into the preview pane's first child control. The layout of PreviewPane must keep
         // its picture viewers there.
-        IEnumerable<SeldaZa.Windows.Forms.PictureViewer> source = this.previewPane.Controls[0].Controls.OfType<SeldaZa.Windows.Forms.PictureViewer>();
-        foreach (SeldaZa.Windows.Forms.PictureViewer pictureViewer in source)
+        IEnumerable<SeldaZa.Windows.Forms.PictureViewer> pictureViewers = this.previewPane.Controls[0].Controls.OfType<SeldaZa.Windows.Forms.PictureViewer>();
+        foreach (SeldaZa.Windows.Forms.PictureViewer pictureViewer in pictureViewers)
         {
           pictureViewer.BackColor = Color.Silver;
           pictureViewer.ResetCheckerColor();
@@ -492,15 +492,15 @@ namespace ImageViewer
         }
         // Needs at least one picture viewer in that child. With none, FirstOrDefault returns null
         // and this line throws.
-        this.previewPane.DefaultCheckerColor = source.FirstOrDefault<SeldaZa.Windows.Forms.PictureViewer>().CheckerColor;
-        this.previewPane.DefaultBoardColor = source.FirstOrDefault<SeldaZa.Windows.Forms.PictureViewer>().BoardColor;
-        foreach (Button current in this.previewPane.Controls[0].Controls[0].Controls.OfType<Button>())
+        this.previewPane.DefaultCheckerColor = pictureViewers.FirstOrDefault<SeldaZa.Windows.Forms.PictureViewer>().CheckerColor;
+        this.previewPane.DefaultBoardColor = pictureViewers.FirstOrDefault<SeldaZa.Windows.Forms.PictureViewer>().BoardColor;
+        foreach (Button button in this.previewPane.Controls[0].Controls[0].Controls.OfType<Button>())
         {
-          current.ResetBackColor();
-          current.FlatStyle = FlatStyle.Flat;
-          current.FlatAppearance.BorderColor = Color.Empty;
-          current.FlatAppearance.MouseDownBackColor = Color.Empty;
-          current.FlatAppearance.MouseOverBackColor = Color.Empty;
+          button.ResetBackColor();
+          button.FlatStyle = FlatStyle.Flat;
+          button.FlatAppearance.BorderColor = Color.Empty;
+          button.FlatAppearance.MouseDownBackColor = Color.Empty;
+          button.FlatAppearance.MouseOverBackColor = Color.Empty;
         }
         // Only top-level items are handled in this loop. Their submenus are cleared by the
         // recursive call below.
@@ -625,12 +625,12 @@ namespace ImageViewer
       /// </summary>
       private int CalcMenuItemSizes(System.Windows.Forms.Menu menu, Graphics graphics)
       {
-        int val1 = 0;
-        int val2_1 = 0;
-        int val2_2 = 0;
+        int width = 0;
+        int maxTextWidth = 0;
+        int maxShortcutWidth = 0;
         this.InitCalcCache();
         // 1 for the menu bar, 0 for popups. The bar gets no margins and no shortcut column.
-        int num = menu is System.Windows.Forms.MainMenu ? 1 : 0;
+        int isMenuBar = menu is System.Windows.Forms.MainMenu ? 1 : 0;
         foreach (MenuItem menuItem in menu.MenuItems)
         {
           if (menuItem.Visible)
@@ -641,14 +641,14 @@ namespace ImageViewer
             if (!this._menuitemMeasureCache.TryGetValue(menuItem, out menuItemCacheInfo) || !(menuItemCacheInfo.Text == menuItem.Text))
             {
               Size sizeInternal = this.CalcTextSize(menuItem, graphics);
-              if (val2_1 < sizeInternal.Width)
-                val2_1 = sizeInternal.Width;
+              if (maxTextWidth < sizeInternal.Width)
+                maxTextWidth = sizeInternal.Width;
               // Separators ("-") and items without a shortcut add nothing to the shortcut column.
-              if (menuItem.Text != "-" && menuItem.ShowShortcut && (int) menuItem.Shortcut != 0 && num == 0)
+              if (menuItem.Text != "-" && menuItem.ShowShortcut && (int) menuItem.Shortcut != 0 && isMenuBar == 0)
               {
                 Size shorcutSize = this.CalcShorcutSize(menuItem);
-                if (val2_2 < shorcutSize.Width)
-                  val2_2 = shorcutSize.Width;
+                if (maxShortcutWidth < shorcutSize.Width)
+                  maxShortcutWidth = shorcutSize.Width;
               }
               this._menuitemMeasureCache[menuItem] = new MainForm.MenuItemCacheInfo(menuItem.Text, sizeInternal);
             }
@@ -661,7 +661,7 @@ namespace ImageViewer
               {
                 if (menuItem.Text != "-")
                 {
-                  if (num != 0)
+                  if (isMenuBar != 0)
                   {
                     size.Height += 7;
                   }
@@ -670,35 +670,35 @@ namespace ImageViewer
                     size.Height += 8;
                     size.Width += 8 + this.menuitem_margin + 8 + this.menuitem_right;
                   }
-                  if (menuItem.ShowShortcut && (int) menuItem.Shortcut != 0 && num == 0)
+                  if (menuItem.ShowShortcut && (int) menuItem.Shortcut != 0 && isMenuBar == 0)
                   {
                     Size shorcutSize = this.CalcShorcutSize(menuItem);
-                    if (val2_2 < shorcutSize.Width)
-                      val2_2 = shorcutSize.Width;
+                    if (maxShortcutWidth < shorcutSize.Width)
+                      maxShortcutWidth = shorcutSize.Width;
                   }
                 }
-                if (val2_1 < size.Width)
-                  val2_1 = size.Width;
+                if (maxTextWidth < size.Width)
+                  maxTextWidth = size.Width;
               }
             }
           }
         }
-        if (num != 0)
+        if (isMenuBar != 0)
         {
-          val1 = val2_1;
+          width = maxTextWidth;
         }
         else
         {
           // Every popup item is widened to the common width so highlights span the whole menu.
-          val1 = Math.Max(0, val2_1 + val2_2);
+          width = Math.Max(0, maxTextWidth + maxShortcutWidth);
           foreach (MenuItem menuItem in menu.MenuItems)
           {
             MainForm.MenuItemCacheInfo menuItemCacheInfo;
-            if (menuItem.Visible && this._menuitemMeasureCache.TryGetValue(menuItem, out menuItemCacheInfo) && menuItemCacheInfo.Size.Width < val1)
-              menuItemCacheInfo.Size = new Size(val1, menuItemCacheInfo.Size.Height);
+            if (menuItem.Visible && this._menuitemMeasureCache.TryGetValue(menuItem, out menuItemCacheInfo) && menuItemCacheInfo.Size.Width < width)
+              menuItemCacheInfo.Size = new Size(width, menuItemCacheInfo.Size.Height);
           }
         }
-        return val1;
+        return width;
       }
 
       /// <summary>
@@ -747,14 +747,14 @@ namespace ImageViewer
       /// </summary>
       private Size CalcShorcutSize(MenuItem item)
       {
-        string str = new KeysConverter().ConvertToString((Keys) item.Shortcut);
-        Size proposedSize;
-        if (!this._menuitemMeasureShortcutCache.TryGetValue(str, out proposedSize))
+        string shortcutText = new KeysConverter().ConvertToString((Keys) item.Shortcut);
+        Size shortcutSize;
+        if (!this._menuitemMeasureShortcutCache.TryGetValue(shortcutText, out shortcutSize))
         {
-          proposedSize = TextRenderer.MeasureText(str, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
-          this._menuitemMeasureShortcutCache[str] = proposedSize;
+          shortcutSize = TextRenderer.MeasureText(shortcutText, SystemFonts.MenuFont, System.Drawing.Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+          this._menuitemMeasureShortcutCache[shortcutText] = shortcutSize;
         }
-        return proposedSize;
+        return shortcutSize;
       }
 
       /// <summary>
@@ -763,11 +763,11 @@ namespace ImageViewer
       private void MenuItem_MeasureItem(object sender, MeasureItemEventArgs e)
       {
         MenuItem menu = sender as MenuItem;
-        int width1 = this.CalcMenuItemSizes(menu.Parent, e.Graphics);
+        int menuWidth = this.CalcMenuItemSizes(menu.Parent, e.Graphics);
         MainForm.MenuItemCacheInfo menuItemCacheInfo;
         this._menuitemMeasureCache.TryGetValue(menu, out menuItemCacheInfo);
         e.ItemHeight = menuItemCacheInfo.Size.Height;
-        e.ItemWidth = Math.Max(width1, menuItemCacheInfo.Size.Width);
+        e.ItemWidth = Math.Max(menuWidth, menuItemCacheInfo.Size.Width);
       }
 
       /// <summary>
@@ -778,8 +778,8 @@ namespace ImageViewer
       {
         try
         {
-          Rectangle bounds1 = e.Bounds;
-          bounds1.Inflate(2, 2);
+          Rectangle itemBounds = e.Bounds;
+          itemBounds.Inflate(2, 2);
           Color color;
           if ((e.State & DrawItemState.Selected) != DrawItemState.None)
           {
@@ -793,9 +793,9 @@ namespace ImageViewer
             using (SolidBrush solidBrush = new SolidBrush(color))
               e.Graphics.FillRectangle(solidBrush, e.Bounds);
           }
-          bounds1.Inflate(-2, -2);
+          itemBounds.Inflate(-2, -2);
           MenuItem menuItem = sender as MenuItem;
-          Color color2 = (e.State & DrawItemState.Disabled) == DrawItemState.None ? Theme.CurrentTheme.ForeColor : Color.Gray;
+          Color textColor = (e.State & DrawItemState.Disabled) == DrawItemState.None ? Theme.CurrentTheme.ForeColor : Color.Gray;
           if (menuItem.Text == "-")
           {
             Rectangle rectangle = e.Bounds;
@@ -809,23 +809,23 @@ namespace ImageViewer
           }
           else
           {
-            Rectangle bounds2 = e.Bounds;
-            bounds2.Inflate(-8, -4);
+            Rectangle textBounds = e.Bounds;
+            textBounds.Inflate(-8, -4);
             // Text starts after the check mark column of menuitem_margin pixels.
-            bounds2.X += this.menuitem_margin;
-            bounds2.Width -= this.menuitem_margin;
+            textBounds.X += this.menuitem_margin;
+            textBounds.Width -= this.menuitem_margin;
             TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding;
             if ((e.State & DrawItemState.NoAccelerator) == DrawItemState.NoAccelerator)
               flags |= TextFormatFlags.HidePrefix;
-            TextRenderer.DrawText(e.Graphics, menuItem.Text, e.Font, bounds2, color2, color, flags);
+            TextRenderer.DrawText(e.Graphics, menuItem.Text, e.Font, textBounds, textColor, color, flags);
           }
           if (menuItem.IsParent)
           {
-            Rectangle bounds3 = e.Bounds;
+            Rectangle arrowBounds = e.Bounds;
             // The right-most 12 pixels hold the arrow and are excluded from clipping afterwards,
             // so the system arrow is not painted over it.
-            bounds3.X = bounds3.Right - 12;
-            bounds3.Width = 12;
+            arrowBounds.X = arrowBounds.Right - 12;
+            arrowBounds.Width = 12;
             Rectangle rectangle = e.Bounds;
             // The arrow box is 3/4 of the font height and is then shrunk further, so the chevron
             // stays small at any font size.
@@ -834,71 +834,71 @@ namespace ImageViewer
             rectangle.Y = rectangle.Y + (e.Bounds.Height - rectangle.Height) / 2;
             rectangle.X = rectangle.X + (e.Bounds.Width - rectangle.Width - 4);
             rectangle.Inflate(-(int) ((double) rectangle.Width * 0.7), -(int) ((double) rectangle.Width * 0.9));
-            using (Pen pen = new Pen(color2, 1.5f))
+            using (Pen pen = new Pen(textColor, 1.5f))
             {
               e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
               e.Graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
-              Point[] pointArray = new Point[3]
+              Point[] arrowPoints = new Point[3]
               {
                 new Point(rectangle.Right, rectangle.Y),
                 new Point(rectangle.X, rectangle.Y + rectangle.Height / 2),
                 new Point(rectangle.Right, rectangle.Bottom)
               };
-              e.Graphics.DrawLine(pen, pointArray[0], pointArray[1]);
-              e.Graphics.DrawLine(pen, pointArray[1], pointArray[2]);
-              e.Graphics.DrawLine(pen, pointArray[0], pointArray[1]);
-              e.Graphics.DrawLine(pen, pointArray[1], pointArray[2]);
+              e.Graphics.DrawLine(pen, arrowPoints[0], arrowPoints[1]);
+              e.Graphics.DrawLine(pen, arrowPoints[1], arrowPoints[2]);
+              e.Graphics.DrawLine(pen, arrowPoints[0], arrowPoints[1]);
+              e.Graphics.DrawLine(pen, arrowPoints[1], arrowPoints[2]);
               e.Graphics.SmoothingMode = SmoothingMode.Default;
               e.Graphics.PixelOffsetMode = PixelOffsetMode.Default;
             }
             // Handed back at once: unlike .NET's, Mono's Graphics keeps the DC busy when disposed.
             IntPtr hdc = e.Graphics.GetHdc();
-            Standards.ExcludeClipRect(hdc, bounds3.X, bounds3.Y, bounds3.Right, bounds3.Bottom);
+            Standards.ExcludeClipRect(hdc, arrowBounds.X, arrowBounds.Y, arrowBounds.Right, arrowBounds.Bottom);
             e.Graphics.ReleaseHdc(hdc);
           }
           if (menuItem.Checked)
           {
             // The check mark sits in the left margin column and is squared to the shorter side of
             // that column.
-            Rectangle bounds3 = new Rectangle(e.Bounds.X + 3, e.Bounds.Y, this.menuitem_margin, e.Bounds.Height);
-            bounds3.Inflate(-4, -4);
-            if (bounds3.Width > bounds3.Height)
+            Rectangle checkBounds = new Rectangle(e.Bounds.X + 3, e.Bounds.Y, this.menuitem_margin, e.Bounds.Height);
+            checkBounds.Inflate(-4, -4);
+            if (checkBounds.Width > checkBounds.Height)
             {
-              bounds3.X += (bounds3.Width - bounds3.Height) / 2;
-              bounds3.Width = bounds3.Height;
+              checkBounds.X += (checkBounds.Width - checkBounds.Height) / 2;
+              checkBounds.Width = checkBounds.Height;
             }
             else
             {
-              bounds3.Y += (bounds3.Height - bounds3.Width) / 2;
-              bounds3.Height = bounds3.Width;
+              checkBounds.Y += (checkBounds.Height - checkBounds.Width) / 2;
+              checkBounds.Height = checkBounds.Width;
             }
             if (menuItem.RadioCheck)
             {
-              ControlPaint.DrawRadioButton(e.Graphics, bounds3, ButtonState.Checked | ButtonState.Flat);
+              ControlPaint.DrawRadioButton(e.Graphics, checkBounds, ButtonState.Checked | ButtonState.Flat);
             }
             else
             {
-              int val1 = Math.Min(bounds3.Width, bounds3.Height);
-              bounds3.X += (bounds3.Width - val1) / 2;
-              bounds3.Y += (bounds3.Height - val1) / 2;
-              bounds3.Width = val1;
-              bounds3.Height = val1;
+              int checkSize = Math.Min(checkBounds.Width, checkBounds.Height);
+              checkBounds.X += (checkBounds.Width - checkSize) / 2;
+              checkBounds.Y += (checkBounds.Height - checkSize) / 2;
+              checkBounds.Width = checkSize;
+              checkBounds.Height = checkSize;
               if (!menuItem.IsParent)
               {
-                using (Pen pen = new Pen(color2, 1.5f))
+                using (Pen pen = new Pen(textColor, 1.5f))
                 {
                   e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
                   e.Graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
-                  PointF[] pointFArray = new PointF[3]
+                  PointF[] checkPoints = new PointF[3]
                   {
-                    new PointF((float) bounds3.X, (float) bounds3.Y + (float) val1 * 0.55f),
-                    new PointF((float) bounds3.X + (float) val1 * 0.25f, (float) bounds3.Y + (float) val1 * 0.8f),
-                    new PointF((float) bounds3.Right, (float) bounds3.Y + (float) val1 * 0.2f )
+                    new PointF((float) checkBounds.X, (float) checkBounds.Y + (float) checkSize * 0.55f),
+                    new PointF((float) checkBounds.X + (float) checkSize * 0.25f, (float) checkBounds.Y + (float) checkSize * 0.8f),
+                    new PointF((float) checkBounds.Right, (float) checkBounds.Y + (float) checkSize * 0.2f )
                   };
-                  e.Graphics.DrawLine(pen, pointFArray[0], pointFArray[1]);
-                  e.Graphics.DrawLine(pen, pointFArray[1], pointFArray[2]);
-                  e.Graphics.DrawLine(pen, pointFArray[0], pointFArray[1]);
-                  e.Graphics.DrawLine(pen, pointFArray[1], pointFArray[2]);
+                  e.Graphics.DrawLine(pen, checkPoints[0], checkPoints[1]);
+                  e.Graphics.DrawLine(pen, checkPoints[1], checkPoints[2]);
+                  e.Graphics.DrawLine(pen, checkPoints[0], checkPoints[1]);
+                  e.Graphics.DrawLine(pen, checkPoints[1], checkPoints[2]);
                   e.Graphics.SmoothingMode = SmoothingMode.Default;
                   e.Graphics.PixelOffsetMode = PixelOffsetMode.Default;
                 }
@@ -909,11 +909,11 @@ namespace ImageViewer
           // area.
           if (menuItem.ShowShortcut && (int) menuItem.Shortcut != 0)
           {
-            Rectangle bounds3 = e.Bounds;
-            bounds3.Inflate(-4, -4);
-            bounds3.Width -= 8;
+            Rectangle shortcutBounds = e.Bounds;
+            shortcutBounds.Inflate(-4, -4);
+            shortcutBounds.Width -= 8;
             string text = new KeysConverter().ConvertToString((Keys) menuItem.Shortcut);
-            TextRenderer.DrawText(e.Graphics, text, e.Font, bounds3, color2, color, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, text, e.Font, shortcutBounds, textColor, color, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
           }
         }
         catch
@@ -939,7 +939,7 @@ namespace ImageViewer
         Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
         lpmi.fMask = Standards.MIM.MIM_BACKGROUND;
         lpmi.hbrBack = Standards.CreateSolidBrush((uint) ColorTranslator.ToOle(Theme.CurrentTheme.MainColor));
-        bool flag = Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
+        bool menuInfoSet = Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
         // Removing before adding keeps at most one subscription if this runs again.
         this.miMRU.Popup -= new EventHandler(this.miMRU_Popup);
         this.miMRU.Popup += new EventHandler(this.miMRU_Popup);
@@ -947,7 +947,7 @@ namespace ImageViewer
         this.miCommonFiles.Popup += new EventHandler(this.miCommonFiles_Popup);
         // Forces a redraw of the window frame so the recoloured menu bar shows at once, but only
         // when the last SetMenuInfo call succeeded.
-        if (!flag)
+        if (!menuInfoSet)
           return;
         // 133 is the Win32 non-client paint message, which asks for the frame and menu bar to be
         // repainted.
@@ -969,12 +969,12 @@ namespace ImageViewer
         Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
         lpmi.fMask = Standards.MIM.MIM_BACKGROUND;
         lpmi.hbrBack = IntPtr.Zero;
-        bool flag = Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
+        bool menuInfoSet = Standards.SetMenuInfo(this.mainMenu.Handle, ref lpmi);
         this.miMRU.Popup -= new EventHandler(this.miMRU_Popup);
         this.miMRU.Popup -= new EventHandler(this.miMRU_Popup);
         this.miCommonFiles.Popup -= new EventHandler(this.miCommonFiles_Popup);
         this.miCommonFiles.Popup -= new EventHandler(this.miCommonFiles_Popup);
-        if (!flag)
+        if (!menuInfoSet)
           return;
         Standards.SendMessage(this.Handle, 133, 0, 0);
       }
@@ -1264,7 +1264,7 @@ namespace ImageViewer
       /// </summary>
       private void SelectionChanged()
       {
-        int num;
+        int previewIndex;
         if (this.lvGallery.SelectedIndices.Count > 0)
         {
           if (this.lvGallery.SelectedIndices.Count > 1)
@@ -1274,39 +1274,39 @@ namespace ImageViewer
             ++this.STATE_skipCacheImages;
             if (this.lvGallery.FocusedItem?.Selected ?? false)
             {
-              num = this.lvGallery.FocusedItem.Index;
+              previewIndex = this.lvGallery.FocusedItem.Index;
             }
             else
             {
               int? focusedIndex = this.lvGallery.FocusedItem?.Index;
               if (focusedIndex.HasValue && this.selectedIndex == focusedIndex.Value && !this.lvGallery.FocusedItem.Selected)
               {
-                num = this.lvGallery.SelectedIndices[0];
+                previewIndex = this.lvGallery.SelectedIndices[0];
               }
               else
               {
-                num = this.selectedIndex == -1 ? this.lvGallery.SelectedIndices[0] : this.selectedIndex;
+                previewIndex = this.selectedIndex == -1 ? this.lvGallery.SelectedIndices[0] : this.selectedIndex;
               }
               // An index past the list, possible after a filter shrank it, falls back to the first
               // selected item.
-              if (num >= this.lvGallery.Items.Count)
-                num = this.lvGallery.SelectedIndices[0];
+              if (previewIndex >= this.lvGallery.Items.Count)
+                previewIndex = this.lvGallery.SelectedIndices[0];
             }
             --this.STATE_skipCacheImages;
             if (this.STATE_skipCacheImages < 0)
               this.STATE_skipCacheImages = 0;
           }
           else
-            num = this.lvGallery.SelectedIndices[0];
+            previewIndex = this.lvGallery.SelectedIndices[0];
         }
         else
-          num = -1;
+          previewIndex = -1;
         // Does nothing when the same entry is already previewed.
-        if (num == this.selectedIndex && this.libStore.SelectedEntryInternal.HasValue && this.libStore.SelectedEntryInternal.Value == this.libStore.DisplayedEntriesInternal[num])
+        if (previewIndex == this.selectedIndex && this.libStore.SelectedEntryInternal.HasValue && this.libStore.SelectedEntryInternal.Value == this.libStore.DisplayedEntriesInternal[previewIndex])
           return;
-        this.selectedIndex = num;
-        this.libStore.SelectedEntryInternal = num != -1 ? new IndexEntry?(this.libStore.DisplayedEntriesInternal[num]) : new IndexEntry?();
-        this.LoadPreview(num);
+        this.selectedIndex = previewIndex;
+        this.libStore.SelectedEntryInternal = previewIndex != -1 ? new IndexEntry?(this.libStore.DisplayedEntriesInternal[previewIndex]) : new IndexEntry?();
+        this.LoadPreview(previewIndex);
       }
 
       /// <summary>
@@ -1339,13 +1339,13 @@ namespace ImageViewer
         {
           Stream stream = this.libStore.PackageInternal.OpenResource(indexEntry, false);
           ImageViewer.Enums.ImageFormat imageFormat = ImageUtility.GetImageFormat((ImageViewer.Enums.ImageType) indexEntry.mType);
-          string str1;
+          string formatName;
           if (imageFormat == ImageViewer.Enums.ImageFormat.JPGAlfa)
-            str1 = "JPEG [Alfa]";
+            formatName = "JPEG [Alfa]";
           else
-            str1 = imageFormat.ToString();
-          string str2 = str1;
-          this.previewPane.ImageFormat = str2 ?? "--";
+            formatName = imageFormat.ToString();
+          string displayedFormat = formatName;
+          this.previewPane.ImageFormat = displayedFormat ?? "--";
           Image image;
           switch (ImageUtility.GetImageFormat(indexEntry.mType))
           {
@@ -1363,11 +1363,11 @@ namespace ImageViewer
                 DDSFile ddsFile = DDSFile.LoadFrom(stream, true, 0);
                 // The format tag may be padded with NUL characters, which are trimmed before it is
                 // shown.
-                string str3 = ddsFile.Format.Trim(new char[1]);
-                if (!string.IsNullOrWhiteSpace(str3))
+                string ddsFormat = ddsFile.Format.Trim(new char[1]);
+                if (!string.IsNullOrWhiteSpace(ddsFormat))
                 {
                   PreviewPane previewPane = this.previewPane;
-                  previewPane.ImageFormat = previewPane.ImageFormat + " [" + str3 + "]";
+                  previewPane.ImageFormat = previewPane.ImageFormat + " [" + ddsFormat + "]";
                 }
                 // The second image from LoadDDSImage is kept apart, and the animation dialog
                 // prefers it over Image.
@@ -1482,8 +1482,8 @@ namespace ImageViewer
       private ListViewItem CreateItem(int itemIndex)
       {
         IndexEntry indexEntry = this.libStore.DisplayedEntriesInternal[itemIndex];
-        Size size1;
-        Image image1;
+        Size imageSize;
+        Image thumbnail;
         // Thumbnails are not decoded during select-all or while the skip counter is raised, so
         // those items draw blank until they are requested again.
         if (!this.STATE_selectAllItemsEvent && this.STATE_skipCacheImages == 0 && (!this.contentImageCache.ContainsKey(itemIndex) && (int) indexEntry.mnCompressionType != 65504 && ImageUtility.IsImage(indexEntry.mType)))
@@ -1497,18 +1497,18 @@ namespace ImageViewer
                 DDSFile ddsFile = DDSFile.LoadFrom(stream, false, 0);
                 // A DDS holding several images is composed at thumbnail size; a single image is
                 // read as is.
-                Image image2 = ddsFile.ImageCount <= 1 ? ddsFile.GetImage(0) : ddsFile.GetImage(this.thumbnailSize, true);
-                size1 = new Size(ddsFile.Width, ddsFile.Height);
+                Image ddsImage = ddsFile.ImageCount <= 1 ? ddsFile.GetImage(0) : ddsFile.GetImage(this.thumbnailSize, true);
+                imageSize = new Size(ddsFile.Width, ddsFile.Height);
                 // Only images larger than 151x110 in either direction are scaled, using fill mode.
                 // Smaller ones are copied to 32bpp at their own size.
-                if (size1.Width > this.thumbnailSize.Width || size1.Height > this.thumbnailSize.Height)
+                if (imageSize.Width > this.thumbnailSize.Width || imageSize.Height > this.thumbnailSize.Height)
                 {
-                  Size size2 = ImageStretcher.CalcDrawingSize(size1, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
-                  image1 = this.AdjustImage(image2, size2, ImageStretchMode.UniformToFill);
+                  Size drawingSize = ImageStretcher.CalcDrawingSize(imageSize, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
+                  thumbnail = this.AdjustImage(ddsImage, drawingSize, ImageStretchMode.UniformToFill);
                 }
                 else
-                  image1 = (image2 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
-                this.contentImageCache[itemIndex] = image1;
+                  thumbnail = (ddsImage as Bitmap).Clone(new Rectangle(Point.Empty, imageSize), PixelFormat.Format32bppPArgb);
+                this.contentImageCache[itemIndex] = thumbnail;
                 break;
               }
               catch
@@ -1518,42 +1518,42 @@ namespace ImageViewer
                 break;
               }
             case ImageViewer.Enums.ImageFormat.PNG:
-              Image image3 = Image.FromStream(stream);
-              size1 = image3.Size;
-              if (size1.Width > this.thumbnailSize.Width || size1.Height > this.thumbnailSize.Height)
+              Image pngImage = Image.FromStream(stream);
+              imageSize = pngImage.Size;
+              if (imageSize.Width > this.thumbnailSize.Width || imageSize.Height > this.thumbnailSize.Height)
               {
-                Size size2 = ImageStretcher.CalcDrawingSize(size1, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
-                image1 = this.AdjustImage(image3, size2, ImageStretchMode.UniformToFill);
+                Size drawingSize = ImageStretcher.CalcDrawingSize(imageSize, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
+                thumbnail = this.AdjustImage(pngImage, drawingSize, ImageStretchMode.UniformToFill);
               }
               else
-                image1 = image3;
-              this.contentImageCache[itemIndex] = image1;
+                thumbnail = pngImage;
+              this.contentImageCache[itemIndex] = thumbnail;
               break;
             case ImageViewer.Enums.ImageFormat.JPGAlfa:
-              Image image4 = Utility.LoadImageWithAlpha(stream, -1L);
-              size1 = image4.Size;
-              if (size1.Width > this.thumbnailSize.Width || size1.Height > this.thumbnailSize.Height)
+              Image jpegImage = Utility.LoadImageWithAlpha(stream, -1L);
+              imageSize = jpegImage.Size;
+              if (imageSize.Width > this.thumbnailSize.Width || imageSize.Height > this.thumbnailSize.Height)
               {
-                Size size2 = ImageStretcher.CalcDrawingSize(size1, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
-                image1 = this.AdjustImage(image4, size2, ImageStretchMode.UniformToFill);
+                Size drawingSize = ImageStretcher.CalcDrawingSize(imageSize, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
+                thumbnail = this.AdjustImage(jpegImage, drawingSize, ImageStretchMode.UniformToFill);
               }
               else
-                image1 = image4;
-              this.contentImageCache[itemIndex] = image1;
+                thumbnail = jpegImage;
+              this.contentImageCache[itemIndex] = thumbnail;
               break;
             case ImageViewer.Enums.ImageFormat.RLE:
               RLETexture rleTexture = new RLETexture();
               rleTexture.Parse(stream, false, 0);
-              Image image5 = rleTexture.GetImage(this.thumbnailSize);
-              size1 = new Size(image5.Width, image5.Height);
-              if (size1.Width > this.thumbnailSize.Width || size1.Height > this.thumbnailSize.Height)
+              Image rleImage = rleTexture.GetImage(this.thumbnailSize);
+              imageSize = new Size(rleImage.Width, rleImage.Height);
+              if (imageSize.Width > this.thumbnailSize.Width || imageSize.Height > this.thumbnailSize.Height)
               {
-                Size size2 = ImageStretcher.CalcDrawingSize(size1, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
-                image1 = this.AdjustImage(image5, size2, ImageStretchMode.UniformToFill);
+                Size drawingSize = ImageStretcher.CalcDrawingSize(imageSize, this.thumbnailSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
+                thumbnail = this.AdjustImage(rleImage, drawingSize, ImageStretchMode.UniformToFill);
               }
               else
-                image1 = (image5 as Bitmap).Clone(new Rectangle(Point.Empty, size1), PixelFormat.Format32bppPArgb);
-              this.contentImageCache[itemIndex] = image1;
+                thumbnail = (rleImage as Bitmap).Clone(new Rectangle(Point.Empty, imageSize), PixelFormat.Format32bppPArgb);
+              this.contentImageCache[itemIndex] = thumbnail;
               break;
             default:
               this.contentImageCache[itemIndex] = null;
@@ -1579,8 +1579,8 @@ namespace ImageViewer
           return;
         Rectangle bounds = e.Bounds;
         bounds.Inflate(-3, -3);
-        bool flag = false;
-        if ((this.libStore.DeletedEntriesInternal?.Count > 0 && this.libStore.DeletedEntriesInternal.TryGetValue(this.libStore.DisplayedEntriesInternal[e.ItemIndex], out flag)) & flag)
+        bool isDeleted = false;
+        if ((this.libStore.DeletedEntriesInternal?.Count > 0 && this.libStore.DeletedEntriesInternal.TryGetValue(this.libStore.DisplayedEntriesInternal[e.ItemIndex], out isDeleted)) & isDeleted)
           this.DrawDeletedState(e.Graphics, image, bounds);
         else
           e.Graphics.DrawImageCentered(image, bounds);
@@ -1622,8 +1622,8 @@ namespace ImageViewer
         {
           Size destSize = ImageStretcher.CalcDrawingSize(size, constrainSize, ImageStretchMode.UniformToFill, ImageStretchDirection.Both);
           Point offset = ImageStretcher.CalcDrawingOffset(destSize, constrainSize);
-          Image image1 = new Bitmap(constrainSize.Width, constrainSize.Height, PixelFormat.Format32bppPArgb);
-          using (Graphics graphics = Graphics.FromImage(image1))
+          Image fittedImage = new Bitmap(constrainSize.Width, constrainSize.Height, PixelFormat.Format32bppPArgb);
+          using (Graphics graphics = Graphics.FromImage(fittedImage))
           {
             graphics.Save();
             graphics.CompositingQuality = CompositingQuality.HighQuality;
@@ -1638,7 +1638,7 @@ namespace ImageViewer
               graphics.DrawImage(image, new Rectangle(offset, destSize), 0, 0, size.Width, size.Height, GraphicsUnit.Pixel, imageAttr);
             }
           }
-          return image1;
+          return fittedImage;
         }
         return image;
       }
@@ -1745,7 +1745,7 @@ namespace ImageViewer
         this.miContextSelectAll.Enabled = this.lvGallery.Items.Count > 0 && this.lvGallery.SelectedIndices.Count != this.lvGallery.Items.Count;
         if (this.STATE_allowEditPackage && this.lvGallery.SelectedIndices.Count > 0)
         {
-          int num1 = 0;
+          int deletedCount = 0;
           int count = this.lvGallery.SelectedIndices.Count;
           if (this.libStore.DeletedEntriesInternal?.Count > 0)
           {
@@ -1753,27 +1753,27 @@ namespace ImageViewer
             for (int index = 0; index < count; ++index)
             {
               IndexEntry indexEntry = this.libStore.DisplayedEntriesInternal[this.lvGallery.SelectedIndices[index]];
-              bool flag;
-              if (this.libStore.DeletedEntriesInternal.TryGetValue(indexEntry, out flag) & flag)
-                ++num1;
+              bool isDeleted;
+              if (this.libStore.DeletedEntriesInternal.TryGetValue(indexEntry, out isDeleted) & isDeleted)
+                ++deletedCount;
             }
             --this.STATE_skipCacheImages;
             if (this.STATE_skipCacheImages < 0)
               this.STATE_skipCacheImages = 0;
           }
-          this.miContextDelete.Enabled = count - num1 > 0;
-          this.miContextUndelete.Enabled = num1 > 0;
+          this.miContextDelete.Enabled = count - deletedCount > 0;
+          this.miContextUndelete.Enabled = deletedCount > 0;
         }
         else
         {
           this.miContextDelete.Enabled = false;
           this.miContextUndelete.Enabled = false;
         }
-        int count1 = this.lvGallery.SelectedIndices.Count;
-        this.miContextCopyName.Enabled = count1 > 0;
-        this.miContextConvert.Enabled = count1 > 0;
-        this.miContextRestore.Enabled = count1 > 0;
-        this.miContextExtract.Enabled = count1 > 0;
+        int selectedCount = this.lvGallery.SelectedIndices.Count;
+        this.miContextCopyName.Enabled = selectedCount > 0;
+        this.miContextConvert.Enabled = selectedCount > 0;
+        this.miContextRestore.Enabled = selectedCount > 0;
+        this.miContextExtract.Enabled = selectedCount > 0;
       }
 
       /// <summary>
@@ -1823,56 +1823,56 @@ namespace ImageViewer
           default:
             return;
         }
-        string str1;
+        string filePath;
         try
         {
           // Game files resolve from the game root; the thumbnail cache resolves from the user
           // folder.
           if (menuItem.Index != 12)
           {
-            string str2 = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.rootDir, false);
+            string gameRoot = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.rootDir, false);
             // With no known game root, a default install folder under Program Files is tried.
-            if (string.IsNullOrWhiteSpace(str2))
-              str2 = Path.Combine(Environment.GetFolderPath(Environment.Is64BitProcess ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles), "Origin Games", "The Sims 4");
-            string path = Path.Combine(str2, "Data", "Client");
-            str1 = filename == null ? path : Path.Combine(path, filename);
-            if (!Directory.Exists(path) || filename != null && !System.IO.File.Exists(str1))
+            if (string.IsNullOrWhiteSpace(gameRoot))
+              gameRoot = Path.Combine(Environment.GetFolderPath(Environment.Is64BitProcess ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles), "Origin Games", "The Sims 4");
+            string path = Path.Combine(gameRoot, "Data", "Client");
+            filePath = filename == null ? path : Path.Combine(path, filename);
+            if (!Directory.Exists(path) || filename != null && !System.IO.File.Exists(filePath))
             {
               // For a missing folder or file the message is shown. A missing file also clears the
               // path, so the dialog opens with the file name suggested.
               MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
               if (filename != null)
-                str1 = null;
+                filePath = null;
             }
           }
           else
           {
-            string str2 = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.localPath, false);
-            if (str2 == null)
+            string gameLocale = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.localPath, false);
+            if (gameLocale == null)
               MessageBox.Show(this, Strings.Msg_GameFolderNotFound);
-            string mUserFolder = GameInfoBasic.Default.GetUserFolder(GameUserFolderName.Sims4UserDir, str2);
-            str1 = filename == null ? mUserFolder : Path.Combine(mUserFolder, filename);
-            if (!Directory.Exists(mUserFolder) || !System.IO.File.Exists(str1))
+            string userFolder = GameInfoBasic.Default.GetUserFolder(GameUserFolderName.Sims4UserDir, gameLocale);
+            filePath = filename == null ? userFolder : Path.Combine(userFolder, filename);
+            if (!Directory.Exists(userFolder) || !System.IO.File.Exists(filePath))
             {
               MessageBox.Show(this, Strings.Msg_GameConfigErrorFound);
-              str1 = null;
+              filePath = null;
             }
           }
         }
         catch
         {
           MessageBox.Show(this, Strings.Msg_GameConfigErrorFound);
-          str1 = null;
+          filePath = null;
         }
-        if (str1 != null)
+        if (filePath != null)
         {
           if (filename == null)
-            this.ChooseFile(str1, null);
+            this.ChooseFile(filePath, null);
           else
-            this.OpenFile(str1);
+            this.OpenFile(filePath);
         }
         else
-          this.ChooseFile(str1, filename);
+          this.ChooseFile(filePath, filename);
       }
 
       /// <summary>
@@ -1916,9 +1916,9 @@ namespace ImageViewer
           this.statusStrip1.BackColor = Theme.CurrentTheme.StatusColor0;
         this.ResetView();
         this.lvGallery.BeginUpdate();
-        bool flag = false;
-        int num1 = 0;
-        string str = null;
+        bool failed = false;
+        int errorKind = 0;
+        string errorMessage = null;
         // DoEvents lets the wait cursor and the cleared preview show before the package is read.
         this.Cursor = Cursors.WaitCursor;
         Application.DoEvents();
@@ -1948,23 +1948,23 @@ namespace ImageViewer
         }
         catch (FileNotFoundException ex)
         {
-          flag = true;
-          num1 = 1;
-          str = ex.Message;
+          failed = true;
+          errorKind = 1;
+          errorMessage = ex.Message;
         }
         catch (UnauthorizedAccessException ex)
         {
-          flag = true;
-          num1 = 2;
-          str = ex.Message;
+          failed = true;
+          errorKind = 2;
+          errorMessage = ex.Message;
         }
         catch (Exception ex)
         {
-          flag = true;
-          num1 = 3;
-          str = ex.Message;
+          failed = true;
+          errorKind = 3;
+          errorMessage = ex.Message;
         }
-        if (flag)
+        if (failed)
         {
           this.lvGallery.VirtualListSize = 0;
           this.lvcontentCache = null;
@@ -1999,28 +1999,28 @@ namespace ImageViewer
           this.libStore.SelectedEntryInternal = new IndexEntry?();
         }
         string fileName = Path.GetFileName(filename);
-        string str1 = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.rootDir, false);
-        string str2;
+        string gameRoot = GameInfoBasic.Default.ReadValue(GameInfoBasic.CommonPropertyName.rootDir, false);
+        string relativePath;
         // The title shows the folder relative to the game root, or relative to the parent of
         // Documents. Example: root "C:\G", file "C:\G\Data\Client\UI.package" gives "Data\Client".
-        if (str1 != null && filename.StartsWith(str1))
-          str2 = filename.Substring(str1.TrimEnd('\\', '/').Length).TrimStart('\\', '/');
+        if (gameRoot != null && filename.StartsWith(gameRoot))
+          relativePath = filename.Substring(gameRoot.TrimEnd('\\', '/').Length).TrimStart('\\', '/');
         else if (Environment.GetFolderPath(Environment.SpecialFolder.Personal) is string path && filename.StartsWith(path))
-          str2 = filename.Substring(Path.GetDirectoryName(path).TrimEnd('\\', '/').Length).TrimStart('\\', '/');
+          relativePath = filename.Substring(Path.GetDirectoryName(path).TrimEnd('\\', '/').Length).TrimStart('\\', '/');
         else
-          str2 = filename;
-        string str3 = str2.Substring(0, str2.Length - fileName.Length).TrimEnd('\\', '/');
-        this.Text = string.Format(fileName.Length > 0 ? this.format_title2 : this.format_title, this.title, fileName, str3);
+          relativePath = filename;
+        string folder = relativePath.Substring(0, relativePath.Length - fileName.Length).TrimEnd('\\', '/');
+        this.Text = string.Format(fileName.Length > 0 ? this.format_title2 : this.format_title, this.title, fileName, folder);
         this.statusFileCount.Text = string.Format(this.format_filecount.Split(new char[] { '|' }, 2)[this.lvGallery.VirtualListSize > 1 ? 1 : 0], this.lvGallery.VirtualListSize);
-        if (flag)
+        if (failed)
         {
-          if (num1 == 1)
+          if (errorKind == 1)
             this.statusReady.Text = Strings.State_NotFound;
-          else if (num1 == 2)
+          else if (errorKind == 2)
             this.statusReady.Text = Strings.State_Error;
           else
             this.statusReady.Text = Strings.State_Error;
-          this.statusReady.ToolTipText = str;
+          this.statusReady.ToolTipText = errorMessage;
           this.statusStrip1.ShowItemToolTips = true;
           if (Theme.CurrentTheme != null)
             this.statusStrip1.BackColor = Theme.CurrentTheme.StatusColor2;
@@ -2033,7 +2033,7 @@ namespace ImageViewer
           if (Theme.CurrentTheme != null)
             this.statusStrip1.BackColor = Theme.CurrentTheme.StatusColor1;
         }
-        return !flag;
+        return !failed;
       }
 
       /// <summary>
@@ -2049,21 +2049,21 @@ namespace ImageViewer
           filterTypes.AddRange(ImageUtility.GetAllImageTypes(this.filterManager.SelectedImageFormat));
         else
           filterTypes.Add(selectedImageType);
-        IEnumerable<IndexEntry> source;
+        IEnumerable<IndexEntry> imageEntries;
         if (this.filterManager.ImageId.HasValue)
         {
           ulong id = this.filterManager.ImageId.Value;
-          source = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1 && k.FullInstance == id);
+          imageEntries = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1 && k.FullInstance == id);
         }
         else
-          source = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1);
-        IndexEntry[] filtered = this.FilterImageSize(pp, source.ToArray<IndexEntry>());
+          imageEntries = pp.Entries.Where<IndexEntry>(k => (int) k.mnCompressionType != 65504 && ImageUtility.IsImage(k.mType) && filterTypes.IndexOf((ImageViewer.Enums.ImageType) k.mType) != -1);
+        IndexEntry[] filtered = this.FilterImageSize(pp, imageEntries.ToArray<IndexEntry>());
         if (this.STATE_findCovers)
         {
           // Each OrderBy re-sorts, and since LINQ sorting is stable the final order is by type,
           // then instance, then group.
-          IOrderedEnumerable<IndexEntry> orderedEnumerable = filtered.OrderBy<IndexEntry, uint>(k => k.mGroup).OrderBy<IndexEntry, ulong>(k => k.FullInstance).OrderBy<IndexEntry, uint>(k => k.mType);
-          return new CustomSorter().Sort(orderedEnumerable, false).ToArray<IndexEntry>();
+          IOrderedEnumerable<IndexEntry> sortedEntries = filtered.OrderBy<IndexEntry, uint>(k => k.mGroup).OrderBy<IndexEntry, ulong>(k => k.FullInstance).OrderBy<IndexEntry, uint>(k => k.mType);
+          return new CustomSorter().Sort(sortedEntries, false).ToArray<IndexEntry>();
         }
         return filtered.OrderBy<IndexEntry, uint>(k => k.mGroup).OrderBy<IndexEntry, ulong>(k => k.FullInstance).OrderBy<IndexEntry, uint>(k => k.mType).ToArray<IndexEntry>();
       }
@@ -2113,14 +2113,14 @@ namespace ImageViewer
             if (this.imageCounts == null)
               this.imageCounts = new Dictionary<IndexEntry, int>();
             List<IndexEntry> indexEntryList = new List<IndexEntry>();
-            int num1 = this.filterManager.TextureCount[0];
-            int num2 = this.filterManager.TextureCount[1];
+            int minCount = this.filterManager.TextureCount[0];
+            int maxCount = this.filterManager.TextureCount[1];
             int length = entries.Length;
             for (int index = 0; index < length; ++index)
             {
               ImageViewer.Enums.ImageFormat imageFormat = ImageUtility.GetImageFormat(entries[index].mType);
-              int val1;
-              if (!this.imageCounts.TryGetValue(entries[index], out val1))
+              int textureCount;
+              if (!this.imageCounts.TryGetValue(entries[index], out textureCount))
               {
                 try
                 {
@@ -2129,40 +2129,40 @@ namespace ImageViewer
                     switch (imageFormat)
                     {
                       case ImageViewer.Enums.ImageFormat.DDS:
-                        val1 = DDSFile.LoadFrom(stream, true, 0).ImageCount;
+                        textureCount = DDSFile.LoadFrom(stream, true, 0).ImageCount;
                         break;
                       case ImageViewer.Enums.ImageFormat.RLE:
-                        val1 = RLETexture.LoadFrom(stream, true, 0).ImageCount;
+                        textureCount = RLETexture.LoadFrom(stream, true, 0).ImageCount;
                         break;
                       case ImageViewer.Enums.ImageFormat.PNG:
                       case ImageViewer.Enums.ImageFormat.JPGAlfa:
-                        val1 = 1;
+                        textureCount = 1;
                         break;
                       default:
-                        val1 = 0;
+                        textureCount = 0;
                         break;
                     }
                   }
-                  this.imageCounts[entries[index]] = val1;
+                  this.imageCounts[entries[index]] = textureCount;
                 }
                 catch (Exception)
                 {
                   // An unreadable entry is cached with count 0 and is dropped from the result.
-                  this.imageCounts[entries[index]] = val1 = 0;
+                  this.imageCounts[entries[index]] = textureCount = 0;
                   continue;
                 }
               }
-              if (val1 != 0)
+              if (textureCount != 0)
               {
                 // When min equals max the count must match exactly; otherwise the range is
                 // inclusive, for example 2..4 keeps 2, 3 and 4.
-                bool flag = num1 == num2 ? val1 == num1 : val1 >= num1 && val1 <= num2;
-                if (flag)
+                bool passes = minCount == maxCount ? textureCount == minCount : textureCount >= minCount && textureCount <= maxCount;
+                if (passes)
                 {
                   indexEntryList.Add(entries[index]);
-                  int num3;
-                  this.formatCounter.TryGetValue(imageFormat, out num3);
-                  this.formatCounter[imageFormat] = num3++;
+                  int formatCount;
+                  this.formatCounter.TryGetValue(imageFormat, out formatCount);
+                  this.formatCounter[imageFormat] = formatCount++;
                 }
               }
             }
@@ -2174,10 +2174,10 @@ namespace ImageViewer
           this.imageSizes = new Dictionary<IndexEntry, Size>();
         if (this.imageCounts == null)
           this.imageCounts = new Dictionary<IndexEntry, int>();
-        List<IndexEntry> indexEntryList1 = new List<IndexEntry>();
-        bool flag1 = false;
-        Size size1;
-        Size size2;
+        List<IndexEntry> matchingEntries = new List<IndexEntry>();
+        bool allIconSizes = false;
+        Size minSize;
+        Size maxSize;
         ImageViewer.Enums.ImageSize imageSize;
         ImageViewer.Enums.IconSize iconSize;
         FilterItem filterItem = this.chImageSizeValues.SelectedItem as FilterItem;
@@ -2204,175 +2204,175 @@ namespace ImageViewer
         }
         // Bit 2 makes the upper bound exclusive and bit 1 the lower bound. Large is both sides at
         // least 640; Medium is at least 256 and under 640; Small is under 256.
-        int num = 0;
+        int exclusiveBounds = 0;
         switch (imageSize)
         {
           case ImageViewer.Enums.ImageSize.Custom:
-            size1 = this.filterManager.CustomImageMinimumSize;
-            size2 = this.filterManager.CustomImageMaximumSize;
+            minSize = this.filterManager.CustomImageMinimumSize;
+            maxSize = this.filterManager.CustomImageMaximumSize;
             break;
           case ImageViewer.Enums.ImageSize.Large:
-            size1 = new Size(640, 640);
-            size2 = Size.Empty;
-            num = 2;
+            minSize = new Size(640, 640);
+            maxSize = Size.Empty;
+            exclusiveBounds = 2;
             break;
           case ImageViewer.Enums.ImageSize.Medium:
-            size1 = new Size(256, 256);
-            size2 = new Size(640, 640);
-            num = 2;
+            minSize = new Size(256, 256);
+            maxSize = new Size(640, 640);
+            exclusiveBounds = 2;
             break;
           case ImageViewer.Enums.ImageSize.Small:
-            size1 = Size.Empty;
-            size2 = new Size(256, 256);
-            num = 2;
+            minSize = Size.Empty;
+            maxSize = new Size(256, 256);
+            exclusiveBounds = 2;
             break;
           case ImageViewer.Enums.ImageSize.Icon:
-            size1 = Size.Empty;
-            size2 = Size.Empty;
-            flag1 = false;
+            minSize = Size.Empty;
+            maxSize = Size.Empty;
+            allIconSizes = false;
             switch (iconSize)
             {
               case ImageViewer.Enums.IconSize.Large:
-                size1 = new Size(128, 128);
-                size2 = new Size(128, 128);
+                minSize = new Size(128, 128);
+                maxSize = new Size(128, 128);
                 break;
               case ImageViewer.Enums.IconSize.Medium:
-                size1 = new Size(64, 64);
-                size2 = new Size(64, 64);
+                minSize = new Size(64, 64);
+                maxSize = new Size(64, 64);
                 break;
               case ImageViewer.Enums.IconSize.Small:
-                size1 = new Size(32, 32);
-                size2 = new Size(32, 32);
+                minSize = new Size(32, 32);
+                maxSize = new Size(32, 32);
                 break;
               // The "all icons" choice matches only the squares 32, 64 and 128.
               default:
-                size1 = new Size(32, 32);
-                size2 = new Size(128, 128);
-                flag1 = true;
+                minSize = new Size(32, 32);
+                maxSize = new Size(128, 128);
+                allIconSizes = true;
                 break;
             }
             break;
           default:
             return entries;
         }
-        int length1 = entries.Length;
-        for (int index = 0; index < length1; ++index)
+        int entryCount = entries.Length;
+        for (int index = 0; index < entryCount; ++index)
         {
           ImageViewer.Enums.ImageFormat imageFormat = ImageUtility.GetImageFormat(entries[index].mType);
-          Size size3;
-          int val1;
-          if (!this.imageSizes.TryGetValue(entries[index], out size3) || !this.imageCounts.TryGetValue(entries[index], out val1))
+          Size entrySize;
+          int textureCount;
+          if (!this.imageSizes.TryGetValue(entries[index], out entrySize) || !this.imageCounts.TryGetValue(entries[index], out textureCount))
           {
             try
             {
               using (Stream resourceStream = pp.OpenResource(entries[index], false))
               {
-                Stream stream1 = resourceStream;
+                Stream stream = resourceStream;
                 switch (imageFormat)
                 {
                   case ImageViewer.Enums.ImageFormat.DDS:
-                    DDSFile ddsFile = DDSFile.LoadFrom(stream1, true, 0);
-                    val1 = ddsFile.ImageCount;
-                    size3 = ddsFile.Size;
+                    DDSFile ddsFile = DDSFile.LoadFrom(stream, true, 0);
+                    textureCount = ddsFile.ImageCount;
+                    entrySize = ddsFile.Size;
                     break;
                   case ImageViewer.Enums.ImageFormat.RLE:
-                    RLETexture rleTexture = RLETexture.LoadFrom(stream1, true, 0);
-                    val1 = rleTexture.ImageCount;
-                    size3 = rleTexture.Size;
+                    RLETexture rleTexture = RLETexture.LoadFrom(stream, true, 0);
+                    textureCount = rleTexture.ImageCount;
+                    entrySize = rleTexture.Size;
                     break;
                   case ImageViewer.Enums.ImageFormat.PNG:
-                    val1 = 1;
-                    size3 = SeldaZa.Imaging.PngParser.ReadImageSize(stream1);
+                    textureCount = 1;
+                    entrySize = SeldaZa.Imaging.PngParser.ReadImageSize(stream);
                     break;
                   case ImageViewer.Enums.ImageFormat.JPGAlfa:
-                    val1 = 1;
-                    bool flag2;
+                    textureCount = 1;
+                    bool readFailed;
                     try
                     {
-                      size3 = SeldaZa.Imaging.JpegParser.ReadImageSize(stream1);
-                      flag2 = false;
+                      entrySize = SeldaZa.Imaging.JpegParser.ReadImageSize(stream);
+                      readFailed = false;
                     }
                     catch
                     {
-                      flag2 = true;
-                      size3 = Size.Empty;
+                      readFailed = true;
+                      entrySize = Size.Empty;
                     }
                     // When the JPEG header cannot be read directly, the resource is read again
                     // through TrayImageUtility, 24 bytes are skipped, and the header is parsed
                     // from there.
-                    if (flag2)
+                    if (readFailed)
                     {
                       // The resource is reopened when the stream cannot rewind.
-                      if (stream1.CanSeek)
+                      if (stream.CanSeek)
                       {
-                        stream1.Position = 0L;
+                        stream.Position = 0L;
                       }
                       else
                       {
-                        stream1.Close();
-                        stream1 = pp.OpenResource(entries[index], false);
+                        stream.Close();
+                        stream = pp.OpenResource(entries[index], false);
                       }
-                      using (Stream stream3 = TrayImageUtility.OpenStream(stream1))
+                      using (Stream trayStream = TrayImageUtility.OpenStream(stream))
                       {
                         byte[] buffer = new byte[24];
-                        stream3.Read(buffer, 0, 24);
-                        size3 = SeldaZa.Imaging.JpegParser.ReadImageSize(stream3);
+                        trayStream.Read(buffer, 0, 24);
+                        entrySize = SeldaZa.Imaging.JpegParser.ReadImageSize(trayStream);
                       }
                     }
                     break;
                   default:
-                    val1 = 0;
-                    size3 = Size.Empty;
+                    textureCount = 0;
+                    entrySize = Size.Empty;
                     break;
                 }
               }
-              this.imageSizes[entries[index]] = size3;
-              this.imageCounts[entries[index]] = val1;
+              this.imageSizes[entries[index]] = entrySize;
+              this.imageCounts[entries[index]] = textureCount;
             }
             catch (Exception)
             {
-              this.imageSizes[entries[index]] = size3 = Size.Empty;
-              this.imageCounts[entries[index]] = val1 = 0;
+              this.imageSizes[entries[index]] = entrySize = Size.Empty;
+              this.imageCounts[entries[index]] = textureCount = 0;
               continue;
             }
           }
           // Entries of empty size or zero textures never pass.
-          if (!size3.IsEmpty && val1 != 0)
+          if (!entrySize.IsEmpty && textureCount != 0)
           {
-            bool flag2 = false;
-            if (flag1)
+            bool passes = false;
+            if (allIconSizes)
             {
-              if (size3.Width == 32 && size3.Height == 32 || size3.Width == 64 && size3.Height == 64 || size3.Width == 128 && size3.Height == 128)
-                flag2 = true;
+              if (entrySize.Width == 32 && entrySize.Height == 32 || entrySize.Width == 64 && entrySize.Height == 64 || entrySize.Width == 128 && entrySize.Height == 128)
+                passes = true;
             }
-            else if (size1 == size2)
+            else if (minSize == maxSize)
             {
               // Equal bounds require an exact size, as for the icon sizes.
-              if (size3.Width == size1.Width && size3.Height == size1.Height)
-                flag2 = true;
+              if (entrySize.Width == minSize.Width && entrySize.Height == minSize.Height)
+                passes = true;
             }
             else
             {
-              bool flag3 = (num & 1) == 1 ? size3.Width > size1.Width && size3.Height > size1.Height : size3.Width >= size1.Width && size3.Height >= size1.Height;
-              bool flag4 = size2.IsEmpty || ((num & 2) == 2 ? size3.Width < size2.Width && size3.Height < size2.Height : size3.Width <= size2.Width && size3.Height <= size2.Height);
-              flag2 = flag3 & flag4;
+              bool aboveMinimum = (exclusiveBounds & 1) == 1 ? entrySize.Width > minSize.Width && entrySize.Height > minSize.Height : entrySize.Width >= minSize.Width && entrySize.Height >= minSize.Height;
+              bool belowMaximum = maxSize.IsEmpty || ((exclusiveBounds & 2) == 2 ? entrySize.Width < maxSize.Width && entrySize.Height < maxSize.Height : entrySize.Width <= maxSize.Width && entrySize.Height <= maxSize.Height);
+              passes = aboveMinimum & belowMaximum;
             }
-            if (flag2 && this.filterManager.TextureCount != null)
+            if (passes && this.filterManager.TextureCount != null)
             {
-              int val2 = this.filterManager.TextureCount[0];
-              int val3 = this.filterManager.TextureCount[1];
-              flag2 = val2 == val3 ? val1 == val2 : val1 >= val2 && val1 <= val3;
+              int minCount = this.filterManager.TextureCount[0];
+              int maxCount = this.filterManager.TextureCount[1];
+              passes = minCount == maxCount ? textureCount == minCount : textureCount >= minCount && textureCount <= maxCount;
             }
-            if (flag2)
+            if (passes)
             {
-              indexEntryList1.Add(entries[index]);
-              int num3;
-              this.formatCounter.TryGetValue(imageFormat, out num3);
-              this.formatCounter[imageFormat] = num3++;
+              matchingEntries.Add(entries[index]);
+              int formatCount;
+              this.formatCounter.TryGetValue(imageFormat, out formatCount);
+              this.formatCounter[imageFormat] = formatCount++;
             }
           }
         }
-        return indexEntryList1.ToArray();
+        return matchingEntries.ToArray();
       }
 
       /// <summary>
@@ -2432,9 +2432,9 @@ namespace ImageViewer
       {
         if (!this.isReady)
           return;
-        bool flag = (int) (this.chImageSizeValues.SelectedItem as FilterItem).Value == (int) ImageViewer.Enums.ImageSize.Custom;
-        this.chImageSizeValues.Visible = !flag;
-        this.layoutImageCustomSize.Visible = flag;
+        bool isCustom = (int) (this.chImageSizeValues.SelectedItem as FilterItem).Value == (int) ImageViewer.Enums.ImageSize.Custom;
+        this.chImageSizeValues.Visible = !isCustom;
+        this.layoutImageCustomSize.Visible = isCustom;
       }
 
       private void btnRemoveImageCustomSize_Click(object sender, EventArgs e)
@@ -2467,29 +2467,29 @@ namespace ImageViewer
       {
         if (!this.isReady)
           return;
-        FilterItem filterItem1 = (this.chImageFormatValues.SelectedItem ?? this.chImageFormatValues.Items[0]) as FilterItem;
+        FilterItem formatItem = (this.chImageFormatValues.SelectedItem ?? this.chImageFormatValues.Items[0]) as FilterItem;
         List<FilterItem> allowed = new List<FilterItem>();
-        ImageViewer.Enums.ImageType[] allImageTypes = ImageUtility.GetAllImageTypes((ImageViewer.Enums.ImageFormat) filterItem1.Value);
-        foreach (FilterItem filterItem2 in this.filterManager.ImageTypes)
+        ImageViewer.Enums.ImageType[] allImageTypes = ImageUtility.GetAllImageTypes((ImageViewer.Enums.ImageFormat) formatItem.Value);
+        foreach (FilterItem typeItem in this.filterManager.ImageTypes)
         {
-          if (filterItem2.IsDefault || Array.IndexOf<ImageViewer.Enums.ImageType>(allImageTypes, (ImageViewer.Enums.ImageType) filterItem2.Value) != -1)
-            allowed.Add(filterItem2);
+          if (typeItem.IsDefault || Array.IndexOf<ImageViewer.Enums.ImageType>(allImageTypes, (ImageViewer.Enums.ImageType) typeItem.Value) != -1)
+            allowed.Add(typeItem);
         }
         // Cleared while the type list is rebuilt, so changes made here are not taken as user
         // changes.
         this.isReady = false;
         this.chImageTypeValues.Items.Clear();
         this.chImageTypeValues.Items.AddRange(allowed.Where<FilterItem>(k => k.IsAvailable).ToArray<FilterItem>());
-        FilterItem filterItem3 = this.filterManager.ImageTypes.FirstOrDefault<FilterItem>(k => (ImageViewer.Enums.ImageType) k.Value == this.filterManager.SelectedImageType);
+        FilterItem selectedTypeItem = this.filterManager.ImageTypes.FirstOrDefault<FilterItem>(k => (ImageViewer.Enums.ImageType) k.Value == this.filterManager.SelectedImageType);
         // The current type stays selected if the new format still offers it; otherwise "all" is
         // selected.
-        if (filterItem3 == null || this.chImageTypeValues.Items.IndexOf(filterItem3) == -1)
+        if (selectedTypeItem == null || this.chImageTypeValues.Items.IndexOf(selectedTypeItem) == -1)
           this.chImageTypeValues.SelectedIndex = 0;
         else
-          this.chImageTypeValues.SelectedItem = filterItem3;
-        FilterItem filterItem4 = this.chImageFormatValues.SelectedItem as FilterItem;
+          this.chImageTypeValues.SelectedItem = selectedTypeItem;
+        FilterItem selectedFormatItem = this.chImageFormatValues.SelectedItem as FilterItem;
         // The texture count filter is shown only for formats that can hold several textures.
-        this.imageCountLayout.Visible = filterItem4.Name == "Unknown" || filterItem4.Name == "DDS" || filterItem4.Name == "RLE";
+        this.imageCountLayout.Visible = selectedFormatItem.Name == "Unknown" || selectedFormatItem.Name == "DDS" || selectedFormatItem.Name == "RLE";
         this.isReady = true;
       }
 
@@ -2617,23 +2617,23 @@ namespace ImageViewer
           this.filterManager.TextureCount = null;
         if (this.filterManager.SelectedImageSize == ImageViewer.Enums.ImageSize.Custom)
         {
-          int result1;
+          int width;
           // Unparsable sizes become 0 and are written back, so the boxes show what is used.
-          int.TryParse(this.textBox1.Text, out result1);
-          int result2;
-          int.TryParse(this.textBox2.Text, out result2);
-          this.textBox1.Text = result1.ToString();
-          this.textBox2.Text = result2.ToString();
+          int.TryParse(this.textBox1.Text, out width);
+          int height;
+          int.TryParse(this.textBox2.Text, out height);
+          this.textBox1.Text = width.ToString();
+          this.textBox2.Text = height.ToString();
           if (this.STATE_findCovers)
           {
             // The cover search keeps the width exact and allows the height ±1. With 270x380 that
             // is 270 wide and 379 to 381 high.
-            this.filterManager.CustomImageMinimumSize = new Size(result1, result2 - 1);
-            this.filterManager.CustomImageMaximumSize = new Size(result1, result2 + 1);
+            this.filterManager.CustomImageMinimumSize = new Size(width, height - 1);
+            this.filterManager.CustomImageMaximumSize = new Size(width, height + 1);
           }
           else
           {
-            this.filterManager.CustomImageMinimumSize = new Size(result1, result2);
+            this.filterManager.CustomImageMinimumSize = new Size(width, height);
             this.filterManager.CustomImageMaximumSize = this.filterManager.CustomImageMinimumSize;
           }
         }
@@ -2649,30 +2649,30 @@ namespace ImageViewer
           // Invalid hex sets no ID filter.
           if (this.searchTextBox1.Text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
           {
-            ulong result;
-            if (ulong.TryParse(this.searchTextBox1.Text.Substring(2), NumberStyles.HexNumber, null, out result))
+            ulong imageId;
+            if (ulong.TryParse(this.searchTextBox1.Text.Substring(2), NumberStyles.HexNumber, null, out imageId))
             {
-              this.filterManager.ImageId = new ulong?(result);
-              if (this.searchTextBox1.Text != "0x" + result.ToString("X8"))
-                this.searchTextBox1.Text = "0x" + result.ToString("X8");
+              this.filterManager.ImageId = new ulong?(imageId);
+              if (this.searchTextBox1.Text != "0x" + imageId.ToString("X8"))
+                this.searchTextBox1.Text = "0x" + imageId.ToString("X8");
             }
           }
           else
           {
             // Without a prefix only plain decimal digits are accepted, so signs or spaces set no
             // ID filter.
-            bool flag = false;
+            bool hasNonDigit = false;
             for (int index = 0; index < this.searchTextBox1.Text.Length; ++index)
             {
               if (!char.IsDigit(this.searchTextBox1.Text[index]))
               {
-                flag = true;
+                hasNonDigit = true;
                 break;
               }
             }
-            ulong result;
-            if (!flag && ulong.TryParse(this.searchTextBox1.Text, out result))
-              this.filterManager.ImageId = new ulong?(result);
+            ulong imageId;
+            if (!hasNonDigit && ulong.TryParse(this.searchTextBox1.Text, out imageId))
+              this.filterManager.ImageId = new ulong?(imageId);
           }
         }
         // Raised so that restoring the selection does not decode thumbnails. The matching
@@ -2681,45 +2681,45 @@ namespace ImageViewer
         int count = this.lvGallery.SelectedIndices.Count;
         // The selected and focused entries are recorded before filtering, because the filter
         // changes their indices.
-        List<IndexEntry> indexEntryList = new List<IndexEntry>();
+        List<IndexEntry> selectedEntries = new List<IndexEntry>();
         IndexEntry? focusedEntry = new IndexEntry?();
         if (count > 0)
         {
           for (int index = 0; index < count; ++index)
           {
             int selectedIndex = this.lvGallery.SelectedIndices[index];
-            indexEntryList.Add(this.libStore.DisplayedEntriesInternal[selectedIndex]);
+            selectedEntries.Add(this.libStore.DisplayedEntriesInternal[selectedIndex]);
           }
         }
         if (this.lvGallery.FocusedItem != null)
           focusedEntry = new IndexEntry?(this.libStore.DisplayedEntriesInternal[this.lvGallery.FocusedItem.Index]);
         this.ApplyFilters();
         this.btnRemoveFilters.Enabled = !this.filterManager.IsDefault;
-        int num1 = indexEntryList.Count;
-        if (num1 > 0)
+        int selectedEntryCount = selectedEntries.Count;
+        if (selectedEntryCount > 0)
         {
           this.lvGallery.BeginUpdate();
-          for (int index = 0; index < num1; ++index)
+          for (int index = 0; index < selectedEntryCount; ++index)
           {
-            int num2 = Array.IndexOf<IndexEntry>(this.libStore.DisplayedEntriesInternal, indexEntryList[index]);
-            if (num2 != -1)
-              this.lvGallery.SelectedIndices.Add(num2);
+            int newIndex = Array.IndexOf<IndexEntry>(this.libStore.DisplayedEntriesInternal, selectedEntries[index]);
+            if (newIndex != -1)
+              this.lvGallery.SelectedIndices.Add(newIndex);
           }
-          int val = -1;
+          int previewIndex = -1;
           if (this.lvGallery.SelectedIndices.Count > 0)
-            val = this.lvGallery.SelectedIndices[0];
+            previewIndex = this.lvGallery.SelectedIndices[0];
           if (this.lvGallery.FocusedItem == null && focusedEntry.HasValue)
           {
             int index = Array.IndexOf<IndexEntry>(this.libStore.DisplayedEntriesInternal, focusedEntry.Value);
             if (index != -1)
             {
               this.lvGallery.FocusedItem = this.lvGallery.Items[index];
-              val = index;
+              previewIndex = index;
             }
           }
           this.lvGallery.EndUpdate();
           if (this.lvGallery.SelectedIndices.Count > 0 && this.selectedIndex != -1)
-            this.LoadPreview(val);
+            this.LoadPreview(previewIndex);
         }
         else if (this.lvGallery.FocusedItem == null && focusedEntry.HasValue)
         {
@@ -2842,8 +2842,8 @@ namespace ImageViewer
             packageWriter.BeginWrite();
             for (int index = 0; index < length; ++index)
             {
-              bool flag;
-              if (this.libStore.DeletedEntriesInternal == null || !this.libStore.DeletedEntriesInternal.TryGetValue(this.libStore.PackageInternal.Entries[index], out flag) || !flag)
+              bool isDeleted;
+              if (this.libStore.DeletedEntriesInternal == null || !this.libStore.DeletedEntriesInternal.TryGetValue(this.libStore.PackageInternal.Entries[index], out isDeleted) || !isDeleted)
               {
                 IndexEntry entry = this.libStore.PackageInternal.Entries[index];
                 // Entries are copied raw, without recompressing.
@@ -2857,12 +2857,12 @@ namespace ImageViewer
             fileStream.SetLength(fileStream.Position);
           }
         }
-        int num = 0;
+        int retries = 0;
         string fileName = this.libStore.PackageInternal.FileName;
-        bool flag1;
+        bool saveFailed;
         do
         {
-          flag1 = false;
+          saveFailed = false;
           try
           {
             // The open package holds the file, so it is released when saving over it.
@@ -2888,11 +2888,11 @@ namespace ImageViewer
           }
           catch
           {
-            flag1 = true;
+            saveFailed = true;
           }
-          if (!flag1 || num >= 5)
+          if (!saveFailed || retries >= 5)
             break;
-          ++num;
+          ++retries;
         }
         while (MessageBox.Show(this, Strings.Msg_FileNotSaved, Strings.Msg_FileNotSaved_Title, MessageBoxButtons.RetryCancel, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2) == DialogResult.Retry);
         // A leftover temporary file is removed only after a successful save; after a failed save
@@ -2900,13 +2900,13 @@ namespace ImageViewer
         try
         {
           Application.DoEvents();
-          if (!flag1 && System.IO.File.Exists(filename + ".$NEW"))
+          if (!saveFailed && System.IO.File.Exists(filename + ".$NEW"))
             System.IO.File.Delete(filename + ".$NEW");
         }
         catch
         {
         }
-        if (flag1)
+        if (saveFailed)
         {
           // The released package can no longer be read, so the list is emptied.
           if (this.libStore.PackageInternal == null)
@@ -2924,7 +2924,7 @@ namespace ImageViewer
         // marked.
         if (this.STATE_allowEditPackage && this.lvGallery.SelectedIndices.Count > 0)
         {
-          int num1 = 0;
+          int deletedCount = 0;
           int count = this.lvGallery.SelectedIndices.Count;
           if (this.libStore.DeletedEntriesInternal?.Count > 0)
           {
@@ -2932,16 +2932,16 @@ namespace ImageViewer
             for (int index = 0; index < count; ++index)
             {
               IndexEntry indexEntry = this.libStore.DisplayedEntriesInternal[this.lvGallery.SelectedIndices[index]];
-              bool flag;
-              if (this.libStore.DeletedEntriesInternal.TryGetValue(indexEntry, out flag) & flag)
-                ++num1;
+              bool isDeleted;
+              if (this.libStore.DeletedEntriesInternal.TryGetValue(indexEntry, out isDeleted) & isDeleted)
+                ++deletedCount;
             }
             --this.STATE_skipCacheImages;
             if (this.STATE_skipCacheImages < 0)
               this.STATE_skipCacheImages = 0;
           }
-          this.miDelete.Enabled = count - num1 > 0;
-          this.miUnDelete.Enabled = num1 > 0;
+          this.miDelete.Enabled = count - deletedCount > 0;
+          this.miUnDelete.Enabled = deletedCount > 0;
         }
         else
         {
@@ -3113,30 +3113,30 @@ namespace ImageViewer
       /// </summary>
       private void UpdateLanguagesMenu()
       {
-        string str;
+        string lang;
         try
         {
-          str = ImageViewer.Properties.Settings.Default.AppLang;
+          lang = ImageViewer.Properties.Settings.Default.AppLang;
         }
         catch
         {
-          str = null;
+          lang = null;
         }
-        bool flag = string.IsNullOrWhiteSpace(str);
+        bool flag = string.IsNullOrWhiteSpace(lang);
         this.miLangAuto.Checked = flag;
         if (flag)
         {
           try
           {
-            str = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLowerInvariant();
+            lang = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLowerInvariant();
           }
           catch
           {
-            str = "en";
+            lang = "en";
           }
         }
-        this.miLangFrench.Checked = str == "fr";
-        this.miLangEng.Checked = str != "fr";
+        this.miLangFrench.Checked = lang == "fr";
+        this.miLangEng.Checked = lang != "fr";
       }
 
       private void miAnimation_Click(object sender, EventArgs e)
