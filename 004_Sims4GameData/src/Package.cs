@@ -735,7 +735,7 @@ namespace Sims4.GameData
 
                     streams[i] = new MemoryStream(data, 0, data.Length, true, true);
                 }
-                catch { }
+                catch { throw; }
             }
 
             return streams;

@@ -633,7 +633,7 @@ namespace Sims4.GameData.PackageHelper
                             {
                                 foreach (ResourceKey resourceKey in resourceKeys)
                                 {
-                                    if (!foundList.Contains(resourceKey) && entry.mnCompressionType != Package.CompressionType.DeletedRecord && byType == (entry.mType == resourceKey.mType) & byGroup == (entry.mGroup == resourceKey.mGroup) & byInstance == (entry.FullInstance == resourceKey.mInstance))
+                                    if (!foundList.Contains(resourceKey) && entry.mnCompressionType != Package.CompressionType.DeletedRecord && (!byType || entry.mType == resourceKey.mType) & (!byGroup || entry.mGroup == resourceKey.mGroup) & (!byInstance || entry.FullInstance == resourceKey.mInstance))
                                     {
                                         yield return new ResourceReference(entry, package);
                                     }

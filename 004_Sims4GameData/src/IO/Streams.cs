@@ -141,11 +141,13 @@ namespace Sims4.GameData.IO {
         public override long Seek(long offset, SeekOrigin origin) {
             switch (origin) {
                 case SeekOrigin.End:
-                    offset -= m_Offset + m_Size;
+                    // Clamped into the window, then made relative to the parent's end, which may
+                    // lie past the window end.
                     if (offset > 0)
                         offset = 0;
                     if (offset < -m_Size)
                         offset = -m_Size;
+                    offset += m_Offset + m_Size - m_WrappedStream.Length;
                     break;
 
                 case SeekOrigin.Begin:
@@ -204,6 +206,8 @@ namespace Sims4.GameData.IO {
             // request for 32 bytes reads 10.
             if (m_Position + count > m_Offset + m_Size)
                 count = (int)((m_Offset + m_Size) - m_Position);
+            // Another window on the same parent may have moved it since the last read.
+            m_WrappedStream.Position = m_Position;
             int readed = m_WrappedStream.Read(buffer, offset, count);
             m_Position += readed;
             return readed;
@@ -394,7 +398,7 @@ namespace Sims4.GameData.IO {
                         streams[i] = new MemoryStream();
                     } else {
                         // Uses a live window onto the package, so this result depends on the
-                        // package stream staying open and unmoved. DeflateStream reads raw deflate
+                        // package stream staying open. DeflateStream reads raw deflate
                         // data, so a ZLIB window starts after the 2-byte zlib header, as in
                         // ExtractResources.
                         long header = t == Package.CompressionType.ZLIB ? 2 : 0;
@@ -514,7 +518,7 @@ namespace Sims4.GameData.IO {
                                 streams[i] = new MemoryStream(rBuffer, 0, rBuffer.Length, true, true);
                             }
                         } catch {
-                            continue;
+                            throw;
 
                         }
                     }

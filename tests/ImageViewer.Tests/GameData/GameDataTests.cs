@@ -73,9 +73,16 @@ namespace ImageViewer.Tests.GameData
             using (var reader = new PackageStreamReader(path))
             {
                 var entries = Package.Open(path).Entries;
-                Assert.Equal(Small, Read(reader.OpenResources(entries[0])[0]));
+                Assert.Equal(Small, Read(reader.OpenResources(entries[0], entries[1])[0]));
                 Assert.Equal(Big, Read(reader.OpenResource(entries[1])));
+                var bad = entries[1];
+                bad.mnPosition = entries[0].mnPosition;
+                Assert.Throws<InvalidDataException>(() => PackageStreamReader.ExtractResource(path, bad));
+                Assert.Throws<InvalidDataException>(() => Package.ExtractResource(path, bad));
             }
+            var window = new RangeStream(new MemoryStream(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }), 2, 5);
+            Assert.Equal(4, window.Seek(-1, SeekOrigin.End));
+            Assert.Equal(6, window.ReadByte());
         }
 
         [Fact]
@@ -92,6 +99,7 @@ namespace ImageViewer.Tests.GameData
                 var found = finder.Find(files, new Sims4.GameData.PackageHelper.ResourceKey(Type, Group, 2)).Single();
                 Assert.Equal(files[0], found.Source.Path);
                 Assert.Equal(Big, Read(found.GetResource()));
+                Assert.Equal(Big, Read(finder.FindWithMask(files, new Sims4.GameData.PackageHelper.ResourceKey(Type, Group, 2), new Sims4.GameData.PackageHelper.ResourceKey(1, 0, 1)).GetResource()));
                 Assert.Empty(finder.Find(files, new Sims4.GameData.PackageHelper.ResourceKey(Type, Group, 3)));
             }
             finally
