@@ -12,7 +12,7 @@ namespace ImageViewer.Tests
 	{
 		/// <summary>
 		/// A catalog saved in the binary form, over a longer file, and loaded back has the same
-		/// items in each section and nothing of the old file.
+		/// items in each section and nothing of the old file; the JSON form writes the ids in hex.
 		/// </summary>
 		[Fact]
 		public void BinaryCatalogLoadsBackItsItems()
@@ -31,6 +31,9 @@ namespace ImageViewer.Tests
 				Assert.Empty(loaded.CreateASim.Items);
 				Assert.Empty(loaded.BuildMode.Items);
 				Assert.Equal(catalog.BuyMode.Items.Select(Describe), loaded.BuyMode.Items.Select(Describe));
+				var json = new MemoryStream();
+				new MtxCatalogWriter().Save(json, catalog, MtxCatalogFormat.Json);
+				Assert.Contains("\"RemapId\": 0xfe34, \"GroupId\": 0x123456789a, \"Name\": 0x7, ", System.Text.Encoding.ASCII.GetString(json.ToArray()));
 			}
 			finally
 			{

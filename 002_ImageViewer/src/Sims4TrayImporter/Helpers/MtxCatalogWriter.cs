@@ -368,8 +368,8 @@ namespace Sims4TrayImporter.Helpers
                 AddJSONItem(sb, 0, "GroupId", part.CatalogGroupId);
                 if (!part.NameKey.IsEmpty)
                 {
-                    // The keys are written through the plain fallback branch, so they come out as
-                    // decimal numbers, unlike the hex forms in the text layout.
+                    // The keys are written in hex without padding, unlike the 8-digit forms in the
+                    // text layout.
                     AddJSONItem(sb, 0, "Name", part.NameKey.Key);
                 }
                 if (!part.DescriptionKey.IsEmpty)
@@ -446,10 +446,10 @@ namespace Sims4TrayImporter.Helpers
         }
 
         /// <summary>
-        /// Hex output prints as "0x" followed by the value in the given format. With the default
-        /// null format the digits are decimal, so the prefix does not match.
+        /// Hex output prints as "0x" followed by the value in the given format, by default
+        /// lowercase hex with no padding.
         /// </summary>
-        private StringBuilder AddJSONItem(StringBuilder sb, int indent, string name, object value, string format = null, bool raw = false)
+        private StringBuilder AddJSONItem(StringBuilder sb, int indent, string name, object value, string format = "x", bool raw = false)
         {
             sb.Append("\"").Append(name).Append("\": ");
             if (value is string)
