@@ -295,6 +295,9 @@ namespace ImageViewer.Tests.Extractors
 				Assert.Equal("Take an apple and <COUNT>.", StringTableFormater.Format("Take {0.ObjectName|enAn} and {0.Count}.", new object[] { new StringTableFormater.ObjInfo("apple|F") }, true));
 				Assert.Equal("This Sim waves. This household", StringTableFormater.Format("{0.SimFirstName} waves. {0.SimName}", null, true));
 				Assert.Equal("<SIMFIRSTNAME> waves", StringTableFormater.Format("{0.SimFirstName} waves", null, false));
+				Assert.Equal("<NUMBER>", StringTableFormater.Format("{1.Number}", new object[] { 5 }, true));
+				Assert.Equal("an apple, a pear", StringTableFormater.Format("{V0.an }{!V0.a }{0.ObjectName}, {V1.an }{!V1.a }{1.ObjectName}", new object[] { new StringTableFormater.ObjInfo("apple|FV"), new StringTableFormater.ObjInfo("pear|F") }, true));
+				Assert.Equal("a x", StringTableFormater.Format("{V0.an }{!V0.a }x", null, true));
 			}
 			finally
 			{

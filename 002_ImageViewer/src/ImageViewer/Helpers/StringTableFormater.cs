@@ -189,14 +189,14 @@ namespace ImageViewer.Helpers
             }
 
             /// <summary>
-            /// Format only reads values through the indexer, so these members are never called for
-            /// generic text.
+            /// Format reads names only through the indexer, so Name is never called for generic
+            /// text.
             /// </summary>
             string IObjInfo.Name => throw new NotSupportedException();
             public SimGender Gender => SimGender.Male;
             public bool IsSingular => true;
             public bool IsPlural => false;
-            public bool StartWithVowel => throw new NotSupportedException();
+            public bool StartWithVowel => false;
         }
 
         public class SimInfo : IObjInfo
@@ -221,7 +221,7 @@ namespace ImageViewer.Helpers
 
             bool IObjInfo.IsSingular => true;
             bool IObjInfo.IsPlural => false;
-            bool IObjInfo.StartWithVowel => throw new NotSupportedException();
+            bool IObjInfo.StartWithVowel => false;
 
             public string this[string key]
             {
@@ -444,9 +444,9 @@ namespace ImageViewer.Helpers
                     }
                     else
                     {
-                        // Casting through 'as' gives null for values such as numbers, and a null
-                        // info skips the selector checks.
-                        info = args[index] as IObjInfo;
+                        // Casting through 'as' gives null for values such as numbers or an index past
+                        // the arguments, and a null info skips the selector checks.
+                        info = index < args.Length ? args[index] as IObjInfo : null;
                     }
 
                     string value = null;
@@ -549,9 +549,8 @@ namespace ImageViewer.Helpers
 
                         if (selector.Vowel > SelectorFlags.NotSet)
                         {
-                            // Tests the first letter of the value being emitted, so a literal
-                            // selector text tests itself.
-                            if (CheckIfVowel(value))
+                            // Tests the argument's vowel flag, such as the "V" of "pomme|FV".
+                            if (info.StartWithVowel)
                             {
                                 if (selector.Vowel == SelectorFlags.Exclude) continue;
                             }
