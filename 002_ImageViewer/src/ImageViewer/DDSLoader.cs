@@ -40,9 +40,9 @@ namespace ImageViewer
 						var maskDds = DDSFile.LoadFrom(Store.PackageInternal.OpenResource(maskEntry, false), false, 0);
 						Image maskImage = maskDds.GetImage(0);
 
-						// The larger texture is passed as the base, so the rebuilt image takes the
-						// larger size and the other one is scaled to fit.
-						if (dds.Width > maskDds.Width || dds.Height > maskDds.Height)
+						// The larger texture, or at equal size the entry shown, is passed as the base,
+						// so the rebuilt image takes the larger size and the other one is scaled to fit.
+						if (dds.Width >= maskDds.Width || dds.Height >= maskDds.Height)
 						{
 							restoredImage = RestoreDDSImage(image, maskImage);
 						}

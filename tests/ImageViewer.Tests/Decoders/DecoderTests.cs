@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.IO;
 using GameStandIn;
+using Sims4.GameData;
+using Sims4.GameData.IO;
 using Sims4.GameData.Resources;
 using Sims4.UserData;
 using Xunit;
@@ -94,6 +96,30 @@ namespace ImageViewer.Tests.Decoders
             Assert.ThrowsAny<Exception>(() => new RLETexture().Parse(truncated));
             full[7] = (byte)'X';
             Assert.Throws<InvalidDataException>(() => RLETexture.LoadFrom(new MemoryStream(full), true, 0));
+        }
+
+        [Fact]
+        public void Ati2WithASameSizeMaskKeepsTheViewedTextureAsTheImage()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ati-" + Guid.NewGuid().ToString("N") + ".package");
+            using (var fs = File.Create(path))
+            using (var writer = new PackageWriter(fs, 2, CompressionLib.None))
+            {
+                writer.BeginWrite();
+                foreach (uint group in new uint[] { 0, 1 })
+                    using (var part = new Bitmap(4, 4))
+                    using (var dds = new MemoryStream())
+                    {
+                        Graphics.FromImage(part).Clear(group == 0 ? Color.FromArgb(200, 255, 0) : Color.FromArgb(128, 128, 0));
+                        ImageEncoders.WriteDds(dds, part, "ATI2");
+                        StandInGame.WriteEntry(writer, 0x00B2D882, group, 7, dds.ToArray(), false);
+                    }
+                writer.EndWrite();
+            }
+            var store = new LibraryStore { Package = Package.Open(path) };
+            var entry = store.Package.Find(0x00B2D882, 0, 7).Value;
+            new DDSLoader(store).LoadDDSImage(ref entry, store.Package.OpenResource(entry), out Image restored);
+            Assert.Equal(Color.FromArgb(200, 200, 200), ((Bitmap)restored).GetPixel(1, 1));
         }
 
         [Fact]
