@@ -217,6 +217,10 @@ namespace ImageViewer.Tests
 
 			Select(IndexOf(StandInGame.PNG));
 			Assert.Null(Preview.ImageATI);
+			bool repainted = false;
+			viewer.Invalidated += (s, e) => repainted = true;
+			Preview.Image = null;
+			Assert.True(repainted);
 		}
 
 		[Fact]
@@ -233,6 +237,8 @@ namespace ImageViewer.Tests
 			});
 			CallOn(Preview, "button1_Click", (object)null, EventArgs.Empty);
 			Assert.Equal(Name(Shown[0], "0x{1:x8}!0x{2:x16}.0x{0:x8}"), Clipboard.GetText());
+			Preview.IsCopyNameEnabled = false;
+			Assert.False(Field<MenuItem>(Preview, "miCopyFullName").Enabled);
 		}
 
 		[Fact]

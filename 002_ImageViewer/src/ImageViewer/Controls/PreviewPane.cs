@@ -251,7 +251,7 @@ namespace ImageViewer.Controls
             get { return miCopyName.Enabled; }
             set
             {
-                miCopyName.Enabled = miCopyFullName.Enabled = true;
+                miCopyName.Enabled = miCopyFullName.Enabled = value;
                 btnOptions.Enabled = value;
             }
         }

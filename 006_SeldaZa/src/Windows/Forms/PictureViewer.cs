@@ -246,9 +246,10 @@ namespace SeldaZa.Windows.Forms
                     _cachedImageSize = Size.Empty;
                     _imageContainsTransparency = false;
 
-                    // With a null picture no repaint is requested here, so the old picture stays
-                    // on screen until something else invalidates.
+                    // With a null picture the empty board is painted in place of the old one.
                     CalcPictureBounds();
+
+                    Invalidate();
                 }
             }
         }
