@@ -143,8 +143,8 @@ namespace SeldaZa.Imaging
         }
 
         /// <summary>
-        /// ScanLength is the count of entropy-coded bytes after the SOS header, up to but not
-        /// including the FF of the next marker.
+        /// ScanLength is the count of entropy-coded bytes after the SOS header, restart markers
+        /// included, up to but not including the FF of the next marker.
         /// </summary>
         public class ChunkScanPointer : ChunkPointer
         {
@@ -268,11 +268,10 @@ namespace SeldaZa.Imaging
                 }
                 else
                 {
-                    // In buffered mode the length bytes are copied to offset 0, not 2. Bytes 2 and
-                    // 3 keep stale values from an earlier header.
-                    Buffer.BlockCopy(bufferedData, bufferedData.Length - bufferedLength, chunkHeader, 0, Math.Min(2, bufferedLength));
+                    // In buffered mode the length bytes are copied to offset 2, after the marker.
+                    Buffer.BlockCopy(bufferedData, bufferedData.Length - bufferedLength, chunkHeader, 2, Math.Min(2, bufferedLength));
 
-                    if ((bufferedLength - 2 < 0) && (stream.Read(chunkHeader, 2 + (bufferedLength - 2), 2 - bufferedLength) != (2 - bufferedLength)))
+                    if ((bufferedLength - 2 < 0) && (stream.Read(chunkHeader, 4 + (bufferedLength - 2), 2 - bufferedLength) != (2 - bufferedLength)))
                         throw new InvalidDataException("Buffered data too short !");
 
                     if ((bufferedLength -= 2) <= 0)
@@ -288,6 +287,9 @@ namespace SeldaZa.Imaging
                 if (l < 0)
                     throw new InvalidDataException("Invalid segment length !");
 
+                // Payload bytes still in the buffer are taken from there first.
+                int fromBuffer = isBuffered ? Math.Min(l, bufferedLength) : 0;
+
                 if (_usePointers)
                 {
                     if (chunkHeader[1] != 0xDA)
@@ -299,17 +301,19 @@ namespace SeldaZa.Imaging
                     // the same size.
                     if (stream.CanSeek)
                     {
-                        stream.Seek(l, SeekOrigin.Current);
+                        stream.Seek(l - fromBuffer, SeekOrigin.Current);
                     }
                     else
                     {
-                        Seek(stream, l);
+                        Seek(stream, l - fromBuffer);
                     }
                 }
                 else
                 {
                     byte[] data = new byte[l];
-                    if (stream.Read(data, 0, l) != l)
+                    if (isBuffered)
+                        Buffer.BlockCopy(bufferedData, bufferedData.Length - bufferedLength, data, 0, fromBuffer);
+                    if (stream.Read(data, fromBuffer, l - fromBuffer) != l - fromBuffer)
                         throw new InvalidDataException("Data length mismatch !");
                     if (chunkHeader[1] != 0xDA)
                         _chunks.Add(new ChunkData(BitConverter.ToUInt16(chunkHeader, 0), data));
@@ -317,10 +321,13 @@ namespace SeldaZa.Imaging
                         _chunks.Add(new ChunkScanData(BitConverter.ToUInt16(chunkHeader, 0), data));
                 }
 
+                if ((bufferedLength -= fromBuffer) <= 0)
+                    isBuffered = false;
+
                 start_pos += l;
 
                 // After SOS comes entropy-coded data with no length field. It is read 8 bytes at a
-                // time until an FF followed by a non-zero byte is found.
+                // time until an FF followed by a byte other than 00 or D0 to D7 is found.
                 if (chunkHeader[1] == 0xDA)
                 {
                     int pos = 0;
@@ -335,9 +342,9 @@ namespace SeldaZa.Imaging
                         {
                             if (foundmarker)
                             {
-                                // FF 00 is a stuffed data byte, not a marker, so scanning goes on.
-                                // Any other byte after FF starts the next marker.
-                                if ((data[i]) != 0)
+                                // FF 00 is a stuffed data byte and FF D0 to D7 a restart marker, so
+                                // scanning goes on. Any other byte after FF starts the next marker.
+                                if ((data[i]) != 0 && ((data[i]) < 0xD0 || (data[i]) > 0xD7))
                                 {
                                     foundMarkerAtEos = true;
                                     // Steps back over the FF, so pos counts only scan bytes before
@@ -475,9 +482,9 @@ namespace SeldaZa.Imaging
             }
             else
             {
-                Buffer.BlockCopy(bufferedRead.data, bufferedRead.data.Length - bufferedRead.length, chunkHeader, 0, Math.Min(2, bufferedRead.length));
+                Buffer.BlockCopy(bufferedRead.data, bufferedRead.data.Length - bufferedRead.length, chunkHeader, 2, Math.Min(2, bufferedRead.length));
 
-                if ((bufferedRead.length - 2 < 0) && (stream.Read(chunkHeader, 2 + (bufferedRead.length - 2), 2 - bufferedRead.length) != (2 - bufferedRead.length)))
+                if ((bufferedRead.length - 2 < 0) && (stream.Read(chunkHeader, 4 + (bufferedRead.length - 2), 2 - bufferedRead.length) != (2 - bufferedRead.length)))
                     throw new InvalidDataException("Buffered data too short !");
 
                 if ((bufferedRead.length -= 2) <= 0)
@@ -491,6 +498,8 @@ namespace SeldaZa.Imaging
             if (l < 0)
                 throw new InvalidDataException("Invalid segment length !");
 
+            int fromBuffer = bufferedRead.isBuffered ? Math.Min(l, bufferedRead.length) : 0;
+
             if (_usePointers)
             {
                 if (chunkHeader[1] != 0xDA)
@@ -500,17 +509,19 @@ namespace SeldaZa.Imaging
 
                 if (stream.CanSeek)
                 {
-                    stream.Seek(l, SeekOrigin.Current);
+                    stream.Seek(l - fromBuffer, SeekOrigin.Current);
                 }
                 else
                 {
-                    Seek(stream, l);
+                    Seek(stream, l - fromBuffer);
                 }
             }
             else
             {
                 byte[] data = new byte[l];
-                if (stream.Read(data, 0, l) != l)
+                if (bufferedRead.isBuffered)
+                    Buffer.BlockCopy(bufferedRead.data, bufferedRead.data.Length - bufferedRead.length, data, 0, fromBuffer);
+                if (stream.Read(data, fromBuffer, l - fromBuffer) != l - fromBuffer)
                     throw new InvalidDataException("Data length mismatch !");
                 if (chunkHeader[1] != 0xDA)
                     chunk = new ChunkData(BitConverter.ToUInt16(chunkHeader, 0), data);
@@ -520,6 +531,9 @@ namespace SeldaZa.Imaging
 
             // Chunk is assigned on both branches above, so it is always set here.
             _chunks.Add(chunk);
+
+            if ((bufferedRead.length -= fromBuffer) <= 0)
+                bufferedRead.isBuffered = false;
 
             start_pos += l;
 
@@ -550,7 +564,7 @@ namespace SeldaZa.Imaging
                 {
                     if (foundmarker)
                     {
-                        if ((data[i]) != 0)
+                        if ((data[i]) != 0 && ((data[i]) < 0xD0 || (data[i]) > 0xD7))
                         {
                             foundMarkerAtEos = true;
                             desti--;

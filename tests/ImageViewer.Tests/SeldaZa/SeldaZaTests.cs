@@ -3,8 +3,10 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using System.Windows.Forms;
 using SeldaZa.Drawing;
 using SeldaZa.Imaging;
+using SeldaZa.Windows.Forms;
 using Xunit;
 
 namespace ImageViewer.Tests.SeldaZa
@@ -33,6 +35,28 @@ namespace ImageViewer.Tests.SeldaZa
         }
 
         /// <summary>
+        /// A restart marker inside the scan, then a table whose marker, length and first payload
+        /// byte come in the block read past the scan.
+        /// </summary>
+        [Fact]
+        public void JpegParser_ReadsSegmentsAfterScan()
+        {
+            byte[] jpg = { 0xFF, 0xD8, 0xFF, 0xDA, 0, 8, 1, 1, 0, 0, 0x3F, 0, 0xFF, 0xD0, 0x22, 0xFF, 0xC4, 0, 5, 0xAA, 0xBB, 0xCC, 0xFF, 0xD9 };
+            var types = new[] { JpegParser.ChunkType.StartOfImage, JpegParser.ChunkType.StartOfScan, JpegParser.ChunkType.DefineHuffTables, JpegParser.ChunkType.EndOfImage };
+            var chunks = new JpegParser(new MemoryStream(jpg), false).Chunks;
+            Assert.Equal(types, chunks.Select(c => c.Type).ToArray());
+            Assert.Equal(new byte[] { 0xAA, 0xBB, 0xCC }, ((JpegParser.ChunkData)chunks[2]).Data);
+            Assert.Equal(types, new JpegParser(new MemoryStream(jpg)).Chunks.Select(c => c.Type).ToArray());
+
+            var parser = new JpegParser(true);
+            var stream = new MemoryStream(jpg);
+            JpegParser.Chunk chunk;
+            while (parser.ReadNextChunk(stream, out chunk)) { }
+            Assert.Equal(types, parser.Chunks.Select(c => c.Type).ToArray());
+            Assert.Equal(3, parser.Chunks[2].Length);
+        }
+
+        /// <summary>
         /// The pack extractor reads optional elements and attributes without null checks.
         /// </summary>
         [Fact]
@@ -47,6 +71,46 @@ namespace ImageViewer.Tests.SeldaZa
             Assert.Null(pack.GetElement("Region"));
             Assert.Empty(pack.GetElement("Region").GetElements("World"));
             Assert.Equal("0", pack.GetElement("Region").GetAttributeValue("index", "0"));
+        }
+
+        /// <summary>
+        /// Widening and heightening the layout moves right/bottom-anchored items with the edge,
+        /// stretches items anchored to both sides, and keeps unanchored items centred.
+        /// </summary>
+        [Fact]
+        public void ContentLayout_ItemsFollowTheResize()
+        {
+            var layout = new ContentLayout(200, 100);
+            var right = layout.Items.Add(new ContentLayoutItem("r", ContentLayoutItemType.Static, AnchorStyles.Right | AnchorStyles.Bottom, 150, 60, 40, 30));
+            var both = layout.Items.Add(new ContentLayoutItem("b", ContentLayoutItemType.Static, AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom, 10, 10, 100, 50));
+            var centre = layout.Items.Add(new ContentLayoutItem("c", ContentLayoutItemType.Static, AnchorStyles.None, 80, 40, 40, 20));
+            var top = layout.Items.Add(new ContentLayoutItem("t", ContentLayoutItemType.Static, AnchorStyles.Top, 80, 0, 40, 20));
+
+            layout.UpdateLayout(300, 140);
+
+            Assert.Equal(new Rectangle(250, 100, 40, 30), right.Bounds);
+            Assert.Equal(new Rectangle(10, 10, 200, 90), both.Bounds);
+            Assert.Equal(new Rectangle(130, 60, 40, 20), centre.Bounds);
+            Assert.Equal(new Rectangle(130, 0, 40, 20), top.Bounds);
+        }
+
+        /// <summary>
+        /// The unscaled draw keeps the image size at the rectangle's corner.
+        /// </summary>
+        [Fact]
+        public void DrawImageUnscaled_KeepsTheImageSize()
+        {
+            using (var target = new Bitmap(20, 20))
+            using (var dot = new Bitmap(2, 2))
+            using (var g = Graphics.FromImage(target))
+            {
+                g.Clear(Color.White);
+                using (var dg = Graphics.FromImage(dot))
+                    dg.Clear(Color.Red);
+                g.DrawImageUnscaled(dot, new Rectangle(0, 0, 10, 10), new ImageAttributes());
+                Assert.Equal(Color.Red.ToArgb(), target.GetPixel(1, 1).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), target.GetPixel(5, 5).ToArgb());
+            }
         }
     }
 }

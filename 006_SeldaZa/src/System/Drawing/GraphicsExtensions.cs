@@ -130,9 +130,8 @@ namespace System.Drawing
 
             Size imageSize = image.Size;
 
-            // Despite the name, this is drawn stretched into bounds, exactly as the DrawImage
-            // overload with a rectangle.
-            graphics.DrawImage(image, bounds, 0, 0, imageSize.Width, imageSize.Height, GraphicsUnit.Pixel, imageAttributes);
+            // Only the location of bounds is used; the image keeps its own size.
+            graphics.DrawImage(image, new Rectangle(bounds.X, bounds.Y, imageSize.Width, imageSize.Height), 0, 0, imageSize.Width, imageSize.Height, GraphicsUnit.Pixel, imageAttributes);
         }
 
         /// <summary>

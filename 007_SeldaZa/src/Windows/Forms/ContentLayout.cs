@@ -452,11 +452,11 @@ namespace SeldaZa.Windows.Forms
                 }
                 else if (item.anchor == AnchorStyles.None)
                 {
-                    // Unanchored items are shifted by half of (old size minus new size). Going
-                    // from width 200 to 300 adds -50 to l. The size stays unchanged, and the item
+                    // Unanchored items are shifted by half of (new size minus old size). Going
+                    // from width 200 to 300 adds 50 to l. The size stays unchanged, and the item
                     // is not laid out again.
-                    l += (oldSize.Width - newWidth) / 2;
-                    t += (oldSize.Height - newHeight) / 2;
+                    l += (newWidth - oldSize.Width) / 2;
+                    t += (newHeight - oldSize.Height) / 2;
 
                     item.Left = l;
                     item.Top = t;
@@ -470,14 +470,14 @@ namespace SeldaZa.Windows.Forms
                     // neither Left nor Right is set, the vertical axis is not checked here.
                     if ((item.anchor & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.None)
                     {
-                        l += (oldSize.Width - newWidth) / 2;
+                        l += (newWidth - oldSize.Width) / 2;
                         // doneL keeps the Right-anchor step below from moving this item a second
                         // time.
                         doneL = true;
                     }
                     else if ((item.anchor & (AnchorStyles.Top | AnchorStyles.Bottom)) == AnchorStyles.None)
                     {
-                        t += (oldSize.Height - newHeight) / 2;
+                        t += (newHeight - oldSize.Height) / 2;
                         changeT = true;
                     }
 
@@ -486,12 +486,12 @@ namespace SeldaZa.Windows.Forms
                         if ((item.anchor & AnchorStyles.Left) == AnchorStyles.None)
                         {
                             // anchored only to the right
-                            l = l + (oldSize.Width - newWidth);
+                            l = l + (newWidth - oldSize.Width);
                         }
                         else
                         {
                             // Resize
-                            w = w + (oldSize.Width - newWidth);
+                            w = w + (newWidth - oldSize.Width);
                         }
                     }
 
@@ -500,12 +500,12 @@ namespace SeldaZa.Windows.Forms
                         if ((item.anchor & AnchorStyles.Top) == AnchorStyles.None)
                         {
                             // anchored only to the bottom
-                            t = t + (oldSize.Height - newHeight);
+                            t = t + (newHeight - oldSize.Height);
                         }
                         else
                         {
                             // Resize
-                            h = h + (oldSize.Height - newHeight);
+                            h = h + (newHeight - oldSize.Height);
                         }
                     }
                 }
