@@ -383,9 +383,10 @@ namespace SeldaZa.Web {
 			Parse(element);
 		}
 		/// <summary>
-		/// Replaces inner content with value and drops inner nodes; value is not parsed for tags.
+		/// Replaces inner content with value, its '&amp;', '&lt;' and '&gt;' escaped, and drops inner nodes.
 		/// </summary>
 		internal void SetInnerText(BasicHtmlElement element, string value) {
+			value = value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 			int diff = (element.Indexer.InEnd - element.Indexer.InStart) - value.Length;
 
 			var sb = new StringBuilder(content);

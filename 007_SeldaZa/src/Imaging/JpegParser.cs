@@ -108,23 +108,22 @@ namespace SeldaZa.Imaging
         }
 
         /// <summary>
-        /// The offset is cut to 16 bits. Any segment that starts beyond 65535 bytes into the stream
-        /// gets a wrapped offset.
+        /// Offset is the position of the payload in the stream.
         /// </summary>
         public class ChunkPointer : Chunk
         {
             public ChunkPointer(ChunkType type, int offset) : base(type)
             {
-                Offset = (ushort)offset;
+                Offset = offset;
             }
             public ChunkPointer(ChunkType type, int offset, int length) : base(type, length)
             {
-                Offset = (ushort)offset;
+                Offset = offset;
             }
             public ChunkPointer(ushort type, int offset) : this((ChunkType)type, offset) { }
             public ChunkPointer(ushort type, int offset, int length) : this((ChunkType)type, offset, length) { }
 
-            public ushort Offset { get; set; }
+            public int Offset { get; set; }
         }
 
         /// <summary>
@@ -402,23 +401,28 @@ namespace SeldaZa.Imaging
         }
 
         /// <summary>
-        /// Skips forward by reading, and returns how many bytes were really skipped. The caller
-        /// ignores a short count.
+        /// Skips forward by reading until count bytes are read or the stream ends, and returns how
+        /// many bytes were really skipped. The caller ignores a short count.
         /// </summary>
         private int Seek(Stream stream, int count)
         {
             byte[] skip = new byte[count];
-            return stream.Read(skip, 0, count);
+            int read = 0, n;
+            while (read < count && (n = stream.Read(skip, read, count - read)) > 0)
+                read += n;
+            return read;
         }
 
         /// <summary>
-        /// Carries the bytes left over after a scan from one ReadNextChunk call to the next.
+        /// Carries the bytes left over after a scan, and the stream position, from one ReadNextChunk
+        /// call to the next.
         /// </summary>
         private class BufferedRead
         {
             public bool isBuffered = false;
             public byte[] data = null;
             public int length = 0;
+            public int position = 0;
         }
 
         private BufferedRead bufferedRead;
@@ -436,7 +440,6 @@ namespace SeldaZa.Imaging
 
             byte[] chunkHeader = new byte[4];
             bool eos = false;
-            int start_pos = 0;
 
             if (bufferedRead == null)
                 bufferedRead = new BufferedRead();
@@ -457,7 +460,7 @@ namespace SeldaZa.Imaging
                     bufferedRead.isBuffered = false;
             }
 
-            start_pos += 2;
+            bufferedRead.position += 2;
 
             if (chunkHeader[0] != 0xFF)
                 throw new InvalidDataException("Invalid chunk first byte !");
@@ -491,7 +494,7 @@ namespace SeldaZa.Imaging
                     bufferedRead.isBuffered = false;
             }
 
-            start_pos += 2;
+            bufferedRead.position += 2;
 
             int l = ((chunkHeader[2] << 8) | chunkHeader[3]) - 2;
 
@@ -503,9 +506,9 @@ namespace SeldaZa.Imaging
             if (_usePointers)
             {
                 if (chunkHeader[1] != 0xDA)
-                    chunk = new ChunkPointer(BitConverter.ToUInt16(chunkHeader, 0), start_pos, l);
+                    chunk = new ChunkPointer(BitConverter.ToUInt16(chunkHeader, 0), bufferedRead.position, l);
                 else
-                    chunk = new ChunkScanPointer(BitConverter.ToUInt16(chunkHeader, 0), start_pos, l);
+                    chunk = new ChunkScanPointer(BitConverter.ToUInt16(chunkHeader, 0), bufferedRead.position, l);
 
                 if (stream.CanSeek)
                 {
@@ -535,11 +538,11 @@ namespace SeldaZa.Imaging
             if ((bufferedRead.length -= fromBuffer) <= 0)
                 bufferedRead.isBuffered = false;
 
-            start_pos += l;
+            bufferedRead.position += l;
 
             if (chunkHeader[1] == 0xDA)
             {
-                SkipScanline(stream, chunk, bufferedRead, ref start_pos, ref eos);
+                SkipScanline(stream, chunk, bufferedRead, ref bufferedRead.position, ref eos);
             }
 
             return bufferedRead.isBuffered || !eos;
@@ -619,7 +622,7 @@ namespace SeldaZa.Imaging
                 Chunk currentChunk;
                 while (parser.ReadNextChunk(stream, out currentChunk))
                 {
-                    if (currentChunk.Type == ChunkType.StartOfIFrame)
+                    if (currentChunk.Type == ChunkType.StartOfIFrame || currentChunk.Type == ChunkType.StartOfPFrame)
                     {
                         ChunkData chunkData = currentChunk as ChunkData;
 

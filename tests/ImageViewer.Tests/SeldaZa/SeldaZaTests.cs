@@ -32,6 +32,8 @@ namespace ImageViewer.Tests.SeldaZa
                 Assert.Equal(new Size(40, 30), PngParser.ReadImageSize(png));
             using (var jpeg = Encode(ImageFormat.Jpeg))
                 Assert.Equal(new Size(40, 30), JpegParser.ReadImageSize(jpeg));
+            byte[] progressive = { 0xFF, 0xD8, 0xFF, 0xC2, 0, 11, 8, 0, 30, 0, 40, 1, 1, 0x11, 0, 0xFF, 0xD9 };
+            Assert.Equal(new Size(40, 30), JpegParser.ReadImageSize(new MemoryStream(progressive)));
         }
 
         /// <summary>
@@ -54,6 +56,49 @@ namespace ImageViewer.Tests.SeldaZa
             while (parser.ReadNextChunk(stream, out chunk)) { }
             Assert.Equal(types, parser.Chunks.Select(c => c.Type).ToArray());
             Assert.Equal(3, parser.Chunks[2].Length);
+        }
+
+        /// <summary>
+        /// A stream that cannot seek and gives at most 4096 bytes a read, as a network stream does.
+        /// </summary>
+        class PacketStream : MemoryStream
+        {
+            public PacketStream(byte[] data) : base(data) { }
+            public override bool CanSeek { get { return false; } }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, System.Math.Min(count, 4096)); }
+        }
+
+        /// <summary>
+        /// Pointers give each payload's stream position, past 64 KB too, from Parse and from
+        /// repeated ReadNextChunk calls.
+        /// </summary>
+        [Fact]
+        public void JpegParser_PointersGiveStreamOffsets()
+        {
+            var jpg = new byte[65548];
+            new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0xFF, 0xFF }.CopyTo(jpg, 0);
+            new byte[] { 0xFF, 0xFE, 0, 5, 0xAA, 0xBB, 0xCC, 0xFF, 0xD9 }.CopyTo(jpg, 65539);
+            var offsets = new[] { 6, 65543 };
+            Assert.Equal(offsets, new JpegParser(new PacketStream(jpg)).Chunks.OfType<JpegParser.ChunkPointer>().Select(c => c.Offset).ToArray());
+
+            var parser = new JpegParser(true);
+            var stream = new PacketStream(jpg);
+            JpegParser.Chunk chunk;
+            while (parser.ReadNextChunk(stream, out chunk)) { }
+            Assert.Equal(offsets, parser.Chunks.OfType<JpegParser.ChunkPointer>().Select(c => c.Offset).ToArray());
+        }
+
+        /// <summary>
+        /// Inner text with markup characters stays text and reads back the same.
+        /// </summary>
+        [Fact]
+        public void HtmlInnerText_IsEscaped()
+        {
+            var document = new global::SeldaZa.Web.BasicHtmlDocument { Text = "<html><body><p>x</p></body></html>" };
+            var p = document.GetElementsByTagName("p")[0];
+            p.InnerText = "a<b> & c";
+            Assert.Equal("a&lt;b&gt; &amp; c", p.InnerHtml);
+            Assert.Equal("a<b> & c", p.InnerText);
         }
 
         /// <summary>
